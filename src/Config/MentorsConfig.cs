@@ -1,0 +1,15 @@
+using System;
+using System.Runtime.Serialization;
+using Kiss.Artifacts;
+using Kiss.Capitalists;
+using UnityEngine;
+
+namespace Kiss.Config
+{
+	[Serializable, DataContract]
+	public class MentorsConfig
+	{
+		[DataMember(Name = "is_mentor")]
+		public bool isMentor;
+	}
+}

@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+public class ContactsLineData : Kiss.UI.IScrollElementData
+{
+    public List<ContactsElementData> contactsElementData = new List<ContactsElementData>();
+
+    public override string type
+    {
+        get { return "ContactsLine"; }
+    }
+}

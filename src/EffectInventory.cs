@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class EffectInventory : MonoBehaviour 
+{
+	void Start () 
+	{
+	
+	}
+	
+	void Update () 
+	{
+	
+	}
+}

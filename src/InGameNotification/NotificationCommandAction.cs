@@ -1,0 +1,9 @@
+namespace Kiss.InGameNotification
+{
+	public class NotificationCommandAction : INotificationCommandAction<INotificationModelMentor>, INotificationCommand<INotificationModelMentor>
+	{
+		public void Execute(INotificationModelMentor model)
+		{
+		}
+	}
+}

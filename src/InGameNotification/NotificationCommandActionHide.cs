@@ -1,0 +1,9 @@
+namespace Kiss.InGameNotification
+{
+	public class NotificationCommandActionHide : INotificationCommandActionHide<INotificationModelMentor>, INotificationCommand<INotificationModelMentor>
+	{
+		public void Execute(INotificationModelMentor model)
+		{
+		}
+	}
+}

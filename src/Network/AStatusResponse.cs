@@ -1,0 +1,10 @@
+using Newtonsoft.Json;
+
+namespace Kiss.Network
+{
+	public abstract class AStatusResponse
+	{
+		[JsonProperty]
+		public bool success;
+	}
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Kiss.Network
+{
+	[AttributeUsage(AttributeTargets.All)]
+	public class BinaryData : Attribute
+	{
+	}
+}

@@ -1,0 +1,9 @@
+namespace Kiss.Network
+{
+	public class BuyProductGooglePlayResponse
+	{
+        public bool result;
+        public bool duplicate;
+
+    }
+}

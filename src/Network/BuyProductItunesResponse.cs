@@ -1,0 +1,7 @@
+namespace Kiss.Network
+{
+	public class BuyProductItunesResponse
+	{
+        public string result;
+	}
+}

@@ -1,0 +1,21 @@
+using Kiss.Player;
+using UnityEngine;
+using Newtonsoft.Json;
+using Kiss.Utils;
+
+/*
+	Generated with linq2json.
+	WARNING: all changes in this file will be lost!
+*/
+namespace Kiss.Network
+{
+	public class DailyTaskRewardRequest : ServerRequestBase
+	{
+		public uint id;
+
+		public override string requestName { get { return "api/dailytasks/accept_reward"; } }
+
+		[JsonIgnore]
+		public override HTTPMethod httpMethod { get { return HTTPMethod.Post; } }
+	}
+}

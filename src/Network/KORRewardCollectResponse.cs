@@ -1,0 +1,6 @@
+namespace Kiss.Network
+{
+	public class KORRewardCollectResponse : AStatusResponse
+	{
+	}
+}

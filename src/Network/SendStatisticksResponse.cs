@@ -1,0 +1,8 @@
+using Newtonsoft.Json;
+
+namespace Kiss.Network
+{
+	public class SendStatisticksResponse
+	{
+	}
+}

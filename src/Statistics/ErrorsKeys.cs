@@ -1,0 +1,51 @@
+namespace Kiss.Statistics {
+	public static class ErrorsKeys {
+		public static string noInternet = "no_internet";
+		public static string cantConnectSocnet = "can_not_connect_socnet";
+		public static string cantConnectSocnetReason = "can_not_connect_socnet_reason";
+		public static string cantConnectSocnetBeforeRetry = "can_not_connect_socnet_before_retry";
+		public static string cantConnectGameServer = "can_not_connect_game_server";
+		public static string cantConnectBackend = "can_not_connect_backend";
+		public static string cantGetOptions = "can_not_get_options";
+		public static string cantGetUser = "can_not_get_user";
+		public static string cantGetContest = "can_not_get_contest";
+		public static string cantGetSaleSlides = "can_not_get_sale_slides";
+		public static string cantGetTranslations = "can_not_get_translations";
+		public static string inAppsAmpty = "in_apps_empty";
+		public static string cantConnectSockets = "can_not_connect_sockets";
+		public static string cantStartSocketSession = "can_not_start_socket_session";
+		public static string cantProcessSocket = "can_not_process_socket";
+		public static string cantStartSession = "can_not_start_session";
+		public static string failedServerRequest = "failed_server_request";
+		public static string failedReadSmartTagsCache = "failed_read_smarttag_cache";
+		public static string failedReadSmartTagsCacheFile = "failed_read_smarttag_cache_file";
+		public static string failedWriteSmartTagsCache = "failed_write_smarttag_cache";
+		public static string failedCheckSmartTagsCache = "failed_check_smarttag_cache";
+		public static string purchasesPacksError = "purchases_pack_error";
+		public static string purchasesVipPacksError = "purchases_vip_pack_error";
+		public static string purchasesSuperVipPacksError = "purchases_super_vip_pack_error";
+		public static string purchasesSuperVipTrialPackError = "purchases_super_vip_trial_pack_error";
+		public static string purchasesMagicPacksError = "purchases_magic_pack_error";
+		public static string purchasesNullConfigurator = "purchases_null_configurator";
+		public static string purchasesNotInitialized = "purchases_not_initialized";
+		public static string purchasesInitFailed = "purchases_init_failed";
+		public static string purchaseFailed = "purchase_failed";
+		public static string purchaseUnavailable = "purchase_unavailable";
+		public static string purchaseUnreleasedIsNull = "purchase_unreleased_null";
+		public static string purchaseValidationFailedFirst = "purchase_validation_failed_first";
+		public static string purchaseValidationFailed = "purchase_validation_failed";
+		public static string purchasesPacksUpdateError = "purchases_packs_update_error";
+		public static string purchaseAndroidNullPayment = "purchase_android_null_payment";
+		public static string purchaseAndroidNullPaymentInfo = "purchase_android_null_payment_info";
+		public static string purchaseAndroidNullReceipt = "purchase_android_null_receipt";
+		public static string purchaseAndroidNullPayload = "purchase_android_null_payload";
+		public static string purchaseAndroidNullPurchaseData = "purchase_android_null_purchase_data";
+		public static string purchaseIOSNullPayment = "purchase_ios_null_payment";
+		public static string purchaseIOSNullPaymentInfo = "purchase_ios_null_payment_info";
+		public static string purchaseIOSNullReceipt = "purchase_ios_null_receipt";
+		public static string purchaseCantFindUnreleased = "purchase_can_not_find_unreleased";
+		public static string purchaseCantFindUnreleasedId = "purchase_can_not_find_unreleased_id";
+		public static string unexpectedExit = "unexpected_exit";
+		public static string exception = "exception";
+	}
+}

@@ -1,0 +1,6 @@
+namespace Kiss.UI.Dialogs
+{
+    public class KingOfTheRoomCompetitionCompletedDialogView : AutoHideAnimatedAppearDialogView<KingOfTheRoomCompetitionCompletedDialog>
+    {
+    }
+}

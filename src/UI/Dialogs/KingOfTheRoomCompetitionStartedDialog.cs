@@ -1,0 +1,8 @@
+namespace Kiss.UI.Dialogs
+{
+    [DialogResource("KingOfTheRoomCompetitionStartedDlg", typeof(KingOfTheRoomHelpDialogView))]
+    public class KingOfTheRoomCompetitionStartedDialog : ADialog<KingOfTheRoomCompetitionStartedDialogView>
+    {
+        public int Profit { get { return _game.gameConfig.kingOfTherRoomConfig.profitPercent; } }
+    }
+}

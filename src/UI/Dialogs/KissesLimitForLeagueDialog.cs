@@ -1,0 +1,13 @@
+using Kiss.Config;
+using Kiss.Controls;
+using Kiss.UI.Screen;
+using Kiss.Utils;
+using Mellemex.Utils;
+
+namespace Kiss.UI.Dialogs
+{
+	[DialogResource("KissesLimitForLeagueDlg", typeof(KissesLimitForLeagueDialogView))]
+	public class KissesLimitForLeagueDialog : ADialogWithStatistics<KissesLimitForLeagueDialogView>
+	{
+	}
+}

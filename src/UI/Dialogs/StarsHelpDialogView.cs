@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Kiss.UI.Dialogs
+{
+	public class StarsHelpDialogView : AnimatedAppearDialogView<StarsHelpDialog>
+	{
+	}
+}

@@ -1,0 +1,9 @@
+namespace Kiss.UI.Dialogs
+{
+    public class ThanksForReviewDialogView : AnimatedAppearDialogView<ThanksForReviewDialog>
+    {
+        public ThanksForReviewDialogView() : base()
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Kiss.UI.Room
+{
+    public class OpenShopParameter
+    {
+        public string targetUi;
+        public bool openCollection;
+        public bool isSelf;
+    }
+}

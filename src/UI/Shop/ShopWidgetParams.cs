@@ -1,0 +1,7 @@
+namespace Kiss.UI.Shop
+{
+    public abstract class ShopWidgetParams
+    {
+        
+    }
+}
