@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Kiss.Albums;
 using Kiss.Artifacts;
 using Kiss.Config;
-using Kiss.Events.Commands;
 using Kiss.Network;
 using Kiss.Stats;
 using Kiss.Utils;

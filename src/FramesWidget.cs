@@ -4,7 +4,6 @@ using System.Linq;
 using Kiss.ActionItems;
 using Kiss.Artifacts;
 using Kiss.UI;
-using Kiss.UI.Inventory.Utils;
 using UnityEngine;
 using Kiss.Stats;
 using Kiss.Config;

@@ -1,7 +1,5 @@
-using AOT;
 using Kiss.ActionItems;
 using Kiss.ActionLeague;
-using Kiss.Ads;
 using Kiss.Advertisement;
 using Kiss.Basic;
 using Kiss.Config;
@@ -13,11 +11,7 @@ using Kiss.Room;
 using Kiss.Sales;
 using Kiss.Stats;
 using Kiss.UI;
-using Kiss.UI.Loading;
 using Kiss.Utils;
-using Nima.Utils;
-using Mellemex.Facebook;
-using Mellemex.Odnoklassniki;
 using Mellemex.Utils;
 using UnityEngine;
 

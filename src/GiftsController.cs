@@ -2,7 +2,6 @@ using Kiss.Basic;
 using Kiss.Config;
 using Kiss.InGameNotification;
 using Kiss.Network;
-using Kiss.Network.Interfaces;
 using Kiss.Player;
 using Kiss.Stats;
 using Kiss.Utils;

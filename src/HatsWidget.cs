@@ -1,7 +1,6 @@
 using Kiss.Artifacts;
 using Kiss.Stats;
 using Kiss.UI;
-using Kiss.UI.Inventory.Utils;
 using UnityEngine;
 
 public class HatsWidget : Kiss.UI.Inventory.ExpiredGoodsWidget

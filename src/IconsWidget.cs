@@ -1,7 +1,6 @@
 using Kiss.Artifacts;
 using Kiss.Stats;
 using Kiss.UI;
-using Kiss.UI.Inventory.Utils;
 using UnityEngine;
 
 public class IconsWidget : Kiss.UI.Inventory.ExpiredGoodsWidget

@@ -2,13 +2,7 @@ namespace Kiss
 {
 	#region
 
-	using Facebook.MiniJSON;
 	using Kiss.ActionItems;
-	using Kiss.API;
-	using Kiss.Clips;
-	using Kiss.Features;
-	using Kiss.Items;
-	using SimpleJSON;
 	using UnityEngine;
 	using Consumable = Kiss.Items.Consumable;
 

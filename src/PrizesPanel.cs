@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Kiss.Basic;
 using Kiss.Config;
-using Kiss.Network.Responses;
 using Mellemex.Utils;
 using UnityEngine;
 

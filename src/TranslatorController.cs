@@ -1,4 +1,3 @@
-using Kiss.Communication;
 using Kiss.Config;
 using Kiss.Network;
 using Kiss.UI.Dialogs;

@@ -10,8 +10,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using RewardSystem;
-using Kiss.Reward;
 
 namespace Kiss.ActionItems {
 	public class ActionItemsController : SingletonMonoBehaviour<ActionItemsController> {

@@ -1,5 +1,4 @@
 using Kiss.Config;
-using Kiss.Gift;
 using Kiss.Network.Events;
 using Kiss.Player;
 using Newtonsoft.Json;

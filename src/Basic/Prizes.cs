@@ -4,7 +4,6 @@ using System.Linq;
 using System.Runtime.Serialization;
 using Mellemex.Utils;
 using Kiss.Artifacts;
-using Kiss.Core;
 using Kiss.Config;
 using Kiss.Effects;
 using Kiss.Utils;

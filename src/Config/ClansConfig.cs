@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
-using Kiss.Loader;
 using Kiss.Utils;
 using Mellemex.Utils;
 using UnityEngine;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
-using JetBrains.Annotations;
 using Kiss.Artifacts;
 using Kiss.Player;
 using Kiss.Utils;

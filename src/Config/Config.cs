@@ -1,6 +1,5 @@
 using Kiss.Artifacts;
 using Kiss.Basic;
-using Kiss.Events.Config;
 using Kiss.Leagues;
 using System;
 using System.Collections.Generic;

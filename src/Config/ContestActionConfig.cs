@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.Serialization;
-using Kiss.Tasks;
 using Kiss.Utils;
 using UnityEngine;
 using System.Collections.Generic;

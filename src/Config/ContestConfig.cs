@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
-using Kiss.Tasks;
 using Kiss.Utils;
 using UnityEngine;
 using Resolution = Kiss.Utils.Resolution;

@@ -2,7 +2,6 @@ using System;
 using System.Runtime.Serialization;
 using Kiss.Utils;
 using UnityEngine;
-using Mellemex.Net;
 using Mellemex.Utils;
 using Kiss.Artifacts;
 

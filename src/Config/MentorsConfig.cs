@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.Serialization;
 using Kiss.Artifacts;
-using Kiss.Capitalists;
 using UnityEngine;
 
 namespace Kiss.Config

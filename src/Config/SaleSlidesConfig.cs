@@ -1,6 +1,5 @@
 using Kiss.Utils;
 using System;
-using Kiss.Extensions;
 using System.Collections.Generic;
 using Newtonsoft.Json;
 

@@ -2,7 +2,6 @@ using Kiss.Config;
 using Kiss.Network;
 using Kiss.UI.Dialogs;
 using Kiss.Utils;
-using Mellemex.UI;
 using Mellemex.Utils;
 using System;
 using System.Collections.Generic;

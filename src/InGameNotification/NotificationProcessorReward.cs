@@ -1,7 +1,6 @@
 using Kiss.InGameNotification;
 using Kiss.UI.ActionLeague;
 using Kiss.Utils;
-using Kiss.Web.ApiClient;
 using Mellemex.Utils;
 
 namespace Kiss.InGameNotification

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using Kiss.Components;
 using Kiss.InGameNotification;
 using Kiss.UI;
 using Kiss.UI.Room;

@@ -6,7 +6,6 @@ using UnityEngine;
 namespace Kiss.Leagues
 {
     using Basic;
-    using Prototypes;
     using Utils;
 
     [Serializable, DataContract]

@@ -6,7 +6,6 @@ namespace Kiss.Leagues
 {
     using Basic;
     using Player;
-    using Prototypes;
     using Utils;
 
     [Serializable, DataContract]

@@ -6,7 +6,6 @@ namespace Kiss.Leagues
 {
     using Utils;
     using Player;
-    using Prototypes;
 
     [Serializable, DataContract]
     public class StarsDays : ReadOnlyProvider<StarsDaysReadOnly>

@@ -1,4 +1,3 @@
-using Kiss.Avatar;
 using Kiss.Utils;
 using Newtonsoft.Json;
 

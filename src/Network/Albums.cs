@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Kiss.Utils;
-using Kiss.Exceptions;
 using Newtonsoft.Json;
 using System.Runtime.Serialization;
 using Kiss.Albums;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Kiss.Mellemex.Utils;
 using UnityEngine;
 
 namespace Kiss.Network

@@ -1,5 +1,4 @@
 using Kiss.Dialogs;
-using Kiss.Exceptions;
 using Kiss.Utils;
 using Newtonsoft.Json;
 using System;

@@ -1,7 +1,6 @@
 using System;
 using Kiss.Utils;
 using Newtonsoft.Json;
-using UI.Leagues;
 
 namespace Kiss.Network
 {

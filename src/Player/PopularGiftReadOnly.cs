@@ -1,7 +1,6 @@
 using System;
 using Mellemex.Utils;
 using System.Collections.Generic;
-using Mellemex.Utils.Config;
 using Newtonsoft.Json;
 
 namespace Kiss.Player

@@ -10,7 +10,6 @@ using System.Runtime.Serialization;
 using System.Linq;
 using Kiss.Effects;
 using Kiss.ActionItems;
-using Kiss.Attributes;
 using Kiss.ActionLeague;
 
 namespace Kiss.Player

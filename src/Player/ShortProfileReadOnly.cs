@@ -9,7 +9,6 @@ using Kiss.Effects;
 using Kiss.Utils;
 using Mellemex.Utils;
 using UnityEngine;
-using UnityEngine.Assertions;
 using Object = System.Object;
 
 namespace Kiss.Player

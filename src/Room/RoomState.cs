@@ -8,7 +8,6 @@ using Mellemex.Utils;
 using Kiss.Player;
 using Kiss.Config;
 using Kiss.Basic;
-using Kiss.Localization;
 using Kiss.Stats;
 using Kiss.Artifacts;
 using Kiss.UI.Dialogs;

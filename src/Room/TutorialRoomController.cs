@@ -1,15 +1,10 @@
 namespace Kiss.Room
 {
-    using UI;
     using UI.PlayerProfile;
     using UI.PlayerProfileSettings;
     using UI.Room;
-    using UI.UIControllers;
-    using UI.UIControllersUtils;
     using Basic;
     using Network;
-    using Events;
-    using Analytics;
 
     using UnityEngine;
     using System;

@@ -5,7 +5,6 @@ namespace Kiss.Stats
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
     using Kiss.Albums;
-    using Kiss.Clips;
     using Kiss.Network;
     using Kiss.Utils;
     using Mellemex.Utils;

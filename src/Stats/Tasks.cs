@@ -7,7 +7,6 @@ using Kiss.Network;
 using Kiss.Player;
 using Kiss.Utils;
 using Mellemex.Utils;
-using Mellemex.Utils.Misc;
 
 namespace Kiss.Stats
 {

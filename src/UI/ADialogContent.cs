@@ -1,5 +1,4 @@
 using Mellemex.Utils;
-using jalsaTia.Shared;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,7 +1,6 @@
 using Kiss.Stats;
 using Kiss.Leagues;
 using UnityEngine;
-using UnityEngine.Assertions;
 using Mellemex.Utils;
 
 namespace Kiss.UI

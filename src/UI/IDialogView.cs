@@ -1,6 +1,5 @@
 using Kiss.Utils;
 using Mellemex.Utils;
-using jalsaTia.Shared;
 using UnityEngine;
 
 namespace Kiss.UI {

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Mellemex.Utils;
-using jalsaTia.Shared;
 using UnityEngine;
 
 namespace Kiss.UI {

@@ -1,8 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
-using Kiss.Promo;
 using Mellemex.Utils;
-using jalsaTia.Shared;
 using UnityEngine;
 
 namespace Kiss.UI {

@@ -9,9 +9,7 @@ using Kiss.Player;
 using Kiss.UI.Shop;
 using Kiss.Advertisement;
 using Kiss.UI.Dialogs;
-using Kiss.UI.Dialogs.LeagueFinishing;
 using Kiss.UI.Dialogs.MagicBoxes;
-using Kiss.UI.Account;
 using Kiss.Sales;
 using Kiss.Stats;
 using Kiss.Utils;
@@ -23,7 +21,6 @@ using Kiss.Network.Events;
 using Kiss.IAP;
 using Kiss.Room;
 using Kiss.UI.ActionLeague;
-using Kiss.UI.Shop.Collections;
 using Kiss.Statistics;
 using Mellemex.Utils;
 

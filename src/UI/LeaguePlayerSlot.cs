@@ -5,10 +5,8 @@ using Kiss.Player;
 using Kiss.Utils;
 using Mellemex.Utils;
 using Kiss.Stats;
-using Kiss.Serialization;
 using Kiss.Config;
 using Kiss.Statistics;
-using Kiss.Commands.Leagues;
 using Kiss.Leagues;
 
 namespace Kiss.UI

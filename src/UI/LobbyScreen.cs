@@ -7,7 +7,6 @@ using Kiss.Config;
 using Kiss.Leagues;
 using Kiss.Network;
 using Kiss.Network.Events;
-using Kiss.Online;
 using Kiss.Player;
 using Kiss.Sales;
 using Kiss.Stats;

@@ -5,7 +5,6 @@ namespace Kiss.UI
     using System.Collections.Generic;
 
     using Kiss.Basic;
-    using Kiss.Networking;
     using Kiss.Utils;
 
     using Mellemex.Utils;

@@ -1,4 +1,3 @@
-using Kiss.UI.Tutorial;
 using Mellemex.Utils;
 using UnityEngine;
 using UnityEngine.UI;

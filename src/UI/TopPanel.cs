@@ -11,7 +11,6 @@ using Kiss.UI.Clans;
 using Kiss.UI.Contest;
 using Kiss.UI.Dialogs;
 using Kiss.UI.Leagues;
-using Kiss.UI.Shop.Coins;
 using Kiss.Utils;
 using Mellemex.Utils;
 using UnityEngine;

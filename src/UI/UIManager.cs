@@ -1,4 +1,3 @@
-using Kiss.Models;
 using Kiss.Utils;
 using System;
 using System.Collections;
@@ -7,7 +6,6 @@ using System.Linq;
 using Mellemex.Utils;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using UnityEngine.Assertions;
 using Kiss.Statistics;
 
 namespace Kiss.UI

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Kiss.Social;
 using Kiss.Utils.Network;
 using Newtonsoft.Json.Linq;
 using Mellemex.Utils;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Kiss.Config;
 using Kiss.Utils;
 using Kiss.UI.Effects;
-using Kiss.Boosters;
 using Mellemex.Utils;
 
 namespace Kiss.UI.CoinsStore

@@ -6,7 +6,6 @@ using Kiss.Utils;
 using Mellemex.Utils;
 using Mellemex.Utils.UI;
 using UnityEngine;
-using UnityEngine.Assertions;
 using UnityEngine.UI;
 
 namespace Kiss.UI.Common

@@ -2,13 +2,11 @@ using System.Collections;
 using System.Collections.Generic;
 using Kiss.Config;
 using Kiss.Utils;
-using Kiss.Application;
 using Kiss.Network;
 using Kiss.Advertisement;
 using Kiss.Player;
 using Kiss.Stats;
 using Mellemex.Utils;
-using Kiss.Notification;
 using Kiss.UI.PlayerProfile;
 
 namespace Kiss.UI.Contacts

@@ -4,7 +4,6 @@ using Mellemex.Utils;
 using Kiss.Network;
 using Kiss.Statistics;
 using Kiss.Config;
-using Kiss.Network.ServerRequests;
 using Kiss.UI.Albums;
 
 namespace Kiss.UI.Dialogs

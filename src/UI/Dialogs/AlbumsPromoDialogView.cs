@@ -6,7 +6,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Kiss.Config;
 using Kiss.Utils;
-using Kiss.Debug;
 using Kiss.UI;
 using Kiss.UI.Albums;
 

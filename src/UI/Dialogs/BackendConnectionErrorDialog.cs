@@ -1,6 +1,5 @@
 using System.Collections;
 using Mellemex.Utils;
-using UnityEngine.Assertions;
 
 namespace Kiss.UI.Dialogs
 {

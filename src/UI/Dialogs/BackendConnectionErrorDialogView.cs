@@ -1,5 +1,4 @@
 using Kiss.Config;
-using Kiss.UI.Loading;
 using UnityEngine.UI;
 using UnityEngine;
 

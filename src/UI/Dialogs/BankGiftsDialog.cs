@@ -4,7 +4,6 @@ using UnityEngine;
 using Kiss.Config;
 using Kiss.Network.Events;
 using Kiss.Utils;
-using Kiss.Economy;
 using Kiss.UI.Effects;
 using Kiss.Statistics;
 using Kiss.UI.Leagues;

@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Kiss.Config;
-using Kiss.Economy;
 using Kiss.UI.Leagues;
 using Kiss.UI.Effects;
-using Kiss.Details;
 using System;
 using Kiss.Statistics;
 using UnityEngine.UI;

@@ -4,10 +4,7 @@ using Kiss.Utils;
 using UnityEngine;
 using UnityEngine.UI;
 using Kiss.Player;
-using Kiss.Network.ServerRequests;
-using Kiss.Analytics;
 using Kiss.Network;
-using Kiss.Details;
 using Kiss.Statistics;
 
 namespace Kiss.UI.Dialogs

@@ -4,7 +4,6 @@ using Kiss.Config;
 using Kiss.UI.Clans;
 using Mellemex.Utils;
 using UnityEngine;
-using UnityEngine.Assertions;
 
 namespace Kiss.UI.Dialogs
 {

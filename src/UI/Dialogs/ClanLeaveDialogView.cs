@@ -2,12 +2,9 @@ using System;
 using System.Collections.Generic;
 using Kiss.Advertisement;
 using Kiss.Player;
-using Kiss.Statics;
 using Kiss.UI.Clans;
-using Kiss.UI.Windows;
 using Kiss.Utils;
 using UnityEngine;
-using UnityEngine.SocialPlatforms;
 using UnityEngine.UI;
 
 namespace Kiss.UI.Dialogs

@@ -1,9 +1,7 @@
 using Kiss.Advertisement;
 using Kiss.Player;
-using Kiss.Statics;
 using Kiss.Utils;
 using UnityEngine;
-using UnityEngine.SocialPlatforms;
 using UnityEngine.UI;
 
 namespace Kiss.UI.Dialogs

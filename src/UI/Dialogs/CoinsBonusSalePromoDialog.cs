@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using Kiss.Config;
-using Kiss.Statics;
 using Kiss.Utils;
 using UnityEngine;
 using Mellemex.Utils;

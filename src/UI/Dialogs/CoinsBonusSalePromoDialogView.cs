@@ -1,5 +1,4 @@
 using Kiss.Config;
-using Kiss.Gifts;
 using Kiss.UI.Effects;
 using Kiss.Utils;
 using UnityEngine;

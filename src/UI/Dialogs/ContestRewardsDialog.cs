@@ -16,7 +16,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using Kiss.UI.LifeStoppers;
 
 namespace Kiss.UI.Dialogs
 {

@@ -1,11 +1,9 @@
 using System.Collections;
 using Kiss.Config;
-using Kiss.Core;
 using Kiss.Network;
 using Kiss.UI.Room;
 using UnityEngine;
 using Mellemex.Utils;
-using UnityEngine.Assertions;
 using Kiss.Utils;
 
 namespace Kiss.UI.Dialogs

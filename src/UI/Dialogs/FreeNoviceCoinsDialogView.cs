@@ -1,12 +1,9 @@
 using System;
 using System.Collections.Generic;
 using Kiss.Config;
-using Kiss.Constants;
-using Kiss.Core;
 using Kiss.UI.Room;
 using UnityEngine;
 using UnityEngine.UI;
-using DG.Tweening;
 using Kiss.Network;
 using Kiss.UI.Effects;
 using Kiss.Utils;

@@ -1,5 +1,4 @@
 using System.Collections;
-using Kiss.Core;
 using Kiss.UI.Room;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,5 +1,4 @@
 using System.Collections;
-using Kiss.Core;
 using Kiss.Room;
 using Mellemex.Utils;
 

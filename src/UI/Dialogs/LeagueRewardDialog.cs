@@ -1,7 +1,6 @@
 using System.Collections;
 using Kiss.Leagues;
 using Kiss.Network;
-using Kiss.Notifications;
 using Kiss.Player;
 using Kiss.Stats;
 using Kiss.Utils;

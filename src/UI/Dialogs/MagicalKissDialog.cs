@@ -1,7 +1,6 @@
 using Kiss.IAP;
 using Kiss.Sales;
 using Kiss.Statistics;
-using Kiss.UI.Environment;
 using Mellemex.Utils;
 using System.Collections;
 using UnityEngine;

@@ -4,19 +4,14 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Kiss.UI.CoinsStore;
-using Kiss.UI.Dialogs.SocialNetworkInviteDialog;
-using Kiss.UI.Screens.BankScreen;
 using Kiss.Config;
 using Mellemex.Utils;
 using Kiss.UI.Effects;
-using Mellemex.IAP.Store;
 using Kiss.UI.Dialogs;
 using Kiss.Utils;
 using Kiss.IAP;
 using Kiss.Statistics;
-using Kiss.Socnet;
 using Mellemex.Socnet;
-using Mellemex.UserId;
 
 namespace Kiss.UI.Dialogs
 {

@@ -10,9 +10,6 @@ using Mellemex.Utils;
 using System.Linq;
 using Kiss.Advertisement;
 using Kiss.UI.Effects;
-using Mellemex.IAP.Store;
-using Mellemex.UserId;
-using Kiss.UI.Screens.BankScreen;
 
 namespace Kiss.UI.Dialogs
 {

@@ -4,7 +4,6 @@ using Kiss.Player;
 using Kiss.Room;
 using Kiss.Statistics;
 using Kiss.UI.PlayerProfile;
-using Kiss.UI.Screens.BankScreen;
 using Mellemex.Utils;
 
 namespace Kiss.UI.Dialogs

@@ -6,7 +6,6 @@ using Kiss.UI.PlayerProfile;
 using System.Collections;
 using System;
 using Mellemex.Utils;
-using Kiss.Socnet;
 using UnityEngine;
 using UnityEngine.UI;
 using Kiss.Room;

@@ -3,7 +3,6 @@ using System.Collections;
 using Kiss.Network;
 using Kiss.Stats;
 using Kiss.Statistics;
-using Kiss.UI.Settings;
 using Kiss.Utils;
 using Newtonsoft.Json.Linq;
 using Mellemex.Socnet;

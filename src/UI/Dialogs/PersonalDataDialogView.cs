@@ -1,5 +1,4 @@
 using System.Collections;
-using Kiss.UI.Settings;
 using Kiss.Utils;
 using Mellemex.Socnet;
 using Mellemex.Utils;

@@ -1,10 +1,7 @@
 using System;
 using System.Collections;
 using Kiss.Artifacts;
-using Kiss.Battle;
 using Mellemex.Utils;
-using Kiss.Inventory;
-using Kiss.Progress;
 using Kiss.ActionItems;
 using Kiss.Stats;
 

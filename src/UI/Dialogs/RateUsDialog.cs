@@ -1,5 +1,4 @@
 using System.Collections;
-using Kiss.Cache;
 using Kiss.Config;
 using Kiss.Stats;
 using Kiss.Utils;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using Kiss.Config;
-using Kiss.Services;
 using Kiss.Statistics;
 using Mellemex.Utils;
 using UnityEngine;

@@ -1,21 +1,15 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Kiss.BackendInteraction;
 using Kiss.Config;
-using Mellemex.Push;
 using Mellemex.Socnet;
 using Kiss.Stats;
 using Kiss.UI.Room;
-using Kiss.Encrypt;
 using Kiss.Network;
 
 using Mellemex.Utils;
-using Kiss.Rooms;
 using Kiss.Utils;
-using Kiss.Network_Custom;
 using Kiss.InGameNotification;
-using Kiss.Segment;
 
 namespace Kiss.UI.Dialogs
 {

@@ -1,8 +1,6 @@
-using I2.Loc;
 using Kiss.Config;
 using Kiss.Statistics;
 using Kiss.UI.Common;
-using Kiss.UI.EasterEgg;
 using Kiss.Utils;
 using Mellemex.Utils;
 using System.Text.RegularExpressions;

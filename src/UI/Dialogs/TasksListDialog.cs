@@ -1,5 +1,4 @@
 using Kiss.Config;
-using Kiss.Core.Config;
 using Kiss.Network;
 using Kiss.Network.Events;
 using Kiss.Player;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using Mellemex.Utils;
-using Kiss.Missions;
 using Kiss.Network.Events;
 
 namespace Kiss.UI.Dialogs

@@ -4,7 +4,6 @@ using Kiss.Config;
 using Kiss.IAP;
 using Kiss.Statistics;
 using Kiss.Stats;
-using Kiss.UI.Profile;
 using Kiss.UI.Vip;
 using Kiss.Utils;
 using Newtonsoft.Json.Linq;

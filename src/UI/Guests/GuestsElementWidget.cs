@@ -1,10 +1,8 @@
 using Kiss.Network;
 using Kiss.Player;
-using Kiss.Promo;
 using Kiss.Stats;
 using Kiss.Utils;
 using Mellemex.Utils;
-using jalsaTia.Shared;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Kiss.Network;
 using Kiss.Player;
-using Kiss.Promo;
-using Kiss.UI.GameScene;
 using Kiss.UI.PlayerProfile;
 using Mellemex.Utils;
 using UnityEngine;

@@ -6,15 +6,12 @@ using UnityEngine.UI;
 using Kiss.Effects;
 using Kiss.Config;
 using Kiss.Stats;
-using Kiss.UI.Utils;
 using Kiss.UI.Dialogs;
 using Kiss.UI.Common;
 using Kiss.Utils;
 using Kiss.Utils.UI;
-using Kiss.Actions;
 using Mellemex.Utils;
 using Mellemex.Utils.Timer;
-using Kiss.UI.Inventory.Utils;
 
 namespace Kiss.UI.Inventory
 {

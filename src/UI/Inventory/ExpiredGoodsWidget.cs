@@ -6,8 +6,6 @@ using Kiss.Artifacts;
 using Kiss.Config;
 using Kiss.Leagues;
 using Kiss.Stats;
-using Kiss.UI.Inventory.Utils;
-using Kiss.UI.Tests;
 using Mellemex.Utils;
 using UnityEngine;
 

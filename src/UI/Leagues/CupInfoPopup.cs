@@ -1,5 +1,4 @@
 using Kiss.Leagues;
-using Kiss.UI.Utils;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -7,7 +7,6 @@ using Kiss.Config;
 using Kiss.Leagues;
 using Kiss.Utils;
 using System;
-using Kiss.Extensions;
 
 namespace Kiss.UI.Leagues
 {

@@ -6,8 +6,6 @@ namespace Kiss.UI.Leagues
     using UnityEngine.UI;
     using Mellemex.Utils;
     using Kiss.Config;
-    using Kiss.Fields;
-    using Kiss.Common;
     using Kiss.Player;
     using Kiss.Statistics;
     using Kiss.Network;

@@ -4,9 +4,7 @@ namespace Kiss.UI.Leagues
     using UnityEngine;
     using UnityEngine.UI;
     using Mellemex.Utils;
-    using Kiss.Common;
     using Kiss.Config;
-    using Kiss.Fields;
     using Kiss.Network;
     using Kiss.Player;
     using Kiss.Basic;
@@ -17,7 +15,6 @@ namespace Kiss.UI.Leagues
     using Kiss.UI.Common;
     using Kiss.UI.Dialogs;
     using Kiss.UI.Support;
-    using Kiss.UI.Uninvited;
     using Kiss.Utils;
 
     public class LeaguesScreenView : SpinnerLoadingScreen<LeaguesScreen>

@@ -2,7 +2,6 @@ namespace Kiss.UI.Leagues
 {
     using System.Collections.Generic;
     using UnityEngine;
-    using Mellemex.Network;
     using Kiss.Leagues;
     using Kiss.Player;
 

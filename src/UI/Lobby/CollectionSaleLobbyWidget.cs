@@ -1,4 +1,3 @@
-using Kiss.ObjectPools;
 using UnityEngine;
 using System;
 using Mellemex.Utils;

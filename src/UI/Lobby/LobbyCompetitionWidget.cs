@@ -2,7 +2,6 @@ using TeamLeague = Kiss.Utils.CheckVersion.TeamLeague;
 
 using UnityEngine;
 using UnityEngine.UI;
-using Kiss.Competitions;
 using System;
 
 namespace Kiss.UI.Lobby

@@ -7,7 +7,6 @@ using Kiss.UI.Clans;
 using Kiss.Stats;
 using Kiss.Leagues;
 using Kiss.Player;
-using Kiss.Server;
 using Kiss.Config;
 using Kiss.Utils;
 

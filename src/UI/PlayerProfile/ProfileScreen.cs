@@ -1,6 +1,4 @@
-using Assets.Scripts.App;
 using Kiss.Basic;
-using Kiss.Cars.Task;
 using Kiss.Leagues;
 using Kiss.Network;
 using Kiss.Network.Events;

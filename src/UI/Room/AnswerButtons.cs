@@ -1,5 +1,4 @@
 using UnityEngine;
-using Kiss.Sound;
 using System.Collections;
 using System;
 

@@ -1,5 +1,4 @@
 using System.Collections;
-using Kiss.Application;
 using Kiss.Network;
 using Kiss.Player;
 using Mellemex.Utils;

@@ -1,11 +1,9 @@
 using System.Collections.Generic;
 using Kiss.Config;
-using Kiss.Promo;
 using Kiss.Statistics;
 using Kiss.Stats;
 using Kiss.Utils;
 using Mellemex.Utils;
-using jalsaTia.Shared;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,8 +1,6 @@
 using System;
 using Kiss.Player;
-using Kiss.UI.FacebookLogin;
 using Mellemex.Utils;
-using UI;
 using UnityEngine;
 using UnityEngine.UI;
 

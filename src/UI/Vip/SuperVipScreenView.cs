@@ -1,5 +1,4 @@
 using Kiss.Config;
-using Kiss.Data;
 using Kiss.Utils;
 using Mellemex.Utils;
 using System;

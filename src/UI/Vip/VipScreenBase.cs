@@ -1,5 +1,4 @@
 using Kiss.Config;
-using Kiss.Data;
 using Kiss.IAP;
 using Kiss.Stats;
 using Kiss.Utils;

@@ -6,8 +6,6 @@ using Kiss.Stats;
 using Kiss.UI.Effects;
 using Kiss.Utils;
 using Mellemex.Utils;
-using Kiss.Inventory;
-using Kiss.Api.WheelOfFortune;
 using Kiss.Network;
 using Kiss.InGameNotification;
 using Kiss.Advertisement;

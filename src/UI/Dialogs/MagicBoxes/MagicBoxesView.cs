@@ -9,7 +9,6 @@ using Kiss.UI.Common;
 using Kiss.UI.CoinsStore;
 using Kiss.UI.Effects;
 using Kiss.UI.Shop;
-using Kiss.UI.Toasts;
 using Kiss.Utils;
 using Mellemex.Utils;
 using System;
