@@ -9,6 +9,7 @@ using Kiss.Stats;
 using Kiss.Utils;
 using Mellemex.Utils;
 using UnityEngine;
+using Collection = Kiss.Albums.Collection;
 
 namespace Kiss {
     public class AlbumsController {

@@ -57,7 +57,7 @@ namespace Kiss {
             if (dataKick.user.userId == _playerStats.profile.userId) {
                 ResetClan();
 
-                InGameNotificationSettingsBuilder notifi = NotificationBuilder.CreateNotificationSetting()
+                INotificationBuilder notifi = NotificationBuilder.CreateNotificationSetting()
                     .AddMessage(
                         LocalizationData.instance.GetString("unity_clan_kick", "You were expelled from the club")
                     );
@@ -414,7 +414,7 @@ namespace Kiss {
                     state.error = "failed";
                 }
             } else {
-                InGameNotificationSettingsBuilder notifiSettings = NotificationBuilder.CreateNotificationSetting()
+                INotificationBuilder notifiSettings = NotificationBuilder.CreateNotificationSetting()
                     .AddMessage(
                         LocalizationData.instance.GetString("text_popup_chat_error", "Message could not be sent")
                     );

@@ -29,6 +29,7 @@ using System;
 using System.Threading;
 using Mellemex.Advertisement;
 using BestHTTP;
+using WaitCallback = Mellemex.Utils.WaitCallback;
 
 namespace Kiss
 {

@@ -15,6 +15,7 @@ using UnityEngine;
 using Collection = Kiss.Config.Collection;
 using Logger = Mellemex.Utils.Logger;
 using Random = UnityEngine.Random;
+using Gift = Kiss.Config.Gift;
 
 namespace Kiss
 {

@@ -186,8 +186,8 @@ namespace Kiss.Albums {
 		[DataMember(Name = "frame_level")] public int level { get; private set; }
 
 		public Kiss.Artifacts.Artifact.Type artifactType => 
-			type == "frame" ? Kiss.Artifacts.Artifact.Type.AvatarFrame :
-				type == "hat" ? Kiss.Artifacts.Artifact.Type.Hat : Kiss.Artifacts.Artifact.Type.BubblePhrase;
+			type == "frame" ? Kiss.Artifacts.Artifact.Type.Frames :
+				type == "hat" ? Kiss.Artifacts.Artifact.Type.Hats : Kiss.Artifacts.Artifact.Type.Icons;
 
 	}
 

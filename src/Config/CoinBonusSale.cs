@@ -14,6 +14,14 @@ namespace Kiss.Config
         public string coinsPanelStickerColor { get; private set; }
         [DataMember(Name = "bank_bonuses_icons")]
         public string bankBonusesIconsUrlTemplate { get; private set; }
+        [DataMember]
+        public int discount { get; private set; }
+        [DataMember(Name = "coins_amount")]
+        public int coinsAmount { get; private set; }
+        [DataMember]
+        public float price { get; private set; }
+        [DataMember(Name = "old_price")]
+        public float oldPrice { get; private set; }
 
         [DataContract]
         [System.Serializable]

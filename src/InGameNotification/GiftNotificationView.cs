@@ -72,7 +72,7 @@ namespace Kiss.InGameNotification
 				case Mellemex.Utils.Gender.Male: key = _keyTxtGiftedM; break;
 			}
 
-			_gift.Load(Gift.GetUrl(model.giftId));
+			_gift.Load(Config.Gift.GetUrl(model.giftId));
 			_infoText.text = string.Format("{0} <color={3}><size={4}><b>{1} {2}</b></size></color>",
 				LocalizationData.instance.GetString(key, "sent you"),
 				model.giftCount.ToString(),

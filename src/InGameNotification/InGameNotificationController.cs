@@ -193,7 +193,7 @@ namespace Kiss.InGameNotification
 
                 var row = 1;
                 var column = 1;
-                foreach (Collection collection in _settings.gameConfig.albums.collections)
+                foreach (Albums.Collection collection in _settings.gameConfig.albums.collections)
                 {
                     var found = false;
                     column = 1;

@@ -310,7 +310,7 @@ namespace Kiss.Network
 		{
 			UrlRequest <ServerResponseData <ResponseDataType>> url = null;
 
-			if (parameters != null && parameters.httpMethod == HttpMethod.Get)
+			if (parameters != null && parameters.httpMethod == Kiss.Utils.HTTPMethod.Get)
 			{
 				var urlGet = new UrlGetRequest <ServerResponseData <ResponseDataType>>();
 				if (parameters != null)

@@ -10,6 +10,7 @@ using Kiss.Player;
 using Kiss.Stats;
 using Kiss.UI.Common;
 using Kiss.UI.Support;
+using Gift = Kiss.Config.Gift;
 
 namespace Kiss.Network
 {

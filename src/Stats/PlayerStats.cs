@@ -15,6 +15,8 @@ using Kiss.Utils;
 using Mellemex.Utils;
 using Mellemex.Socnet;
 using UnityEngine;
+using Extensions = Kiss.Utils.Extensions;
+using Events = Kiss.Network.Events;
 
 namespace Kiss.Stats
 {

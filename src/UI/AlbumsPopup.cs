@@ -8,6 +8,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System;
 using Kiss.UI.Albums;
+using Collection = Kiss.Albums.Collection;
 
 namespace Kiss.UI
 {

@@ -42,7 +42,7 @@ namespace Kiss.UI {
             _canvasGroup.alpha = 1;
 
             if(task != null) {
-                if(task.state == AsyncTask.State.Created) {
+                if(task.state == AsyncTask.State.Waiting) {
                     CoroutinesHost.StartCoroutine(ProcessTask(task));
                 } else {
                     task.onCompleted += Hide;

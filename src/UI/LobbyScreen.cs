@@ -28,6 +28,7 @@ using Kiss.UI.WheelOfFortune;
 using Mellemex.Utils;
 using Kiss.Statistics;
 using UnityEngine;
+using static Mellemex.Utils.ReadOnlySingletonMonoBehaviour<Kiss.Stats.PlayerStats, Kiss.Stats.PlayerStatsReadOnly>;
 
 namespace Kiss.UI
 {

@@ -1,5 +1,5 @@
 using System;
-using Kiss.Config.Sales.MagicKiss;
+using static Kiss.Config.Sales.MagicKiss;
 using Kiss.IAP;
 using Kiss.UI.Effects;
 using Kiss.Utils;

@@ -156,7 +156,7 @@ namespace Kiss.Utils
 				onLocalizationLoaded();
 		}
 
-		public string GetString(string key, string defaultText)
+		public string GetString(string key, string defaultText = null)
 		{
 			if (!Application.isPlaying)
 			{

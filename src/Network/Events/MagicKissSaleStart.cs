@@ -1,5 +1,5 @@
 using System.Runtime.Serialization;
-using Kiss.Config.Sales.MagicKiss;
+using static Kiss.Config.Sales.MagicKiss;
 using Kiss.Network.Events;
 using Newtonsoft.Json;
 using System.Collections.Generic;

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Kiss.Game;
+using static Kiss.Game;
 using Kiss.Network.Events;
 using Kiss.Player;
 using Kiss.Utils;

@@ -17,6 +17,7 @@ using Mellemex.Utils.UI;
 using PlayerPrefs = UnityEngine.PlayerPrefs;
 using System.Collections.Generic;
 using Mellemex.EventLog.Utils;
+using Collection = Kiss.Albums.Collection;
 
 namespace Kiss.UI.Albums
 {

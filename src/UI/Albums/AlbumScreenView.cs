@@ -19,6 +19,7 @@ using Mellemex.Utils.UI;
 using UnityEngine;
 using UnityEngine.UI;
 using Mellemex.EventLog.Utils;
+using Collection = Kiss.Albums.Collection;
 
 namespace Kiss.UI.Albums
 {

@@ -6,6 +6,7 @@ using System.Linq;
 using Mellemex.Utils;
 using Kiss.Config;
 using System;
+using Collection = Kiss.Albums.Collection;
 
 namespace Kiss.UI.Albums
 {

@@ -6,6 +6,7 @@ using Mellemex.Utils;
 using Kiss.UI.Effects;
 using Kiss.Config;
 using System;
+using Collection = Kiss.Albums.Collection;
 
 namespace Kiss.UI.Albums
 {

@@ -10,7 +10,7 @@ using UnityEngine.UI;
 
 namespace Kiss.UI.Dialogs
 {
-	public class CoinsBonusSalePromoDialogView : AnimatedAppearDialogView<CoinsBonusSalePromoDialog>
+	public partial class CoinsBonusSalePromoDialogView : AnimatedAppearDialogView<CoinsBonusSalePromoDialog>
 	{
 		[SerializeField] private ImageEx _templateBack;
 		[SerializeField] private RawImage _remoteBack;

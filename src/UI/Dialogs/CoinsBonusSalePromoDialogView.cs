@@ -6,7 +6,7 @@ using UnityEngine.UI;
 
 namespace Kiss.UI.Dialogs
 {
-    public class CoinsBonusSalePromoDialogView : AnimatedAppearDialogView<CoinsBonusSalePromoDialog>
+    public partial class CoinsBonusSalePromoDialogView : AnimatedAppearDialogView<CoinsBonusSalePromoDialog>
     {
         [SerializeField] private Button _continueButton = null;
         [SerializeField] private Text _cost = null;
@@ -22,11 +22,6 @@ namespace Kiss.UI.Dialogs
             _coinsAmount.text = GameConfig.instance.coinsBonusSale.coinsAmount.ToString();
             _cost.text = $"{GameConfig.instance.coinsBonusSale.price} {LocalizationData.instance.GetString("currency")}";
             _oldCost.text = $"{GameConfig.instance.coinsBonusSale.oldPrice} {LocalizationData.instance.GetString("currency")}";
-        }
-
-        public void SetBackTexture(RemoteTexture.Reference backRef)
-        {
-            _background.texture = backRef;
         }
     }
 }

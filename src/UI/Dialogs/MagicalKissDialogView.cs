@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Kiss.Config.Sales.MagicKiss;
+using static Kiss.Config.Sales.MagicKiss;
 using Kiss.IAP;
 using Kiss.Sales;
 using Kiss.UI.Effects;

@@ -16,6 +16,7 @@ namespace Kiss.UI.Leagues
     using Kiss.UI.Dialogs;
     using Kiss.UI.Support;
     using Kiss.Utils;
+    using Prizes = Kiss.Basic.Prizes;
 
     public class LeaguesScreenView : SpinnerLoadingScreen<LeaguesScreen>
     {

@@ -31,6 +31,7 @@ namespace Kiss.UI.Room
   [ScreenResource("RoomScreen", typeof(RoomScreenView))]
   public class RoomScreen : AScreenViewModel<RoomScreenView>
   {
+    public const string fromFirstPopup = "from_first_popup";
     private readonly KORVM _korvm = new KORVM();
 
     private IRoomController _currentRoomController;

@@ -17,6 +17,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
+using Gift = Kiss.Config.Gift;
 
 namespace Kiss.UI.Room
 {

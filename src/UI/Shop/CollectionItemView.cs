@@ -9,6 +9,8 @@ using System.Linq;
 using Kiss.Artifacts;
 using Kiss.UI.Common;
 using GameConfigExt = Mellemex.Utils.SingletonMonoBehaviour<Kiss.Config.GameConfig>;
+using CollectionGift = Kiss.Config.CollectionGift;
+using Collection = Kiss.Config.Collection;
 
 
 namespace Kiss.UI.Shop

@@ -3,6 +3,7 @@ using Kiss.Config;
 using Kiss.Player;
 using UnityEngine;
 using System.Linq;
+using Collection = Kiss.Config.Collection;
 
 namespace Kiss.UI.Shop
 {

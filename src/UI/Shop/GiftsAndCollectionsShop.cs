@@ -7,6 +7,7 @@ using Kiss.Stats;
 using Mellemex.Utils;
 using UnityEngine;
 using Object = UnityEngine.Object;
+using Collection = Kiss.Config.Collection;
 
 namespace Kiss.UI.Shop
 {

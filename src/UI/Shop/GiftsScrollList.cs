@@ -11,6 +11,7 @@ using Kiss.Stats;
 using System.Linq;
 using Mellemex.Utils;
 using Kiss.UI.Common;
+using Gift = Kiss.Config.Gift;
 
 namespace Kiss.UI.Shop
 {

@@ -1,0 +1,10 @@
+namespace Kiss.ActionLeague
+{
+	public enum ActionLeagueStates
+	{
+		None,
+		PrepareWithoutRole,
+		PrepareWithRole,
+		Main
+	}
+}

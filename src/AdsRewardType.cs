@@ -1,0 +1,10 @@
+namespace Kiss
+{
+	public enum AdsRewardType
+	{
+		none,
+		chance,
+		kick,
+		wheelOfFortune
+	}
+}

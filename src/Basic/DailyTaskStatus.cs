@@ -1,0 +1,11 @@
+namespace Kiss.Basic
+{
+	public enum DailyTaskStatus
+	{
+		inProgress,
+		tasksCompleted,
+		rewardCollected,
+		done,
+		closed
+	}
+}

@@ -1,0 +1,7 @@
+namespace Kiss.Clans
+{
+	public enum Sorting
+	{
+		None
+	}
+}

@@ -1,0 +1,7 @@
+namespace Kiss.Config
+{
+	public interface IShopGroup
+	{
+		string name { get; }
+	}
+}

@@ -1,0 +1,6 @@
+namespace Kiss.Config
+{
+	public interface IShopGroupConfig<TGroup> where TGroup : IShopGroup
+	{
+	}
+}

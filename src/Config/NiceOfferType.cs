@@ -1,0 +1,10 @@
+namespace Kiss.Config
+{
+	public enum NiceOfferType
+	{
+		none,
+		goldRush,
+		superStyle,
+		roomMaster
+	}
+}

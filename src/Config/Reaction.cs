@@ -1,0 +1,6 @@
+namespace Kiss.Config
+{
+	public class Reaction
+	{
+	}
+}

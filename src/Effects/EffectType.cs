@@ -1,0 +1,9 @@
+namespace Kiss.Effects
+{
+	public enum EffectType
+	{
+		RoomEnter,
+		RoomExit,
+		MoveToCenter
+	}
+}

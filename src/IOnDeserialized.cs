@@ -1,0 +1,7 @@
+namespace Kiss
+{
+	public interface IOnDeserialized
+	{
+		void OnDeserialized();
+	}
+}

@@ -1,0 +1,9 @@
+namespace Kiss
+{
+	public enum IconSize
+	{
+		Small,
+		Large,
+		Header
+	}
+}

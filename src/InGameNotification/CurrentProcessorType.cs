@@ -1,0 +1,16 @@
+namespace Kiss.InGameNotification
+{
+	public enum CurrentProcessorType
+	{
+		None,
+		Kiss,
+		Message,
+		Chat,
+		Gift,
+		Reward,
+		AlbumSticker,
+		Text,
+		Role,
+		Action
+	}
+}

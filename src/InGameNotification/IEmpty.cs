@@ -1,0 +1,7 @@
+namespace Kiss.InGameNotification
+{
+	public interface IEmpty
+	{
+		bool isEmpty { get; }
+	}
+}

@@ -1,0 +1,8 @@
+namespace Kiss.InGameNotification
+{
+	public interface IInGameNotificationController
+	{
+		INotificationCreator notificationCreator { get; }
+		INotificationBridge notificationBridge { get; }
+	}
+}

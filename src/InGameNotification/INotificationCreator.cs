@@ -1,0 +1,7 @@
+namespace Kiss.InGameNotification
+{
+	public interface INotificationCreator
+	{
+		void CreateNotification(INotificationSetting settings);
+	}
+}

@@ -1,0 +1,7 @@
+namespace Kiss.InGameNotification
+{
+	public interface INotificationsShower
+	{
+		void HideCurrentlyShownedNotificationIn(CurrentProcessorType processorForHiding);
+	}
+}

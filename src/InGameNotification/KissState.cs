@@ -1,0 +1,9 @@
+namespace Kiss
+{
+	public enum KissState
+	{
+		waiting,
+		agree,
+		refuse
+	}
+}

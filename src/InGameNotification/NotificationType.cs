@@ -1,0 +1,8 @@
+namespace Kiss.InGameNotification
+{
+	public enum NotificationType
+	{
+		none,
+		mentor
+	}
+}

@@ -1,0 +1,6 @@
+namespace Kiss.Items
+{
+	public class Consumable
+	{
+	}
+}

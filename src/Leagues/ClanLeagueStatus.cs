@@ -1,0 +1,10 @@
+namespace Kiss.Leagues
+{
+	public enum ClanLeagueStatus
+	{
+		active,
+		waitingResults,
+		haventClan,
+		haventLeague
+	}
+}

@@ -1,0 +1,14 @@
+namespace Mellemex.Socnet
+{
+	public enum SocnetType
+	{
+		Empty,
+		Disconnected = Empty,
+		Unknown = Empty,
+		VKontakte,
+		Odnoklassninki,
+		Facebook,
+		Google,
+		MobileDevice
+	}
+}

@@ -1,0 +1,6 @@
+namespace Mellemex.Utils
+{
+	public static class Logger
+	{
+	}
+}

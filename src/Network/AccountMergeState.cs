@@ -1,0 +1,8 @@
+namespace Kiss.Network
+{
+	public enum AccountMergeState
+	{
+		error,
+		conflict
+	}
+}

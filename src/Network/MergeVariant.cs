@@ -1,0 +1,7 @@
+namespace Kiss.Network
+{
+	public enum MergeVariant
+	{
+		social
+	}
+}

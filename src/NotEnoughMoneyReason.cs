@@ -1,0 +1,13 @@
+namespace Kiss
+{
+	public enum NotEnoughMoneyReason
+	{
+		BuyGift,
+		BuyStickerBooster,
+		BuyWheelSpins,
+		CreateClan,
+		TryIncreaseChances,
+		TryKick,
+		TrySaveFromKick
+	}
+}

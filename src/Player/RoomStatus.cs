@@ -1,0 +1,8 @@
+namespace Kiss.Player
+{
+	public enum RoomStatus
+	{
+		ROOM_STATUS_NONE,
+		Meta
+	}
+}

@@ -1,0 +1,8 @@
+namespace Kiss
+{
+	public enum ProductSize
+	{
+		small,
+		middle
+	}
+}

@@ -1,0 +1,8 @@
+namespace Kiss
+{
+	public enum QuickPlaces
+	{
+		profile,
+		room
+	}
+}

@@ -1,0 +1,12 @@
+namespace Kiss.Room
+{
+	public enum RoundStateEnum
+	{
+		Unknown,
+		Begin,
+		Spin,
+		WaitingAnswers,
+		WaitingNextRound,
+		End
+	}
+}

@@ -1,0 +1,8 @@
+namespace Kiss.Statistics
+{
+	public enum DevicePlatform
+	{
+		Android,
+		Ios
+	}
+}

@@ -1,0 +1,8 @@
+namespace Kiss.Statistics
+{
+	public enum Genders
+	{
+		Male,
+		Female
+	}
+}

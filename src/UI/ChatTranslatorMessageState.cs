@@ -1,0 +1,9 @@
+namespace Kiss.UI
+{
+	public enum ChatTranslatorMessageState
+	{
+		unselected,
+		selected,
+		translated
+	}
+}

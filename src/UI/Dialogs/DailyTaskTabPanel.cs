@@ -1,0 +1,8 @@
+namespace Kiss.UI.Dialogs
+{
+	public enum DailyTaskTabPanel
+	{
+		DailyTasks,
+		NoviceTasks
+	}
+}

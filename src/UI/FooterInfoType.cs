@@ -1,0 +1,8 @@
+namespace Kiss.UI
+{
+	public enum FooterInfoType
+	{
+		positive,
+		negative
+	}
+}

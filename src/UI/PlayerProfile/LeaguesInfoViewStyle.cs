@@ -1,0 +1,8 @@
+namespace Kiss.UI.PlayerProfile
+{
+	public enum LeaguesInfoViewStyle
+	{
+		Single,
+		Multiple
+	}
+}

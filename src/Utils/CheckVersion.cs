@@ -1,0 +1,9 @@
+namespace Kiss.Utils
+{
+	public static class CheckVersion
+	{
+		public static class TeamLeague
+		{
+		}
+	}
+}

@@ -1,0 +1,8 @@
+namespace Kiss.Utils
+{
+	public enum HTTPMethod
+	{
+		Get,
+		Post
+	}
+}

@@ -1,0 +1,7 @@
+namespace Kiss.Utils
+{
+	public interface IErrorResponse
+	{
+		string error { get; }
+	}
+}

@@ -1,0 +1,8 @@
+namespace Kiss.Utils.Network
+{
+	public enum SerializerType
+	{
+		Json,
+		MsgPack
+	}
+}

@@ -1,0 +1,10 @@
+namespace Kiss
+{
+	public static class Version
+	{
+		public static string current
+		{
+			get { return UnityEngine.Application.version; }
+		}
+	}
+}

@@ -1,0 +1,114 @@
+// Stands in for UnityEngine.Component: a part attached to a GameObject.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class Component : Object
+	{
+		internal GameObject _gameObject;
+
+		public GameObject gameObject
+		{
+			get { return _gameObject; }
+		}
+
+		public Transform transform
+		{
+			get { return _gameObject.transform; }
+		}
+
+		public override string name
+		{
+			get { return _gameObject != null ? _gameObject.name : base.name; }
+			set
+			{
+				if (_gameObject != null)
+					_gameObject.name = value;
+				else
+					base.name = value;
+			}
+		}
+
+		public string tag
+		{
+			get { return _gameObject.tag; }
+			set { _gameObject.tag = value; }
+		}
+
+		public bool CompareTag(string tag)
+		{
+			return _gameObject.CompareTag(tag);
+		}
+
+		public T GetComponent<T>()
+		{
+			return _gameObject.GetComponent<T>();
+		}
+
+		public Component GetComponent(Type type)
+		{
+			return _gameObject.GetComponent(type);
+		}
+
+		public T[] GetComponents<T>()
+		{
+			return _gameObject.GetComponents<T>();
+		}
+
+		public void GetComponents<T>(List<T> results)
+		{
+			_gameObject.GetComponents(results);
+		}
+
+		public T GetComponentInChildren<T>()
+		{
+			return _gameObject.GetComponentInChildren<T>();
+		}
+
+		public T GetComponentInChildren<T>(bool includeInactive)
+		{
+			return _gameObject.GetComponentInChildren<T>(includeInactive);
+		}
+
+		public Component GetComponentInChildren(Type type)
+		{
+			return _gameObject.GetComponentInChildren(type);
+		}
+
+		public T[] GetComponentsInChildren<T>()
+		{
+			return _gameObject.GetComponentsInChildren<T>();
+		}
+
+		public T[] GetComponentsInChildren<T>(bool includeInactive)
+		{
+			return _gameObject.GetComponentsInChildren<T>(includeInactive);
+		}
+
+		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
+		{
+			_gameObject.GetComponentsInChildren(includeInactive, results);
+		}
+
+		public T GetComponentInParent<T>()
+		{
+			return _gameObject.GetComponentInParent<T>();
+		}
+
+		public T[] GetComponentsInParent<T>(bool includeInactive = false)
+		{
+			return _gameObject.GetComponentsInParent<T>(includeInactive);
+		}
+
+		public void SendMessage(string methodName)
+		{
+			_gameObject.SendMessage(methodName);
+		}
+
+		public void SendMessage(string methodName, object value)
+		{
+			_gameObject.SendMessage(methodName, value);
+		}
+	}
+}
