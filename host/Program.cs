@@ -8,9 +8,11 @@ namespace Kiss.Host
 	{
 		public static void Main(string[] args)
 		{
+			string serverUrl = args.Length > 0 ? args[0] : SceneBuilder.defaultServerUrl;
 			string dataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "kiss");
 			Directory.CreateDirectory(dataPath);
 			Engine.Reset(dataPath);
+			SceneBuilder.Build(serverUrl).SetActive(true);
 			Engine.Run(Console.In);
 		}
 	}

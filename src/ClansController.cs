@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Kiss.Clans;
 using Kiss.InGameNotification;
 using Kiss.Player;
-using Kiss.ProgressWaiter;
 using Kiss.Stats;
 using Kiss.Network;
 using Kiss.Network.Events;

@@ -27,7 +27,6 @@ using Kiss.IAP;
 using Kiss.Sales;
 using System;
 using System.Threading;
-using Mellemex.Advertisement;
 using BestHTTP;
 using WaitCallback = Mellemex.Utils.WaitCallback;
 

@@ -67,7 +67,7 @@ namespace Kiss
         {
             if (_game.gameConfig.kingOfTherRoomConfig.uncollectedReward > 0)
             {
-                _game.uiManager.ShowDialog<KingOfTheRoomRoundWinDialog>(new KingOfTheRoomRoundWinDialogData(_game.gameConfig.kingOfTherRoomConfig.uncollectedReward));
+                _game.uiManager.ShowDialog<KingOfTheRoomRoundWinDialog>(new KingOfTheRoomRoundWinDialogData(_game.gameConfig.kingOfTherRoomConfig.uncollectedReward, null));
             }
         }
 
@@ -168,7 +168,7 @@ namespace Kiss
             {
                 if (kingRoomFinished.winner.userId == _playerStatsReadOnly.profile.userId)
                 {
-                    _game.uiManager.ShowDialog<KingOfTheRoomRoundWinDialog>(new KingOfTheRoomRoundWinDialogData(kingRoomFinished.reward));
+                    _game.uiManager.ShowDialog<KingOfTheRoomRoundWinDialog>(new KingOfTheRoomRoundWinDialogData(kingRoomFinished.reward, null));
                 }
                 return;
             }

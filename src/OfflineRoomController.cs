@@ -61,7 +61,7 @@ namespace Kiss
         private void OfflineRoomExit(OfflineRoomKissExit data)
         {
             _offlineRoomEnabled = false;
-            _gameRoomController.OnRoomChanged(new RoomChanged(data.roomId));
+            _gameRoomController.OnRoomChanged(new RoomChanged(data.roomId, false));
             if (onOfflineRoomExit != null) onOfflineRoomExit();
         }
 

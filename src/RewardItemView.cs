@@ -47,7 +47,7 @@ namespace Kiss
 		public void Animate()
 		{
 			var url = _dailyRewardItemData.imageUrl.Replace("{resolution}", Resolution.currentName);
-			if (_dailyRewardItemData.productType != Mellemex.Utils.ProductType.Unknown)
+			if (_dailyRewardItemData.productType != ProductType.Unknown)
 			{
 				FlyingPrizesAnimator.instance.Animate(_dailyRewardItemData.productType, image.rectTransform, _dailyRewardItemData.quantity);	
 			}

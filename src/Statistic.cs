@@ -74,7 +74,7 @@ namespace Kiss
 			Send(keyName, keyCount, string.Empty, string.Empty, string.Empty);
 		}
 
-		public static void Send(string keyName, string val, string plc)
+		public static void Send(string keyName, string val, string plc = "")
 		{
 			Send(keyName, 1, val, plc, string.Empty);
 		}

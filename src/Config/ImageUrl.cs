@@ -2,6 +2,7 @@ using System;
 using System.Runtime.Serialization;
 using Kiss.Utils;
 using UnityEngine;
+using Resolution = Kiss.Utils.Resolution;
 using Mellemex.Utils;
 using Kiss.Artifacts;
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Runtime.Serialization;
 using Kiss.Utils;
 using UnityEngine;
+using Resolution = Kiss.Utils.Resolution;
 using Kiss.Artifacts;
 using Mellemex.Utils;
 

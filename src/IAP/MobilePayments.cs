@@ -20,9 +20,12 @@ using Kiss.UI.Dialogs.MagicBoxes;
 using Kiss.UI.Vip;
 using UnityEngine;
 using UnityEngine.Purchasing;
+using Product = UnityEngine.Purchasing.Product;
 
 namespace Kiss.IAP
 {
+	using ProductType = UnityEngine.Purchasing.ProductType;
+
 	public class MobilePayments : SingletonMonoBehaviour<MobilePayments>, IStoreListener
 	{
 		public event Action packsUpdated;

@@ -1,3 +1,4 @@
+using Kiss.UI;
 using Kiss.Utils;
 using UnityEngine;
 using UnityEngine.UI;

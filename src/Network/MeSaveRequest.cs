@@ -1,6 +1,7 @@
 using Kiss.Player;
 using Kiss.UI;
 using Newtonsoft.Json;
+using PlayerProfileSettings = Kiss.UI.PlayerProfileSettings;
 
 namespace Kiss.Network
 {
@@ -23,7 +24,7 @@ namespace Kiss.Network
         {
             firstName = settings.firstName;
             birthday = settings.birthday;
-            sex = settings.gender == Kiss.Player.Gender.Male ? (int)Gender.Male : (int)Gender.Female;
+            sex = settings.gender == Mellemex.Utils.Gender.Male ? (int)Mellemex.Utils.Gender.Male : (int)Mellemex.Utils.Gender.Female;
             isAgeHidden = settings.isAgeHidden;
             isCityHidden = settings.isCityHidden;
             pushSettings = JsonConvert.SerializeObject(settings.pushSettings);

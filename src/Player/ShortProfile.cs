@@ -4,6 +4,7 @@ using Kiss.Artifacts;
 using System.Collections.Generic;
 using Kiss.Utils;
 using UnityEngine;
+using Resolution = Kiss.Utils.Resolution;
 using Kiss.Config;
 using Kiss.Basic;
 using System.Runtime.Serialization;

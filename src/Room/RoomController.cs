@@ -254,7 +254,7 @@ namespace Kiss.Room
         {
             if (OfflineRoomController.instance.offlineRoomEnabled)
             {
-                OfflineRoomController.instance.AnswerMePlayer(answer);
+                OfflineRoomController.instance.AnswerMePlayer(answer, 0);
             }
             else
             {

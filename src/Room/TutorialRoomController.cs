@@ -1,5 +1,6 @@
 namespace Kiss.Room
 {
+    using UI;
     using UI.PlayerProfile;
     using UI.PlayerProfileSettings;
     using UI.Room;
@@ -98,7 +99,7 @@ namespace Kiss.Room
         public void OpenTutorialSettings()
         {
             var openTask = new FunctionalTask(SingletonMonoBehaviour<UIManager>.instance.ShowScreenAsync<ProfileSettingsScreen>);
-            SingletonMonoBehaviour<LoadingScreen>.instance.Show(openTask, showOverlay: true);
+            SingletonMonoBehaviour<LoadingScreen>.instance.Show(openTask);
         }
 
         public override IEnumerator InitializeRoom(ProgressState state)

@@ -3,7 +3,9 @@ using System.Linq;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using Kiss.Artifacts;
+using Kiss.Config;
 using Kiss.Utils;
+using Mellemex.Utils;
 using Newtonsoft.Json;
 using UnityEngine;
 

@@ -10,6 +10,7 @@ namespace Kiss.Stats
 {
     public class PlayerStatsReadOnly
     {
+        public static PlayerStatsReadOnly readOnly => PlayerStats.readOnly;
         protected PlayerStats _playerStats;
 
         public PlayerStatsReadOnly(PlayerStats playerStats)

@@ -3,6 +3,7 @@ using Kiss.Albums;
 using Kiss.Config;
 using Kiss.Network;
 using Kiss.Statistics;
+using Kiss.Utils;
 using Mellemex.Utils;
 using UnityEngine;
 using UnityEngine.UI;

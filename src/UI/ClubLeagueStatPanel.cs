@@ -34,7 +34,7 @@ namespace Kiss.UI
 
 		public void BringToFront()
 		{
-			UIManager.instance.BringUIToTop(gameObject, canvas: false);
+			UIManager.instance.BringUIToTop(gameObject, blurBackground: false);
 			_canvas.sortingLayerName = "Popups";
 			_bringtToFrontManually = true;
 		}

@@ -617,7 +617,7 @@ namespace Kiss.UI
         {
             if (_game.playerStats.league != null && _game.playerStats.league.rewards != null)
             {
-                foreach (Leagues.Reward reward in _game.playerStats.league.rewards)
+                foreach (Kiss.Leagues.Reward reward in _game.playerStats.league.rewards)
                 {
                     if (!reward.isLootBoxReward)
                         ShowDialogImmediately<LeagueRewardDialog>(reward);

@@ -121,7 +121,7 @@ namespace Kiss.UI
             Statistic.Send(LogKeys.profileOpen, string.Empty, "fromLeagueStars");
 
             var task = new Mellemex.Utils.FunctionalTaskWithParameter<object>(UIManager.instance.ShowScreenAsync<PlayerProfile.ProfileScreen>, _user.readOnly);
-            LoadingScreen.instance.Show(task, isSilent: true, showSpinner: false);
+            LoadingScreen.instance.Show(task, showProgress: false);
         }
 
         public void OnStarsPressed()

@@ -57,7 +57,7 @@ namespace Kiss.UI
 
 			if(_select != null)
 			{
-				_select.gameObject.SetActive(PlayerStats.readOnly.profile != null && clan.clanInfo.id == PlayerStats.readOnly.profile.clanId);
+				_select.gameObject.SetActive(PlayerStats.readOnly.profile != null && (int)clan.clanInfo.id == PlayerStats.readOnly.profile.clanId);
 			}
 		}
 
@@ -74,13 +74,13 @@ namespace Kiss.UI
                 return;
             }
 
-			if (PlayerStats.readOnly.profile != null && _clan.clanInfo.id == PlayerStats.readOnly.profile.clanId)
+			if (PlayerStats.readOnly.profile != null && (int)_clan.clanInfo.id == PlayerStats.readOnly.profile.clanId)
 			{
-				LoadingScreen.instance.Show(new FunctionalTaskWithParameter<object>(UIManager.instance.ShowScreenAsync<ClanScreen>), waitForResults: true);
+				LoadingScreen.instance.Show(new FunctionalTaskWithParameter<object>(UIManager.instance.ShowScreenAsync<ClanScreen>, null));
 			}
 			else
 			{
-				LoadingScreen.instance.Show(new FunctionalTaskWithParameter<object>(UIManager.instance.ShowScreenAsync<ClanScreen>, (int)_clan.clanInfo.id), waitForResults: true);
+				LoadingScreen.instance.Show(new FunctionalTaskWithParameter<object>(UIManager.instance.ShowScreenAsync<ClanScreen>, (int)_clan.clanInfo.id));
 			}
 		}
 	}

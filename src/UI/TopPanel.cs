@@ -156,7 +156,7 @@ namespace Kiss.UI
                                        PlayerStats.readOnly.league.rewards.Count > 0;
             if (hasLeagueRewards)
             {
-                _leaguePanel.leftImageUrl = GameConfig.instance.GetLeagueCupImageUrl(PlayerStats.readOnly.league.rewards[0].prevLeagueId);
+                _leaguePanel.leftImageUrl = GameConfig.instance.GetLeagueCupImageUrl((uint)PlayerStats.readOnly.league.rewards[0].prevLeagueId);
             }
             else
             {

@@ -1,6 +1,9 @@
 using System;
+using System.Collections;
 using System.IO;
+using Mellemex.Utils;
 using UnityStandIn;
+using Xunit;
 
 namespace Kiss.Tests
 {
@@ -12,6 +15,19 @@ namespace Kiss.Tests
 			Directory.CreateDirectory(path);
 			Engine.Reset(path);
 			return path;
+		}
+
+		public static void Run(IEnumerator routine, float timeoutSeconds = 10f)
+		{
+			bool done = false;
+			CoroutinesHost.StartCoroutine(Wrap(routine, () => done = true));
+			Assert.True(Engine.RunUntil(() => done, timeoutSeconds), "the coroutine did not finish in time");
+		}
+
+		private static IEnumerator Wrap(IEnumerator routine, Action onDone)
+		{
+			yield return routine;
+			onDone();
 		}
 	}
 }

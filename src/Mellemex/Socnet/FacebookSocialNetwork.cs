@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Facebook.Unity;
-using Kiss;
 using Mellemex.Utils;
 using Newtonsoft.Json.Linq;
 

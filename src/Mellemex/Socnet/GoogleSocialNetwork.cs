@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using Kiss;
 using Mellemex.Utils;
 
 namespace Mellemex.Socnet

@@ -1,4 +1,3 @@
-using Kiss;
 using Mellemex.Utils;
 
 namespace Mellemex.Socnet

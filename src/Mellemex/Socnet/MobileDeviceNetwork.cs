@@ -1,5 +1,4 @@
 using System.Collections;
-using Kiss;
 using Mellemex.Utils;
 using UnityEngine;
 

@@ -20,7 +20,7 @@ namespace Mellemex.Utils
 				}
 				if (_readOnly == null || !ReferenceEquals(_readOnlyOwner, owner))
 				{
-					_readOnly = (R)Activator.CreateInstance(typeof(R), owner);
+					_readOnly = (R)Activator.CreateInstance(typeof(R), new object[] { owner });
 					_readOnlyOwner = owner;
 				}
 				return _readOnly;

@@ -116,7 +116,7 @@ namespace Kiss.UI.ActionLeague
             SingletonMonoBehaviour<LoadingScreen>.instance.Show(action, true);
         }
 
-        List<ContestSubgroupReadOnly> DivideIntoSubgroups(List<ContestUserReadOnly> users, Contest contest)
+        List<ContestSubgroupReadOnly> DivideIntoSubgroups(List<ContestUserReadOnly> users, Stats.Contest contest)
         {
             const int maxGroupsCount = 5;
             List<ContestSubgroup> subgroups = new List<ContestSubgroup>();

@@ -119,7 +119,7 @@ namespace Kiss.UI.ActionLeague
             _prepareTourTitle.SetActive(contestIsPrepare);
         }
 
-        public void Initialize(TimeSpan time, Sprite contestSprite, List<Leagues> leagues, ContestStatsReadOnly contestStats, List<ContestSubgroupReadOnly> subgroups)
+        public void Initialize(TimeSpan time, Sprite contestSprite, List<Kiss.Config.Leagues> leagues, ContestStatsReadOnly contestStats, List<ContestSubgroupReadOnly> subgroups)
         {
             Setup();
 

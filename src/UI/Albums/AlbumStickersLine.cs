@@ -124,7 +124,7 @@ namespace Kiss.UI.Albums
             _exchangeBtn.interactable = true;
             var coinsProduct = collection.prizes.products.Find(x => x.productId == ProductType.Coins);
             if (coinsProduct != null)
-                SingletonMonoBehaviour<FlyingPrizesAnimator>.instance.Animate(ProductType.Coins, _coinRewardIcon.rectTransform, coinsProduct.count);
+                SingletonMonoBehaviour<FlyingPrizesAnimator>.instance.Animate(ProductType.Coins, _coinRewardIcon.rectTransform, (long)coinsProduct.count);
             SingletonMonoBehaviour<FlyingPrizesAnimator>.instance.Flush();
         }
     }

@@ -16,7 +16,7 @@ namespace Kiss.UI.Common
 		{
 			if (showTop)
 			{
-				SingletonMonoBehaviour<UIManager>.instance.BringUIToTop(gameObject, showCloseButton: true);
+				SingletonMonoBehaviour<UIManager>.instance.BringUIToTop(gameObject);
 			}
 			_description.text = text;
 			Show(point);

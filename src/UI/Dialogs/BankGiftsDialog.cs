@@ -4,6 +4,7 @@ using UnityEngine;
 using Kiss.Config;
 using Kiss.Network.Events;
 using Kiss.Utils;
+using Mellemex.Utils;
 using Kiss.UI.Effects;
 using Kiss.Statistics;
 using Kiss.UI.Leagues;

@@ -6,6 +6,7 @@ using Kiss.UI.Effects;
 using System;
 using Kiss.Statistics;
 using UnityEngine.UI;
+using Mellemex.Utils;
 
 namespace Kiss.UI.Dialogs
 {

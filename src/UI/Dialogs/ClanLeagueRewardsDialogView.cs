@@ -105,7 +105,8 @@ namespace Kiss.UI.Dialogs
                     FlyingPrizesAnimator.instance.Animate(
                         productReward.image.url,
                         "all",
-                        productReward.image.rectTransform);
+                        productReward.image.rectTransform,
+                        1);
                 }
 
                 _prizesAnimationCoroutine = FlyingPrizesAnimator.instance.Flush(OnAnimationCompleted);

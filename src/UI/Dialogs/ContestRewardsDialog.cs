@@ -151,7 +151,8 @@ namespace Kiss.UI.Dialogs
                 SingletonMonoBehaviour<FlyingPrizesAnimator>.instance.Animate(
                     _prizeIcon.image.url,
                     "all",
-                    _prizeIcon.image.rectTransform);
+                    _prizeIcon.image.rectTransform,
+                    1);
             }
 
             _prizesAnimationCoroutine = SingletonMonoBehaviour<FlyingPrizesAnimator>.instance.Flush(OnAnimationCompleted);

@@ -283,7 +283,7 @@ namespace Kiss.UI.Dialogs
                         }
                         else
                         {
-                            KissUI.instance.ShowGiftAndCollectionsShopMultiple(openGiftsShopScreen: true, targetUi: shopPage);
+                            KissUI.instance.ShowGiftAndCollectionsShopMultiple(category: shopPage);
                             KissUI.instance.giftsAndCollectionsShop.enableCloseBack = true;
                         }
 

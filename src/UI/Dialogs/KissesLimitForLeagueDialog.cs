@@ -1,5 +1,4 @@
 using Kiss.Config;
-using Kiss.UI.Screen;
 using Kiss.Utils;
 using Mellemex.Utils;
 

@@ -14,6 +14,7 @@ using Kiss.Stats;
 using Kiss.Utils;
 using Kiss.UI.CoinsStore;
 using Kiss.UI.Effects;
+using Lootbox = Kiss.Leagues.Lootbox;
 
 namespace Kiss.UI.Dialogs
 {

@@ -15,9 +15,9 @@ using Kiss.Stats;
 using Kiss.UI.Effects;
 using Kiss.UI.CoinsStore;
 using Kiss.UI.Leagues;
-using Kiss.UI.Screen;
 using Kiss.UI.Shop;
 using Kiss.Utils;
+using Lootbox = Kiss.Leagues.Lootbox;
 
 namespace Kiss.UI.Dialogs
 {
@@ -184,7 +184,7 @@ namespace Kiss.UI.Dialogs
 			{
 				RatingPlayerSlot playerSlot = Instantiate(_playerSlot, _playersScroll.content).GetComponent<RatingPlayerSlot>();
 				playerSlot.Initialize(rewardUsers[i].profile, i + 1, rewardUsers[i].score, 
-										isOwn: false, plus: false);
+										hiddenPlace: false, medal: false);
                 playerSlot.GetComponent<Button>().onClick.AddListener(Hide);
 				playerSlot.gameObject.SetActive(true);
 				StartCoroutine(playerSlot.InitializeNameCaptionWithDelay(rewardUsers[i].profile));

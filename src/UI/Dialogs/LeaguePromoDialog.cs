@@ -1,5 +1,4 @@
 using System.Collections;
-using Kiss.UI.Screen;
 using Newtonsoft.Json.Linq;
 using Mellemex.Utils;
 

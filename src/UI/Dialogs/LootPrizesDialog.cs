@@ -172,7 +172,7 @@ namespace Kiss.UI.Dialogs
                     if (goodExp.type == Artifact.Type.Frames)
                     {
                         frameSlot = Instantiate(_frameSlotPrefab, GoodsContainer);
-                        frameSlot.Initialize(profile.photo, profile.gender, string.Format(_uniqueFormat, isLessThenXhdpi ? string.Empty : goodName), itemType);
+                        frameSlot.Initialize(profile.photo, profile.gender, string.Format(_uniqueFormat, isLessThenXhdpi ? string.Empty : goodName), itemType, profile.GetActiveHat());
                     }
                     else
                     {

@@ -1,5 +1,4 @@
 using System.Collections;
-using Mellemex.Analytics;
 using Mellemex.Socnet;
 using Mellemex.Utils;
 using UnityEngine;

@@ -10,6 +10,7 @@ using Mellemex.Utils;
 using System.Linq;
 using Kiss.Advertisement;
 using Kiss.UI.Effects;
+using Kiss.IAP;
 
 namespace Kiss.UI.Dialogs
 {

@@ -43,22 +43,22 @@ namespace Kiss.UI.Dialogs
 
 		#region VIEW methods
 		public void vkLogin() {
-			Statistics.Statistic.Send(LogKeys.mdAuthLoginClick, "vk");
+			Statistic.Send(LogKeys.mdAuthLoginClick, "vk");
 			LinkSocialNetwork(SocnetType.VKontakte);
 		}
 
 		public void okLogin() {
-			Statistics.Statistic.Send(LogKeys.mdAuthLoginClick, "ok");
+			Statistic.Send(LogKeys.mdAuthLoginClick, "ok");
 			LinkSocialNetwork(SocnetType.Odnoklassninki);
 		}
 
 		public void fbLogin() {
-			Statistics.Statistic.Send(LogKeys.mdAuthLoginClick, "fb");
+			Statistic.Send(LogKeys.mdAuthLoginClick, "fb");
 			LinkSocialNetwork(SocnetType.Facebook);
 		}
 
 		public void ggLogin() {
-			Statistics.Statistic.Send(LogKeys.mdAuthLoginClick, "gg");
+			Statistic.Send(LogKeys.mdAuthLoginClick, "gg");
 			LinkSocialNetwork(SocnetType.Google);
 		}
 
@@ -105,7 +105,7 @@ namespace Kiss.UI.Dialogs
 		{
 			//Если нет соц.сети отправляем только данные (подключение не обязательно)
 			if (SocialNetwork.instance.currentSocnet == SocnetType.MobileDevice) {
-				Statistics.Statistic.Send(LogKeys.mdRegisterClick);
+				Statistic.Send(LogKeys.mdRegisterClick);
 			}
 			var state = new ProgressWithResultState<ProfileUpdateResponse>();
 			yield return state.SafeContinue(_game.backendConnection.SendServerRequestAsync(state, new ProfileUpdateRequest(data)));
@@ -121,7 +121,7 @@ namespace Kiss.UI.Dialogs
 				_game.playerStats.Load(requestState.result);
 				_game.roomState.UpdateUserProfile();
 
-				Statistics.Statistic.Send (LogKeys.googleOtherDataSelected);
+				Statistic.Send (LogKeys.googleOtherDataSelected);
 
 				if( _tutorialContinue != null )
 					_tutorialContinue();

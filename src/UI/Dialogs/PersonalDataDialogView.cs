@@ -86,7 +86,7 @@ namespace Kiss.UI.Dialogs
 			
 		public void OnUpdatePhotoButtonPressed() {
 			if (!_logPhotoSended) {
-				Statistics.Statistic.Send(Statistics.LogKeys.mdEnterData, "photo");
+				Statistic.Send(Statistics.LogKeys.mdEnterData, "photo");
 				_logPhotoSended = true;
 			}
 			_model.GetPhoto ();
@@ -192,7 +192,7 @@ namespace Kiss.UI.Dialogs
 		void OnNameInputEndEditing(string name)
 		{
 			if (!_logNameSended) {
-				Statistics.Statistic.Send(Statistics.LogKeys.mdEnterData, "name");
+				Statistic.Send(Statistics.LogKeys.mdEnterData, "name");
 				_logNameSended = true;
 			}
 			if (string.IsNullOrEmpty(name) || _personalData.name == name) {
@@ -214,7 +214,7 @@ namespace Kiss.UI.Dialogs
 		void OnDatePicked(long timestamp)
 		{
 			if (!_logAgeSended) {
-				Statistics.Statistic.Send(Statistics.LogKeys.mdEnterData, "age");
+				Statistic.Send(Statistics.LogKeys.mdEnterData, "age");
 				_logAgeSended = true;
 			}
 			_personalData.birthday = timestamp;

@@ -25,11 +25,11 @@ namespace Kiss.UI.Dialogs
         public void InitPlayerSlot(Profile profile, ExpiredGood actionItemExpiredGood)
         {
             _playerGender = profile.gender;
-            _player.Initialize(new Kiss.Room.Player(profile).readOnly);
+            _player.Initialize(new Kiss.Room.Player(profile, 0).readOnly);
             _player.icon.SetFrame(actionItemExpiredGood);
 
             var femaleProfile = new Profile();
-            var femalePlayerReadOnly = new Kiss.Room.Player(femaleProfile).readOnly;
+            var femalePlayerReadOnly = new Kiss.Room.Player(femaleProfile, 1).readOnly;
             _womanAvatar.Initialize(femalePlayerReadOnly);
             _manAvatar.Initialize(femalePlayerReadOnly);
         }

@@ -85,10 +85,10 @@ namespace Kiss.UI.Dialogs
 		public void InitPlayerSlot(Profile profile)
 		{
 			_playerGender = profile.gender;
-			_player.Initialize(new Kiss.Room.Player(profile).readOnly);
+			_player.Initialize(new Kiss.Room.Player(profile, 0).readOnly);
 
 			var femaleProfile = new Profile();
-			var femalePlayerReadOnly = new Kiss.Room.Player(femaleProfile).readOnly;
+			var femalePlayerReadOnly = new Kiss.Room.Player(femaleProfile, 1).readOnly;
 			_womanAvatar.Initialize(femalePlayerReadOnly);
 			_manAvatar.Initialize(femalePlayerReadOnly);
 		}

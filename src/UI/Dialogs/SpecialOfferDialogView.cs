@@ -1,6 +1,7 @@
 using Kiss.Network;
 using Kiss.UI.Effects;
 using Kiss.Utils;
+using Mellemex.Utils;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -40,7 +41,7 @@ namespace Kiss.UI.Dialogs
 
         public void CompleteBuy()
         {
-			SingletonMonoBehaviour<FlyingPrizesAnimator>.instance.Animate(ProductType.LeaguePoints, _iconFrom, _specialOfferData.points, null, null);
+			SingletonMonoBehaviour<FlyingPrizesAnimator>.instance.Animate(ProductType.LeaguePoints, _iconFrom, (long)_specialOfferData.points, null, null);
 			SingletonMonoBehaviour<FlyingPrizesAnimator>.instance.Flush(() =>
 			{     
                 if (LeagueStatPanel.currentVisible != null)

@@ -1,6 +1,7 @@
 using Kiss.Config;
 using Kiss.Statistics;
 using Kiss.UI.Common;
+using Kiss.UI.Vip;
 using Kiss.Utils;
 using Mellemex.Utils;
 using System.Text.RegularExpressions;
@@ -91,7 +92,7 @@ namespace Kiss.UI.Dialogs {
         public void InitializeTrialPack(VipPackData packData) {
             _packData = packData;
 
-            int trialHours = Mathf.RoundToInt(_packData.pack.vipTime / 60 / 60 / 24);
+            int trialHours = Mathf.RoundToInt((float)(_packData.pack.vipTime / 60 / 60 / 24));
             int week = trialHours / 7;
 
             var packPrice = string.Empty;

@@ -6,7 +6,6 @@ using Kiss.Stats;
 using Kiss.Statistics;
 using Kiss.UI.Leagues;
 using Kiss.Utils;
-using Mellemex.Analytics;
 using Mellemex.Utils;
 using System;
 using System.Collections;

@@ -78,7 +78,7 @@ namespace Kiss.UI.Effects
 				int callbackId = holderId++;
 				if (disappearHolder != null)
 				{
-					holder.AddChild(disappearHolder, string.Format("GiftAnimatorCommon.CreateAnimatedGiftElement_{0}_{1}", giftId, callbackId));
+					holder.AddChild(disappearHolder);
 				}
 
 				onCompleted = () =>

@@ -26,7 +26,7 @@ namespace Kiss.UI.Inventory
             _timerComponent.onTimerEnded += OnTimerEnded;
             _timerComponent.onTimeConvert = (TimeSpan span) =>
             {
-                return span.FormatTimeLeft(maximumGranularity: TimeSpanExtentions.Granularity.Minutes);
+                return span.FormatTimeLeft();
             };
 
             _timerComponent.endTime = item.finishTime.ConvertToDateTime();

@@ -174,7 +174,7 @@ namespace Kiss.UI.Leagues
 				bool markerMoney = (!isLessMinPoints && (clan.place <= 3 && group.subgroupId <= 3));
 				clanSlot.Initialize(clan, clan.place, clan.clanInfo.points, isLessMinPoints, markerMoney);
 				//registrating separator
-				if (PlayerStats.readOnly.profile != null && clan.clanInfo.id != PlayerStats.readOnly.profile.clanId && i + 1 < group.clans.Count)
+				if (PlayerStats.readOnly.profile != null && (int)clan.clanInfo.id != PlayerStats.readOnly.profile.clanId && i + 1 < group.clans.Count)
 				{
 					if (clanSeparatorsPool.Count > 0)
 					{

@@ -191,7 +191,7 @@ namespace Kiss.UI.Leagues
             foreach (var good in allGoods)
             {
                 var userGender = PlayerStats.readOnly.profile != null ? PlayerStats.readOnly.profile.gender : Gender.Male;
-                string url = GameConfig.instance.inventory.GetGoodStaticUrl(good.type, (ulong)good.id, userGender);
+                string url = GameConfig.instance.inventory.GetGoodStaticUrl(good.type, good.id, userGender);
                 string type_name = (int)good.type == 0 ? "frame"
                     : (good.type == Artifact.Type.Hats ? "hat" : "icon");
                 string name = LocalizationData.instance.GetString(type_name, "Super prize");

@@ -114,17 +114,17 @@ namespace Kiss.UI.PlayerProfile {
 
 
         public void ShowGiftsAndCollectionsShop(string placeFrom, Action<ulong, List<GiftPack>> onGiftsSent = null, Action<ulong, List<GiftPack>> onGiftsSendFailed = null) {
-            KissUI.instance.ShowGiftAndCollectionsShop(_profile, _view.playerIcon, placeFrom, onGiftsSent: onGiftsSent, onGiftsSendFailed: onGiftsSendFailed);
+            KissUI.instance.ShowGiftAndCollectionsShop(_profile, _view.playerIcon, placeFrom, onGiftsSent: onGiftsSent, onGiftSendFailed: onGiftsSendFailed);
         }
 
         public void OpenPersonalDialog(ShortProfileReadOnly profile) {
            
-            Kiss.Statistics.Statistic.Send(Kiss.Statistics.LogKeys.personalChatClick, String.Empty,"fromProfile");
+            Kiss.Statistic.Send(Kiss.Statistics.LogKeys.personalChatClick, String.Empty,"fromProfile");
             UIManager.instance.ShowScreen<PersonalDialogScreen>(profile);
         }
 
         public void AddToContacts(ProfileReadOnly profile) {
-            Kiss.Statistics.Statistic.Send(Kiss.Statistics.LogKeys.profileAddContactClick);
+            Kiss.Statistic.Send(Kiss.Statistics.LogKeys.profileAddContactClick);
             _game.playerStats.contacts.AddContact(new Kiss.Player.Profile(profile));
         }
 
@@ -133,7 +133,7 @@ namespace Kiss.UI.PlayerProfile {
         }
 
         public void OpenComplainForm(ProfileReadOnly userInfo) {
-            Kiss.Statistics.Statistic.Send(Kiss.Statistics.LogKeys.profileComplainClick, String.Empty, "fromProfile");
+            Kiss.Statistic.Send(Kiss.Statistics.LogKeys.profileComplainClick, String.Empty, "fromProfile");
             UIManager.instance.ShowScreen<ComplainScreen>(userInfo);
         }
 
@@ -179,7 +179,7 @@ namespace Kiss.UI.PlayerProfile {
 
         public void LinkSocialAccount() {
            
-            Kiss.Statistics.Statistic.Send(Kiss.Statistics.LogKeys.mdAuthOpen, String.Empty, "profile");
+            Kiss.Statistic.Send(Kiss.Statistics.LogKeys.mdAuthOpen, String.Empty, "profile");
             KissUI.instance.ShowDialogImmediately<LinkSocnetDialog>(null);
         }
 

@@ -16,9 +16,7 @@ using Kiss.Utils;
 using UnityEngine;
 using UnityEngine.UI;
 using Mellemex;
-using Mellemex.Analytics;
 using Mellemex.Socnet;
-using Kiss.UI.Animation;
 
 namespace Kiss.UI.PlayerProfile
 {

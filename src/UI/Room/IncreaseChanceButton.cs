@@ -18,7 +18,7 @@ namespace Kiss.UI.Room {
         private Animator _animator;
         private Button _button;
 
-        public void Show (int amount, bool isCoins) {
+        public void Show (int amount, bool isCoins = false) {
             gameObject.SetActive(true);
             StopAllCoroutines();
             _animator.SetBool("visible", true);

@@ -228,7 +228,7 @@ namespace Kiss.UI.Room
       }
       else
       {
-        SingletonMonoBehaviour<KissUI>.instance.ShowGiftAndCollectionsShopMultiple(true, null, targetUi: openShopParam.targetUi);
+        SingletonMonoBehaviour<KissUI>.instance.ShowGiftAndCollectionsShopMultiple(true, null, category: openShopParam.targetUi);
         SingletonMonoBehaviour<KissUI>.instance.giftsAndCollectionsShop.enableCloseBack = true;
       }
     }

@@ -1771,7 +1771,7 @@ namespace Kiss.UI.Room
                 //Если у игрока есть эффект выхода, то проигрываем его
                 if (playerSlot.player.isValid)
                 {
-                    var exitEffect = playerSlot.player.profile.GetActiveEffect(Effects.EffectType.RoomExit);
+                    var exitEffect = playerSlot.player.profile.GetActiveEffect(Kiss.Effects.EffectType.RoomExit);
                     if (exitEffect != null)
                     {
                         yield return playerSlot.PlayRoomEffect(exitEffect.effectId, exitEffect.effectType);                        
@@ -1802,7 +1802,7 @@ namespace Kiss.UI.Room
                 //Если у игрока есть эффект входа, то проигрываем его
                 if (playerSlot.player.isValid)
                 {
-                    var enterEffect = playerSlot.player.profile.GetActiveEffect(Effects.EffectType.RoomEnter);
+                    var enterEffect = playerSlot.player.profile.GetActiveEffect(Kiss.Effects.EffectType.RoomEnter);
                     //Не воспроизводить эффект входа при обновлении состояния комнаты
                     if (enterEffect != null && isResuming == false)
                     {

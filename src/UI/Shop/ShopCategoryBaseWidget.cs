@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Kiss.Config;
 using Kiss.Player;
-using Kiss.UI.Mail;
 using Kiss.Utils;
 using Mellemex.Utils;
 using UnityEngine;

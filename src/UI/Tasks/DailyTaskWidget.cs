@@ -72,7 +72,7 @@ namespace Kiss.UI.Tasks
             _infoBtn.gameObject.SetActive(false);
 
             ProductBasic reward = _dailyTask.dailyTaskData.prize.products[0];
-            SingletonMonoBehaviour<FlyingPrizesAnimator>.instance.Animate(reward.id, _rewardIcon, reward.count);
+            SingletonMonoBehaviour<FlyingPrizesAnimator>.instance.Animate(reward.id, _rewardIcon, (long)reward.count);
             SingletonMonoBehaviour<FlyingPrizesAnimator>.instance.Flush();
             _dailyTask.CollectReward();
         }

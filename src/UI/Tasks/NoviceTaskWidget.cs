@@ -68,7 +68,7 @@ namespace Kiss.UI.Tasks
             _rewardBtn.interactable = false;
 
             FlyingPrizesAnimator.instance.Animate(_rewardView.productType, _rewardIcon,
-                _rewardView.count,
+                (long)_rewardView.count,
                 null, null);
 
             _prizeAnimationCoroutine = FlyingPrizesAnimator.instance.Flush(() =>

@@ -88,7 +88,7 @@ namespace Kiss.UI.Tasks
                 onTakeRewardPressed(_task);
             _takeButton.interactable = false;
             SingletonMonoBehaviour<FlyingPrizesAnimator>.instance.Animate(
-                _task.rewards[0].type, _rewardIcon.rectTransform, _task.rewards[0].count);
+                _task.rewards[0].type, _rewardIcon.rectTransform, (long)_task.rewards[0].count);
             _prizeAnimationCoroutine = SingletonMonoBehaviour<FlyingPrizesAnimator>.instance.Flush(() =>
             {
                 CoroutinesHost.DelayedInvoke(1.5f, OnPrizesAnimationCompleted);

@@ -1,6 +1,5 @@
 using System;
 using Kiss.Dialogs;
-using Kiss.UI.Scroller;
 
 namespace Kiss.UI.UserDialogs
 {

@@ -1,5 +1,4 @@
 using Kiss.Stats;
-using Kiss.UI.Scroller;
 using Kiss.Utils;
 using Mellemex.Utils;
 using UnityEngine;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Kiss.Dialogs;
-using Kiss.UI.Scroller;
 using Kiss.Utils;
 using UnityEngine;
 using UnityEngine.UI;

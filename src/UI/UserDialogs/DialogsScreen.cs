@@ -6,7 +6,6 @@ using Kiss.Dialogs;
 using Kiss.Network;
 using Kiss.Network.Events;
 using Kiss.Stats;
-using Kiss.UI.Scroller;
 using Kiss.Utils;
 using Mellemex.Utils;
 using UnityEngine;

@@ -87,9 +87,9 @@ namespace UnityStandIn
 			Assets.prefabs[resourcePath] = rootComponent;
 		}
 
-		public static GameObject Build(Type rootComponent)
+		public static GameObject Build(params Type[] components)
 		{
-			return Serialized.Build(rootComponent);
+			return Serialized.Build(components);
 		}
 
 		public static string Input(string line)

@@ -160,12 +160,13 @@ namespace UnityStandIn
 			World.RemoveRoot(go);
 		}
 
-		internal static GameObject Build(Type rootComponent)
+		internal static GameObject Build(params Type[] components)
 		{
-			GameObject go = new GameObject(rootComponent.Name);
+			GameObject go = new GameObject(components[0].Name);
 			go.SetActive(false);
-			go.AddComponent(rootComponent);
-			HashSet<Type> path = new HashSet<Type> { rootComponent };
+			foreach (Type component in components)
+				go.AddComponent(component);
+			HashSet<Type> path = new HashSet<Type>(components);
 			foreach (Component c in go._components.ToArray())
 				if (!(c is Transform))
 					Fill(c, go, path);

@@ -29,6 +29,8 @@ namespace UnityStandIn
 
 		internal static void Clear()
 		{
+			foreach (GameObject root in roots)
+				MarkDestroyed(root.transform);
 			roots.Clear();
 			behaviours.Clear();
 			coroutines.Clear();
@@ -39,6 +41,15 @@ namespace UnityStandIn
 			}
 			frame = 0;
 			inStep = false;
+		}
+
+		static void MarkDestroyed(Transform t)
+		{
+			foreach (Transform child in t._children)
+				MarkDestroyed(child);
+			foreach (Component c in t._gameObject._components)
+				c._destroyed = true;
+			t._gameObject._destroyed = true;
 		}
 
 		internal static void Safe(Action action)

@@ -37,26 +37,6 @@ namespace UnityEngine.UI
 			get { return transform as RectTransform; }
 		}
 
-		protected virtual void Awake()
-		{
-		}
-
-		protected virtual void OnEnable()
-		{
-		}
-
-		protected virtual void OnDisable()
-		{
-		}
-
-		protected virtual void Start()
-		{
-		}
-
-		protected virtual void OnDestroy()
-		{
-		}
-
 		public virtual void SetNativeSize()
 		{
 		}

@@ -111,25 +111,5 @@ namespace UnityEngine.UI
 		public virtual void OnEndDrag(PointerEventData eventData)
 		{
 		}
-
-		protected virtual void Awake()
-		{
-		}
-
-		protected virtual void OnEnable()
-		{
-		}
-
-		protected virtual void OnDisable()
-		{
-		}
-
-		protected virtual void Start()
-		{
-		}
-
-		protected virtual void OnDestroy()
-		{
-		}
 	}
 }

@@ -88,22 +88,6 @@ namespace UnityEngine.UI
 		protected virtual void Awake()
 		{
 		}
-
-		protected virtual void OnEnable()
-		{
-		}
-
-		protected virtual void OnDisable()
-		{
-		}
-
-		protected virtual void Start()
-		{
-		}
-
-		protected virtual void OnDestroy()
-		{
-		}
 	}
 
 	public class Button : Selectable

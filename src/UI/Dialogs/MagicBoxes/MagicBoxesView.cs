@@ -320,7 +320,7 @@ namespace Kiss.UI.Dialogs.MagicBoxes
                 SingletonMonoBehaviour<FlyingPrizesAnimator>.instance.Animate(bonusProduct.productId, targetSlot != null ? targetSlot.rectTransform : null, bonusProduct.count);
             }
             _coinsAnimationCoroutine = SingletonMonoBehaviour<FlyingPrizesAnimator>.instance.Flush(
-                    finishedCallback: () =>
+                    onSequenceCompleted: () =>
                     {
                         if (OnPurchaseAnimationFinished != null)
                         {

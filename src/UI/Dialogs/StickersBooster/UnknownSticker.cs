@@ -1,4 +1,6 @@
 using Kiss.Albums;
+using Kiss.Config;
+using Kiss.UI.Effects;
 using Kiss.Utils;
 using Mellemex.Utils;
 using System.Collections;
@@ -101,7 +103,7 @@ namespace Kiss.UI.Dialogs.StickersBooster {
             }
 
             string iconUrl = SingletonMonoBehaviour<GameConfig>.instance.albums.GetStickerIconURL(stickerId, true);
-            SingletonMonoBehaviour<FlyingPrizesAnimator>.instance.Animate(iconUrl, FlyingPrizesAnimator.Type.albumsSticker, _image.rectTransform, 1, null);
+            SingletonMonoBehaviour<FlyingPrizesAnimator>.instance.Animate(iconUrl, "albumsSticker", _image.rectTransform, 1, null);
         }
 
         public void OnClicked() {

@@ -1,0 +1,11 @@
+namespace Kiss.UI.Effects
+{
+	public enum TransitionType
+	{
+		RegularGift,
+		AnimatedKissGift,
+		GiftFromShop,
+		GiftFromShopHat,
+		CollectionFromShop
+	}
+}

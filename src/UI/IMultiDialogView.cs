@@ -1,0 +1,7 @@
+namespace Kiss.UI
+{
+	public interface IMultiDialogView
+	{
+		DialogContentNote GetDialogContentNote();
+	}
+}

@@ -1,0 +1,6 @@
+namespace UnityEngine.UI
+{
+	public class ImageEx : Image
+	{
+	}
+}

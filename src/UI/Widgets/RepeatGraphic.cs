@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Kiss.UI
+{
+	public class RepeatGraphic : MonoBehaviour
+	{
+	}
+}

@@ -1,0 +1,7 @@
+namespace Kiss.Utils
+{
+	public interface IReadOnly
+	{
+		void SetObject(object obj);
+	}
+}
