@@ -66,6 +66,7 @@ namespace Kiss.Host
 		public static GameObject Build(string serverUrl = defaultServerUrl)
 		{
 			RegisterViews();
+			Engine.onBuilt = SceneValues.Apply;
 			GameObject root = Engine.Build(_sameObject);
 			var scene = new List<Component>(_sameObject.Select(t => root.GetComponent(t)));
 			scene.AddRange(root.GetComponents<Component>().Where(c => !(c is Transform) && !scene.Contains(c)));
@@ -77,6 +78,7 @@ namespace Kiss.Host
 				scene.Add(child.GetComponent(type));
 			}
 			PointAtSceneObjects(root, scene);
+			SceneValues.Apply(root);
 
 			string url = serverUrl.EndsWith("/") ? serverUrl : serverUrl + "/";
 			root.GetComponent<GameInitializer>().connectRetryDelay = new[] { 2 };

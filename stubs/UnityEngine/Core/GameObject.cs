@@ -10,6 +10,7 @@ namespace UnityEngine
 		internal readonly List<Component> _components = new List<Component>();
 		internal bool _activeSelf = true;
 		internal bool _asset;
+		internal bool _synthesized;
 		readonly Transform _transform;
 
 		public GameObject() : this("New Game Object")
@@ -95,6 +96,8 @@ namespace UnityEngine
 			foreach (Component c in _components)
 				if (type.IsInstanceOfType(c) && !c._destroyed)
 					return c;
+			if (_synthesized && !_destroyed && !type.IsAbstract && !type.IsInterface && typeof(Component).IsAssignableFrom(type))
+				return World.AddComponent(this, type, true);
 			return null;
 		}
 

@@ -47,6 +47,7 @@ namespace UnityStandIn
 				if (typeof(ScriptableObject).IsAssignableFrom(root))
 					return Data(path, root);
 				GameObject go = Serialized.Build(root);
+				Engine.onBuilt?.Invoke(go);
 				go.name = Path.GetFileName(path);
 				Serialized.MakeAsset(go);
 				go._activeSelf = true;

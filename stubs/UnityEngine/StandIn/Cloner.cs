@@ -36,6 +36,7 @@ namespace UnityStandIn
 		static GameObject Tree(GameObject source, Transform parent, Dictionary<UnityEngine.Object, UnityEngine.Object> map, List<KeyValuePair<Component, Component>> pairs)
 		{
 			GameObject go = new GameObject(source.name);
+			go._synthesized = source._synthesized;
 			go.SetActive(false);
 			if (parent != null)
 				go.transform.SetParent(parent, false);

@@ -11,6 +11,7 @@ namespace UnityStandIn
 	{
 		public static Func<string, string> console;
 		public static string resourcesFolder;
+		public static Action<GameObject> onBuilt;
 		static bool _quit;
 		static double _frameStart;
 

@@ -49,6 +49,7 @@ namespace UnityStandIn
 				Data scene = new Data { name = name, path = path, loaded = true };
 				loaded.Add(scene);
 				GameObject go = Serialized.Build(root);
+				Engine.onBuilt?.Invoke(go);
 				scene.roots.Add(go);
 				go.SetActive(true);
 				op.Complete();

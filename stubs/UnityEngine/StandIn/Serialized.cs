@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 
@@ -119,10 +120,11 @@ namespace UnityStandIn
 				return Activator.CreateInstance(t);
 			if (t.IsValueType || t.IsAbstract || path.Contains(t))
 				return null;
-			HashSet<Type> deeper = new HashSet<Type>(path) { t };
+			HashSet<Type> deeper = IsEngineType(t) ? path : new HashSet<Type>(path) { t };
 			if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t))
 			{
 				GameObject go = new GameObject(name);
+				go._synthesized = true;
 				if (owner != null)
 					go.transform.SetParent(owner.transform, false);
 				else
@@ -163,10 +165,11 @@ namespace UnityStandIn
 		internal static GameObject Build(params Type[] components)
 		{
 			GameObject go = new GameObject(components[0].Name);
+			go._synthesized = true;
 			go.SetActive(false);
 			foreach (Type component in components)
 				go.AddComponent(component);
-			HashSet<Type> path = new HashSet<Type>(components);
+			HashSet<Type> path = new HashSet<Type>(components.Where(c => !IsEngineType(c)));
 			foreach (Component c in go._components.ToArray())
 				if (!(c is Transform))
 					Fill(c, go, path);

@@ -85,7 +85,7 @@ namespace UnityStandIn
 			return roots.IndexOf(go);
 		}
 
-		internal static Component AddComponent(GameObject go, Type type)
+		internal static Component AddComponent(GameObject go, Type type, bool fill = false)
 		{
 			if (typeof(Transform).IsAssignableFrom(type))
 				return go.transform;
@@ -101,6 +101,8 @@ namespace UnityStandIn
 			Component c = (Component)Create(type);
 			c._gameObject = go;
 			go._components.Add(c);
+			if (fill)
+				Serialized.Fill(c, go, new HashSet<Type> { type });
 			if (c is MonoBehaviour mb)
 			{
 				behaviours.Add(mb);
