@@ -294,7 +294,7 @@ namespace Kiss.Network
 
 			if (requestState.result != null)
 			{
-				if (requestState.result.response.GetType ().IsSubclassOf (typeof(IOnDeserialized)))
+				if (requestState.result.response is IOnDeserialized)
 					(requestState.result.response as IOnDeserialized).OnDeserialized ();
 				
 				state.result = requestState.result.response;
