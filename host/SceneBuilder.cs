@@ -61,11 +61,13 @@ namespace Kiss.Host
 					Engine.RegisterPrefab("Dialogs/hdpi/" + dialog.prefabName, ViewType(type, typeof(ADialog<>)) ?? dialog.viewType);
 				}
 			}
+			Engine.RegisterPrefab("Dialogs/Resources/FreeNoviceBonus/UniversalStatsItem", typeof(UniversalDailyRewardView));
 		}
 
 		public static GameObject Build(string serverUrl = defaultServerUrl)
 		{
 			RegisterViews();
+			Engine.resourcesFolder = System.IO.Path.Combine(AppContext.BaseDirectory, "Resources");
 			Engine.onBuilt = SceneValues.Apply;
 			GameObject root = Engine.Build(_sameObject);
 			var scene = new List<Component>(_sameObject.Select(t => root.GetComponent(t)));

@@ -147,7 +147,7 @@ namespace Kiss {
                 collectionId = collection.collectionId
             }));
 
-            if (state.isFailed) {
+            if (requestState.isFailed) {
                 revert.ApplyRevert();
             } else {
                 if (requestState.result.newCollections != null && requestState.result.newCollections.Count > 0) {

@@ -481,6 +481,7 @@ namespace Kiss
             }
 
             RunParallelLoadsTasks();
+            _game.actionLeagueController.Initialize();
             PerformanceStatistics.instance.TrackLoadingTime("Ran parallel tasks");
 
             PushNotifications.instance.onInitialized += KissNotifications.CheckStartupNotificationsSchedule;
@@ -664,7 +665,7 @@ namespace Kiss
             ErrorMessage errorMsg = null;
             try
             {
-                errorMsg = JsonConvert.DeserializeObject<ErrorMessage>(connectState.error);
+                errorMsg = JsonConvert.DeserializeObject<ErrorMessage>(connectState.error, new JsonSerializerSettings { CheckAdditionalContent = false });
             }
             catch (Exception e)
             {

@@ -5,7 +5,7 @@ namespace Kiss.Basic
 		inProgress,
 		tasksCompleted,
 		rewardCollected,
-		done,
-		closed
+		done = tasksCompleted,
+		closed = rewardCollected
 	}
 }

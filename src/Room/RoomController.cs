@@ -246,7 +246,7 @@ namespace Kiss.Room
 
         public override IEnumerator IncrementChance(Mellemex.Utils.ProgressState state)
         {
-            var requestState = new Mellemex.Utils.ProgressWithResultState<JObject>();
+            var requestState = state.SubProgressWithResult<JObject>(1.0f);
             yield return state.SafeContinue(_backendConnection.SendServerRequestAsync<RoomIncrementChanceRequest, JObject>(requestState, new RoomIncrementChanceRequest()));
         }
 
@@ -265,14 +265,14 @@ namespace Kiss.Room
 
         public override IEnumerator KickUser(Mellemex.Utils.ProgressState state, ulong userId)
         {
-            var requestState = new Mellemex.Utils.ProgressWithResultState<JObject>();
+            var requestState = state.SubProgressWithResult<JObject>(1.0f);
 
             yield return state.SafeContinue(_backendConnection.SendServerRequestAsync<KickKickRequest, JObject>(requestState, new KickKickRequest { receiverId = userId }));
         }
 
         public override IEnumerator KickSaveUser(Mellemex.Utils.ProgressState state, ulong userId)
         {
-            var requestState = new Mellemex.Utils.ProgressWithResultState<JObject>();
+            var requestState = state.SubProgressWithResult<JObject>(1.0f);
 
             yield return state.SafeContinue(_backendConnection.SendServerRequestAsync<KickSaveRequest, JObject>(requestState, new KickSaveRequest() { receiverId = userId }));
         }

@@ -132,7 +132,7 @@ namespace Kiss.Stats
                 )
             );
 
-            if (state.isSuccess)
+            if (subState.isSuccess)
             {
                 UpdateTasks(subState.result.tasks, subState.result.availableDailyTasks);
             }

@@ -622,6 +622,7 @@ namespace Kiss.UI
                     if (!reward.isLootBoxReward)
                         ShowDialogImmediately<LeagueRewardDialog>(reward);
                 }
+                ShowLootboxGetRewardDialog();
             }
         }
 

@@ -1,4 +1,4 @@
-// Stand-in for the game's server: answers each request from data/, runs the socket session and pushes the events it is given.
+// Stand-in for the game's server: answers each request from data/ (a 403 with data/<name>.error.json as its body where that file exists), runs the socket session and pushes the events it is given.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -95,6 +95,14 @@ namespace GameServerStandIn
 			string requestName = context.Request.Path.Value.TrimStart('/');
 			string body = await new StreamReader(context.Request.Body).ReadToEndAsync();
 			Log($"HTTP {context.Request.Method} {requestName}{context.Request.QueryString} {body}".TrimEnd());
+
+			JsonNode error = ReadData(requestName + ".error");
+			if (error != null)
+			{
+				context.Response.StatusCode = StatusCodes.Status403Forbidden;
+				await context.Response.WriteAsync(error.ToJsonString());
+				return;
+			}
 
 			JsonNode response = Answer(requestName, context.Request.Query["socialId"]);
 			var envelope = new JsonObject { ["response"] = response, ["status"] = ReadData("status") ?? new JsonObject() };

@@ -1,6 +1,8 @@
 using System;
 using System.Collections;
 using System.IO;
+using System.Reflection;
+using Kiss.Network;
 using Mellemex.Utils;
 using UnityStandIn;
 using Xunit;
@@ -14,6 +16,7 @@ namespace Kiss.Tests
 			string path = Path.Combine(Path.GetTempPath(), "kiss-tests", Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(path);
 			Engine.Reset(path);
+			((IDictionary)typeof(BackendConnection).GetField("_eventListeners", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
 			return path;
 		}
 

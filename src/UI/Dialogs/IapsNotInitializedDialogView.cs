@@ -4,7 +4,7 @@ using UnityEngine.UI;
 
 namespace Kiss.UI.Dialogs
 {
-    public class IapsNotInitializedDialogView : AnimatedAppearDialogView<BankGiftsDialog>
+    public class IapsNotInitializedDialogView : AnimatedAppearDialogView<IapsNotInitializedDialog>
     {
     }
 }

@@ -1,4 +1,4 @@
-// Stands in for UTNotifications: notifications are allowed, scheduled ones are logged, no push ever arrives.
+// Stands in for UTNotifications: notifications are allowed, registration gives a fixed token, scheduled ones are logged, no push ever arrives.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -16,6 +16,7 @@ namespace UTNotifications
 
 		public bool Initialize(bool willHandleReceivedNotifications, int startId = 0, bool incrementalId = false)
 		{
+			OnSendRegistrationId?.Invoke(string.Empty, "standin-push-token");
 			return true;
 		}
 

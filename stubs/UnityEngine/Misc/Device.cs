@@ -1,4 +1,4 @@
-// Stands in for Unity's Input, Gizmos, TouchScreenKeyboard and the Android Java bridge: nothing is pressed, no keyboard is shown.
+// Stands in for Unity's Input, Gizmos, TouchScreenKeyboard and the Android Java bridge: only a typed key is pressed (for one frame), no keyboard is shown.
 using System;
 using System.Collections.Generic;
 
@@ -11,7 +11,9 @@ namespace UnityEngine
 		public static bool GetMouseButton(int button) { return false; }
 		public static bool GetMouseButtonDown(int button) { return false; }
 		public static bool GetMouseButtonUp(int button) { return false; }
-		public static bool GetKeyDown(KeyCode key) { return false; }
+		public static bool GetKeyDown(KeyCode key) { return key != KeyCode.None && key == keyDown; }
+
+		internal static KeyCode keyDown;
 	}
 
 	public static class Gizmos

@@ -40,6 +40,21 @@ namespace UnityStandIn
 				case "quit":
 					Engine.Quit();
 					return "";
+				case "key":
+					if (!Enum.TryParse(rest, out KeyCode key) || key == KeyCode.None)
+						return "key: key name expected";
+					if (World.inStep)
+						return "key: not inside a frame";
+					Input.keyDown = key;
+					try
+					{
+						Engine.Step();
+					}
+					finally
+					{
+						Input.keyDown = KeyCode.None;
+					}
+					return "pressed key " + key;
 			}
 			return Engine.console != null ? Engine.console(trimmed) : "unknown command: " + trimmed;
 		}
@@ -89,6 +104,9 @@ namespace UnityStandIn
 
 		static string Press(string typeAndMethod)
 		{
+			int space = typeAndMethod.IndexOf(' ');
+			string argument = space < 0 ? null : typeAndMethod.Substring(space + 1).Trim();
+			typeAndMethod = space < 0 ? typeAndMethod : typeAndMethod.Substring(0, space);
 			int dot = typeAndMethod.LastIndexOf('.');
 			if (dot < 0)
 				return "press <Type>.<Method>";
@@ -99,12 +117,14 @@ namespace UnityStandIn
 					System.Type t = c.GetType();
 					if (t.Name != typeName && t.FullName != typeName)
 						continue;
-					MethodInfo m = t.GetMethod(method, BindingFlags.Public | BindingFlags.Instance, null, System.Type.EmptyTypes, null);
+					MethodInfo m = argument == null
+						? t.GetMethod(method, BindingFlags.Public | BindingFlags.Instance, null, System.Type.EmptyTypes, null)
+						: Array.Find(t.GetMethods(BindingFlags.Public | BindingFlags.Instance), x => x.Name == method && x.GetParameters().Length == 1);
 					if (m == null)
-						return "no public method " + method + "() on " + t.FullName;
+						return "no public method " + method + (argument == null ? "()" : "(one argument)") + " on " + t.FullName;
 					try
 					{
-						m.Invoke(c, null);
+						m.Invoke(c, argument == null ? null : new[] { Convert.ChangeType(argument, m.GetParameters()[0].ParameterType, CultureInfo.InvariantCulture) });
 					}
 					catch (TargetInvocationException e)
 					{
@@ -117,6 +137,17 @@ namespace UnityStandIn
 
 		static string Type(string path, string text)
 		{
+			Dropdown dropdown = null;
+			foreach (GameObject go in World.FindAllByPath(path))
+				dropdown = dropdown ?? go._components.Find(c => c is Dropdown) as Dropdown;
+			if (dropdown != null)
+			{
+				int option = dropdown.options.FindIndex(o => o.text == text);
+				if (option < 0)
+					return "no option " + text + " in " + World.PathOf(dropdown.gameObject);
+				dropdown.value = option;
+				return "chose " + text + " in " + World.PathOf(dropdown.gameObject);
+			}
 			string error = Find(path, out InputField field);
 			if (error != null)
 				return error;

@@ -73,7 +73,7 @@ namespace UnityEngine.UI
 			get
 			{
 				if (_targetGraphic == null)
-					_targetGraphic = GetComponent<Graphic>();
+					_targetGraphic = GetComponent<Graphic>() ?? GetComponent<Image>();
 				return _targetGraphic;
 			}
 			set { _targetGraphic = value; }

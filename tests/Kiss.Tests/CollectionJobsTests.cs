@@ -1,0 +1,409 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
+using GameServerStandIn;
+using Kiss.Network;
+using Kiss.Stats;
+using Kiss.UI;
+using Kiss.UI.ActionLeague;
+using Kiss.UI.Albums;
+using Kiss.UI.Contest;
+using Kiss.UI.Dialogs;
+using Kiss.UI.Inventory;
+using Kiss.UI.Leagues;
+using UnityEngine;
+using UnityStandIn;
+using Xunit;
+
+namespace Kiss.Tests
+{
+	public class CollectionJobsTests
+	{
+		private static Game GameAnswering(params string[] requestsAndAnswers)
+		{
+			var game = new Game(startServer: false);
+			string source = Path.Combine(AppContext.BaseDirectory, "data");
+			string data = Path.Combine(game.dataPath, "server-data");
+			foreach (string file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
+			{
+				string copy = Path.Combine(data, Path.GetRelativePath(source, file));
+				Directory.CreateDirectory(Path.GetDirectoryName(copy));
+				File.Copy(file, copy);
+			}
+			for (int i = 0; i < requestsAndAnswers.Length; i += 2)
+			{
+				Answer(game, requestsAndAnswers[i], requestsAndAnswers[i + 1]);
+			}
+			game.server = Server.Start(game.url, data);
+			return game;
+		}
+
+		private static void Answer(Game game, string request, string json)
+		{
+			string answer = Path.Combine(game.dataPath, "server-data", request + ".json");
+			Directory.CreateDirectory(Path.GetDirectoryName(answer));
+			JsonObject merged = File.Exists(answer) ? JsonNode.Parse(File.ReadAllText(answer)).AsObject() : new JsonObject();
+			foreach (var field in JsonNode.Parse(json).AsObject())
+			{
+				merged[field.Key] = field.Value?.DeepClone();
+			}
+			File.WriteAllText(answer, merged.ToJsonString());
+		}
+
+		private static void StartToTheLobby(Game game)
+		{
+			game.Start();
+			game.WaitFor<LobbyScreenView>();
+		}
+
+		private static bool Logged(Game game, string request, string fragment = "")
+		{
+			return game.server.log.Any(l => l.StartsWith("HTTP") && l.Contains(" " + request) && l.Contains(fragment));
+		}
+
+		private static string Line(string screen)
+		{
+			int at = screen.IndexOf("_linePlaceholder");
+			return at < 0 ? "" : screen.Substring(at);
+		}
+
+		[Fact]
+		public void AlbumShowsTheStickersAndExchangesACompletedCollection()
+		{
+			using (var game = new Game())
+			{
+				StartToTheLobby(game);
+				Engine.Input("press LobbyScreenView.OnAlbumsButtonPressed");
+				game.WaitFor<AlbumScreenView>();
+				Engine.RunFor(0.5f);
+				string screen = Engine.Input("screen");
+				Assert.Contains("\"Summer album\"", screen);
+				Assert.DoesNotContain("_exchangeBtn [button]", Line(screen));
+
+				game.server.Push("sticker_received", "{\"user_id\":42,\"sticker_id\":12}");
+				Assert.True(Engine.RunUntil(() => Line(Engine.Input("screen")).Contains("_exchangeBtn [button]"), 5f));
+				Engine.Input("press AlbumStickersLine.OnExchangePressed");
+				Assert.True(Engine.RunUntil(() => Logged(game, "api/sticker/exchange", "\"collection_id\":1"), 5f));
+				Assert.True(Engine.RunUntil(() => Line(Engine.Input("screen")).Contains("_exchangeInfoBtn [button]"), 5f));
+			}
+		}
+
+		[Fact]
+		public void StickersBoosterFromTheLobbySlideUncoversTheBoughtSticker()
+		{
+			using (var game = new Game())
+			{
+				StartToTheLobby(game);
+				Engine.Input("click _salePrefab(Clone)/_button");
+				game.WaitFor<StickersBoostersDialogView>();
+				Assert.Contains("\"Buy for 50\"", Engine.Input("screen"));
+
+				Engine.Input("press StickersBoostersDialogView.OnBuyPressed");
+				Assert.True(Engine.RunUntil(() => Logged(game, "api/sticker/buy_booster"), 5f));
+				Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains("_rarenessText \"Common\""), 5f));
+			}
+		}
+
+		[Fact]
+		public void InventoryEquipsAndTakesOffAHat()
+		{
+			using (var game = new Game())
+			{
+				StartToTheLobby(game);
+				Engine.Input("press LobbyScreenView.OnInventoryButtonPressed");
+				game.WaitFor<InventoryScreenView>();
+				Engine.RunFor(0.3f);
+				Engine.Input("press ExpiredGoodView.OnPressed");
+				Engine.RunFor(0.3f);
+				Assert.Contains("_wearButtonText \"Equip\"", Engine.Input("screen"));
+				Engine.Input("click _wearButton");
+				Assert.True(Engine.RunUntil(() => Logged(game, "api/inventory_hats/activate", "\"id\":\"7\""), 5f));
+				Assert.Contains("_selectedCheckmark", Engine.Input("screen"));
+
+				Engine.Input("press ExpiredGoodView.OnPressed");
+				Engine.RunFor(0.3f);
+				Assert.Contains("_wearButtonText \"Unequip\"", Engine.Input("screen"));
+				Engine.Input("click _wearButton");
+				Assert.True(Engine.RunUntil(() => Logged(game, "api/inventory_hats/deactivate"), 5f));
+				Assert.DoesNotContain("_selectedCheckmark", Engine.Input("screen"));
+			}
+		}
+
+		[Fact]
+		public void LeaguePanelOpensTheLeagueTableWithMyPlaceAndPoints()
+		{
+			using (var game = new Game())
+			{
+				StartToTheLobby(game);
+				Engine.Input("press LeagueStatPanelWithSuperVip.OnPressed");
+				game.WaitFor<LeaguesScreenView>();
+				Assert.True(Engine.RunUntil(() => Logged(game, "api/league/getAll"), 5f));
+				Engine.RunFor(0.5f);
+				string screen = Engine.Input("screen");
+				Assert.Contains("_nameCaption \"Anna\"", screen);
+				Assert.Contains("_pointsCaption \"40\"", screen);
+				Assert.Contains("_placeCaption \"5\"", screen);
+
+				Engine.Input("press LeaguesScreenView.OnStarsHelpPressed");
+				game.WaitFor<StarsHelpDialogView>();
+			}
+		}
+
+		[Fact]
+		public void PushedLeagueRewardIsCollectedFromTheLeaguePanel()
+		{
+			using (var game = new Game())
+			{
+				StartToTheLobby(game);
+				game.server.Push("league.reward", "{\"league_data\":{\"leagueId\":1,\"status\":2,\"rewards\":[{\"prevLeagueId\":1,\"lastPlace\":2,\"prizes\":{\"products\":[{\"product\":1,\"count\":300}]}}]}}");
+				Engine.RunFor(0.5f);
+				Engine.Input("press LeagueStatPanelWithSuperVip.OnPressed");
+				game.WaitFor<LeagueRewardDialogView>();
+				Assert.Contains("\"You get reward for 2 place in Bronze league\"", Engine.Input("screen"));
+				Engine.Input("press LeagueRewardDialogView.OnGetRewardPressed");
+				Assert.True(Engine.RunUntil(() => Logged(game, "api/league/givePrizes", "\"leagueId\":1"), 5f));
+				Assert.True(Engine.RunUntil(() => !Game.Shows<LeagueRewardDialogView>(), 10f));
+			}
+		}
+
+		[Fact]
+		public void PushedLeagueLootboxIsOpenedFromTheLeaguePanel()
+		{
+			using (var game = new Game())
+			{
+				StartToTheLobby(game);
+				game.server.Push("league.reward", "{\"league_data\":{\"leagueId\":1,\"status\":2,\"rewards\":[{\"prevLeagueId\":1,\"lastPlace\":1,\"prizes\":{\"loot_box\":1},\"users\":[{\"score\":40,\"profile\":{\"userId\":42,\"firstName\":\"Local User\"}}]}]}}");
+				Engine.RunFor(0.5f);
+				Engine.Input("press LeagueStatPanelWithSuperVip.OnPressed");
+				game.WaitFor<LeagueFinishDialogView>();
+				Engine.RunFor(0.3f);
+				Assert.Contains("_leagueName \"Bronze league\"", Engine.Input("screen"));
+				Engine.Input("click _getRewardsBtn");
+				Assert.True(Engine.RunUntil(() => Logged(game, "api/league/getRewards", "\"league_id\":1"), 5f));
+				Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains("_rewardCostText \":coins: 500\""), 5f));
+			}
+		}
+
+		[Fact]
+		public void NewLeagueStarsGroupIsShownAtTheStartAndMarkedSeen()
+		{
+			using (var game = GameAnswering("api/league/get_stars_group", "{\"group\":[{\"profile\":{\"userId\":42,\"firstName\":\"Local User\"},\"stars\":2,\"points\":30},{\"profile\":{\"userId\":43,\"firstName\":\"Anna\"},\"stars\":1,\"points\":20}]}"))
+			{
+				StartToTheLobby(game);
+				Assert.True(Engine.RunUntil(() => Logged(game, "api/league/get_stars_group"), 5f));
+				Engine.Input("press LeagueStatPanelWithSuperVip.OnPressed");
+				game.WaitFor<LeaguesScreenView>();
+				Engine.Input("press LeaguesScreenView.OnBackPressed");
+				game.WaitFor<LobbyScreenView>();
+				game.WaitFor<LeagueStarsDialogView>();
+				string screen = Engine.Input("screen");
+				Assert.Contains("1 place", screen);
+				Assert.Contains("_nameCaption \"Anna\"", screen);
+				Engine.Input("press LeagueStarsDialogView.OnGetStartsPressed");
+				Assert.True(Engine.RunUntil(() => Logged(game, "api/league/seen_stars_group"), 5f));
+			}
+		}
+
+		[Fact]
+		public void ClubLeagueShowsTheClubsTableAndItsRewardIsCollected()
+		{
+			using (var game = new Game())
+			{
+				StartToTheLobby(game);
+				Engine.Input("press ClubLeagueStatPanel.OnPressed");
+				game.WaitFor<ClanLeagueScreenView>();
+				Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains("_nameCaption \"Early Birds\""), 5f));
+				Assert.Contains("_currentLeagueCaption \"Wood clubs\"", Engine.Input("screen"));
+				Engine.Input("press ClanLeagueScreenView.OnBackPressed");
+				game.WaitFor<LobbyScreenView>();
+
+				game.server.Push("clanLeague.reward", "{\"clan_league_rewards\":{\"level\":{\"place\":1,\"leagueId\":1,\"leagueLevel\":1},\"prizes\":{\"products\":[{\"product\":1,\"count\":1000}]}}}");
+				Engine.RunFor(0.5f);
+				Engine.Input("press ClubLeagueStatPanel.OnPressed");
+				game.WaitFor<ClanLeagueRewardsDialogView>();
+				Assert.Contains("1 place</color> in Wood clubs", Engine.Input("screen"));
+				Engine.Input("press ClanLeagueRewardsDialogView.OnGetRewardPressed");
+				Assert.True(Engine.RunUntil(() => Logged(game, "api/clan/get_prizes", "\"league_id\":1"), 5f));
+			}
+		}
+
+		[Fact]
+		public void ContestPanelOpensTheContestTable()
+		{
+			using (var game = new Game())
+			{
+				StartToTheLobby(game);
+				Engine.Input("press ContestStatPanel.OnPressed");
+				game.WaitFor<ContestScreenView>();
+				Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains("_nameText \"Anna\""), 5f));
+				string screen = Engine.Input("screen");
+				Assert.Contains("_contestNameText \"Kiss marathon\"", screen);
+				Assert.Contains("_pointsText \"50\"", screen);
+			}
+		}
+
+		[Fact]
+		public void FinishedContestRewardIsAcceptedFromTheContestPanel()
+		{
+			string state = "{\"contest\":{\"id\":\"c2\",\"name\":\"Kiss marathon\",\"finish_time\":1893456000,\"rewards\":[]},\"users\":[],"
+				+ "\"rewards\":[{\"contest_id\":\"c1\",\"contest_code\":\"c1\",\"rewards\":{\"place\":1,\"products\":[{\"product\":1,\"count\":500}]}}]}";
+			using (var game = GameAnswering("api/contest/get_state", state))
+			{
+				StartToTheLobby(game);
+				Engine.Input("press ContestStatPanel.OnPressed");
+				game.WaitFor<ContestRewardsDialogView>();
+				Assert.Contains("1 place in the event \"Kiss marathon\"", Engine.Input("screen"));
+				Engine.Input("press ContestRewardsDialogView.OnGetRewardPressed");
+				Assert.True(Engine.RunUntil(() => Logged(game, "api/contest/accept_prize", "\"id\":\"c1\""), 5f));
+			}
+		}
+
+		[Fact]
+		public void ActionLeagueGivesARoleAndCountsThePoints()
+		{
+			string me = "{\"actions_state\":{\"role\":0,\"is_prepare\":true,\"timeout\":1893456000}}";
+			using (var game = GameAnswering("api/me/get", me))
+			{
+				StartToTheLobby(game);
+				Engine.RunFor(0.3f);
+				game.server.Push("actions.got_role", "{\"role\":1,\"user_id\":42}");
+				Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains("_roleText \"You have a new role: <b>Kisser</b>\""), 5f));
+				Engine.Input("click actionLeagueButton/_button");
+				game.WaitFor<ActionLeaguesScreenView>();
+				Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains("_contestNameText \"You're in the action league\""), 5f));
+
+				game.server.Push("action_contest.points", "{\"contest_points\":7,\"userId\":42}");
+				Engine.RunFor(0.3f);
+				Engine.Input("click ActionLeaguesScreenView/_backButton");
+				game.WaitFor<LobbyScreenView>();
+				Engine.Input("press ProfilePanel.OnProfilePressed");
+				game.WaitFor<Kiss.UI.PlayerProfile.ProfileScreenView>();
+				Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains("_pointsCountText \"7\""), 5f));
+			}
+		}
+
+		private static int Stickers(int stickerId)
+		{
+			var sticker = PlayerStats.readOnly.albums.collections[0].stickers.FirstOrDefault(x => x.stickerId == stickerId);
+			return sticker == null ? 0 : sticker.count;
+		}
+
+		[Fact]
+		public void ReceivedStickersAreCountedIntoCompleteCollectionsAndUnknownOnesAreIgnored()
+		{
+			using (var game = new Game())
+			{
+				StartToTheLobby(game);
+				Assert.True(Engine.RunUntil(() => PlayerStats.readOnly.albums.collections != null, 5f));
+				game.server.Push("sticker_received", "{\"user_id\":42,\"sticker_id\":12}");
+				game.server.Push("sticker_received", "{\"user_id\":42,\"sticker_id\":99}");
+				game.server.Push("sticker_collection_completed", "{\"user_id\":42,\"collection_id\":1}");
+				Assert.True(Engine.RunUntil(() => PlayerStats.readOnly.albums.collectedCollections == 1, 5f));
+				Assert.Equal(new[] { 2, 1, 0 }, new[] { Stickers(11), Stickers(12), Stickers(99) });
+
+				game.server.Push("sticker_received", "{\"user_id\":42,\"sticker_id\":12}");
+				game.server.Push("sticker_collection_completed", "{\"user_id\":42,\"collection_id\":1}");
+				Assert.True(Engine.RunUntil(() => PlayerStats.readOnly.albums.collectedCollections == 2, 5f));
+			}
+		}
+
+		[Fact]
+		public void FailedExchangeGivesTheStickersBack()
+		{
+			using (var game = GameAnswering("api/sticker/exchange.error", "{\"error\":\"busy\"}"))
+			{
+				StartToTheLobby(game);
+				Engine.Input("press LobbyScreenView.OnAlbumsButtonPressed");
+				game.WaitFor<AlbumScreenView>();
+				Assert.True(Engine.RunUntil(() => game.server.log.Count(l => l.Contains(" api/sticker/get")) == 2, 5f));
+				Engine.RunFor(0.3f);
+				game.server.Push("sticker_received", "{\"user_id\":42,\"sticker_id\":12}");
+				Assert.True(Engine.RunUntil(() => Line(Engine.Input("screen")).Contains("_exchangeBtn [button]"), 5f));
+
+				Engine.Input("press AlbumStickersLine.OnExchangePressed");
+				Assert.True(Engine.RunUntil(() => Logged(game, "api/sticker/exchange"), 5f));
+				Engine.RunFor(0.5f);
+				Assert.Equal(new[] { 2, 1 }, new[] { Stickers(11), Stickers(12) });
+				Assert.Contains("_exchangeBtn [button]", Line(Engine.Input("screen")));
+			}
+		}
+
+		[Fact]
+		public void ContestPlacesAboveTheLimitTakeTheRewardsOfTheirRank()
+		{
+			string state = "{\"users\":["
+				+ "{\"place\":1,\"user\":{\"userId\":43,\"firstName\":\"Anna\",\"contest_points\":50}},"
+				+ "{\"place\":2,\"user\":{\"userId\":44,\"firstName\":\"Boris\",\"contest_points\":40}},"
+				+ "{\"place\":3,\"user\":{\"userId\":42,\"firstName\":\"Local User\",\"contest_points\":5}},"
+				+ "{\"place\":4,\"user\":{\"userId\":45,\"firstName\":\"Vera\",\"contest_points\":30}}],"
+				+ "\"contest\":{\"id\":\"c1\",\"name\":\"Kiss marathon\",\"limit\":10,\"finish_time\":1893456000,\"rewards\":["
+				+ "{\"place\":1,\"products\":[{\"product\":1,\"count\":500}]},{\"place\":2,\"products\":[{\"product\":1,\"count\":300}]}]}}";
+			using (var game = GameAnswering("api/contest/get_state", state))
+			{
+				StartToTheLobby(game);
+				Engine.Input("press ContestStatPanel.OnPressed");
+				game.WaitFor<ContestScreenView>();
+				Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains("_nameText \"Vera\""), 5f));
+
+				string[] groups = Engine.Input("screen").Split("ContestSubgroupWidget(Clone)").Skip(1).ToArray();
+				Assert.Equal(3, groups.Length);
+				Assert.Contains("_count \"500\"", groups[0]);
+				Assert.Contains("_nameText \"Anna\"", groups[0]);
+				Assert.Contains("_count \"300\"", groups[1]);
+				Assert.Contains("_nameText \"Boris\"", groups[1]);
+				Assert.Contains("_nameText \"Local User\"", groups[2]);
+				Assert.Contains("_nameText \"Vera\"", groups[2]);
+				Assert.DoesNotContain("_count", groups[2].Split("_nameText")[0]);
+			}
+		}
+
+		[Fact]
+		public void LeagueRewardTextFollowsThePlaceAndThePassingScore()
+		{
+			using (var game = new Game())
+			{
+				StartToTheLobby(game);
+				string[] rewards =
+				{
+					"{\"prevLeagueId\":1,\"lastPlace\":1,\"prizes\":{\"products\":[{\"product\":1,\"count\":300}]}}",
+					"{\"prevLeagueId\":2,\"lastPlace\":7,\"prizes\":{},\"users\":[{\"score\":20,\"profile\":{\"userId\":42}}]}",
+					"{\"prevLeagueId\":2,\"lastPlace\":9,\"prizes\":{},\"users\":[{\"score\":4,\"profile\":{\"userId\":42}}]}"
+				};
+				string[] texts = { "You get reward for 1 place in Bronze league", "You took an honorable 7 place in Silver", "did not score a passing score :heart:10" };
+				for (int i = 0; i < rewards.Length; i++)
+				{
+					game.server.Push("league.reward", "{\"league_data\":{\"leagueId\":1,\"status\":2,\"rewards\":[" + rewards[i] + "]}}");
+					Engine.RunFor(0.3f);
+					Engine.Input("press LeagueStatPanelWithSuperVip.OnPressed");
+					game.WaitFor<LeagueRewardDialogView>();
+					Assert.Contains(texts[i], Engine.Input("screen"));
+					Engine.Input("press LeagueRewardDialogView.OnGetRewardPressed");
+					Assert.True(Engine.RunUntil(() => !Game.Shows<LeagueRewardDialogView>(), 10f));
+				}
+			}
+		}
+
+		[Fact]
+		public void ActionLeagueStageEndsWithItsTimerAndTakesTheRoleBack()
+		{
+			using (var game = GameAnswering("api/me/get", "{\"actions_state\":{\"role\":1,\"is_prepare\":false,\"event\":\"a1\",\"timeout\":1893456000}}"))
+			{
+				StartToTheLobby(game);
+				long finish = DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 3;
+				Answer(game, "api/contest/get_action_state", "{\"contest\":{\"id\":\"a1\",\"limit\":5,\"finish_time\":" + finish + ",\"rewards\":[]}}");
+				Engine.Input("click actionLeagueButton/_button");
+				game.WaitFor<ActionLeaguesScreenView>();
+				Assert.True(Engine.RunUntil(() => Regex.IsMatch(Engine.Input("screen"), "_contestTimer \"[1-3]s\\.\""), 5f));
+				Assert.Equal(1, PlayerStats.readOnly.profile.actionState.roleIdInActionLeague);
+
+				Assert.True(Engine.RunUntil(() => PlayerStats.readOnly.profile.actionState.roleIdInActionLeague == 0, 6f));
+				Assert.Equal(0ul, PlayerStats.readOnly.profile.actionState.timeoutOfActionLeague);
+				Assert.Equal(string.Empty, PlayerStats.readOnly.profile.actionState.actionEventName);
+			}
+		}
+	}
+}

@@ -1,0 +1,341 @@
+using System.Collections;
+using System.Linq;
+using System.Reflection;
+using Kiss.Network;
+using Kiss.Room;
+using Kiss.UI;
+using Kiss.UI.Dialogs;
+using Kiss.UI.Room;
+using UnityStandIn;
+using Xunit;
+
+namespace Kiss.Tests
+{
+	public class RoomJobsTests
+	{
+		private const string _roundStarted = "{\"roomId\":1,\"roundId\":\"r1\",\"fromUserId\":7,\"userIds\":[7,42]}";
+		private const string _spinnedToMe = "{\"roomId\":1,\"roundId\":\"r1\",\"fromUserId\":7,\"toUserId\":42}";
+
+		private static bool Sent(Game game, string request)
+		{
+			return game.server.log.Any(l => l.StartsWith("HTTP") && l.Split(' ')[2].StartsWith(request));
+		}
+
+		private static void EnterRoom(Game game)
+		{
+			game.Start();
+			game.WaitFor<LobbyScreenView>();
+			Engine.Input("press LobbyScreenView.OnPlayButtonPressed");
+			Assert.True(Engine.RunUntil(() => Sent(game, "api/room/search"), 10));
+			game.server.Push("room.changed", "{\"roomId\":1}");
+			game.WaitFor<RoomScreenView>();
+			Assert.True(Engine.RunUntil(() => RoomState.readOnly.isRoomReady, 10));
+			Engine.RunFor(1.5f);
+		}
+
+		[Fact]
+		public void TheLobbyShowsMyStatus()
+		{
+			using (var game = new Game())
+			{
+				game.Start();
+				game.WaitFor<LobbyScreenView>();
+				Engine.RunFor(1f);
+
+				string screen = Engine.Input("screen");
+				Assert.Contains("_nameText \"Local User\"", screen);
+				Assert.Contains("_coinsPanel\n      _valueText \"1500\"", screen);
+				Assert.Contains("_kissesStatsPanel [button]\n      _icon\n      _countText \"10\"", screen);
+				Assert.Contains("ContestLobbyWidget(Clone)", screen);
+				Assert.Contains("_titleText \"Kiss marathon\"", screen);
+				Assert.Contains("_title \"Stickers booster\"", screen);
+			}
+		}
+
+		[Fact]
+		public void PlayEntersARoomWithItsPlayers()
+		{
+			using (var game = new Game())
+			{
+				EnterRoom(game);
+				Engine.Input("press PlayerSlot.OnPressed");
+
+				Assert.Contains("\"Anna\"", Engine.Input("screen"));
+				Assert.True(Sent(game, "api/tutorial/get"));
+				Assert.True(Sent(game, "api/room/get"));
+				Assert.True(Sent(game, "api/chat/list?&roomId=1"));
+			}
+		}
+
+		[Fact]
+		public void PlayARoundAndAnswerTheKiss()
+		{
+			using (var game = new Game())
+			{
+				EnterRoom(game);
+				game.server.Push("room.started", _roundStarted);
+				game.server.Push("room.spinned", _spinnedToMe);
+				Engine.RunFor(1.5f);
+				Assert.Contains("\"Wanna kiss?\"", Engine.Input("screen"));
+
+				Engine.Input("press AnswerButtons.OnYesPressed");
+				Assert.True(Engine.RunUntil(() => Sent(game, "api/room/answer?&answer=1"), 5));
+				game.server.Push("room.answered", "{\"roomId\":1,\"roundId\":\"r1\",\"answer\":1,\"fromUserId\":7,\"toUserId\":42,\"senderId\":7,\"receiverId\":42}");
+				game.server.Push("room.league_points", "{\"roomId\":1,\"points\":5,\"tour_points\":5,\"userId\":42}");
+				Engine.RunFor(0.5f);
+				Assert.Equal(PlayerAnswer.Yes, RoomState.readOnly.spinningPlayer.answer);
+				Assert.Contains("_valueText \"5\"", Engine.Input("screen"));
+			}
+		}
+
+		[Fact]
+		public void BuyAHigherChanceUntilTheCoinsAreShort()
+		{
+			using (var game = new Game())
+			{
+				EnterRoom(game);
+				game.server.Push("room.started", _roundStarted);
+				Engine.RunFor(0.3f);
+				Engine.Input("press IncreaseChanceButton.OnButtonPressed");
+				Assert.True(Engine.RunUntil(() => Sent(game, "api/room/incrementChance"), 5));
+				Engine.RunFor(0.3f);
+				Assert.Contains("_amountCaption \"2000\"", Engine.Input("screen"));
+
+				Engine.Input("press IncreaseChanceButton.OnButtonPressed");
+				game.WaitFor<NotEnoughMoneyDialogView>();
+				Assert.Contains("\"You are short of 500 Coins\"", Engine.Input("screen"));
+				Assert.Single(game.server.log, l => l.Contains("api/room/incrementChance"));
+			}
+		}
+
+		[Fact]
+		public void ChangeTableGoInternationalAndLeave()
+		{
+			using (var game = new Game())
+			{
+				EnterRoom(game);
+				Engine.Input("press RoomScreenView.OnShowExitDropdownPressed");
+				Engine.Input("press ChangeRoomDropdown.OnRandomRoomPressed");
+				Assert.True(Engine.RunUntil(() => Sent(game, "api/room/change?&is_foreign=false"), 5));
+				game.server.Push("room.changed", "{\"roomId\":1}");
+				Engine.RunFor(2f);
+
+				Engine.Input("press RoomScreenView.OnShowExitDropdownPressed");
+				Engine.Input("press ChangeRoomDropdown.OnInternationalRoomPressed");
+				Assert.True(Engine.RunUntil(() => Sent(game, "api/room/change?&is_foreign=true"), 5));
+				game.server.Push("room.changed", "{\"roomId\":1}");
+				Engine.RunFor(2f);
+
+				Engine.Input("press RoomScreenView.OnShowExitDropdownPressed");
+				Engine.Input("press ChangeRoomDropdown.OnExitRoomPressed");
+				game.WaitFor<LobbyScreenView>();
+				Assert.True(Sent(game, "api/room/exit?&exit_now=true"));
+				Assert.Equal(3, game.server.log.Count(l => l.StartsWith("HTTP GET api/room/get")));
+			}
+		}
+
+		[Fact]
+		public void JoinAFriendsTableAndLeaveTheQueue()
+		{
+			using (var game = new Game())
+			{
+				EnterRoom(game);
+				Engine.Input("press RoomScreenView.OnShowExitDropdownPressed");
+				Engine.Input("press ChangeRoomDropdown.OnJoinFriendPressed");
+				game.WaitFor<JoinFriendDialogView>();
+				Assert.Contains("\"Boris, 30\"", Engine.Input("screen"));
+
+				Engine.Input("click Content/_profileButtonPrefab(Clone)/_playerButton");
+				game.WaitFor<MessageDialogView>();
+				Assert.Contains("HTTP POST api/room/sit_down_to_friend {\"friend_id\":44", game.server.log.Last(l => l.Contains("sit_down_to_friend")));
+				string screen = Engine.Input("screen");
+				Assert.Contains("\"You are in the queue\"", screen);
+				Assert.Contains("_friendName \"Boris\"", screen);
+
+				Engine.Input("press ChangeRoomDropdown.OnLeaveQueuePressed");
+				Assert.True(Engine.RunUntil(() => Sent(game, "api/room/remove_from_queue"), 5));
+				Engine.RunFor(0.3f);
+				Engine.Input("press RoomScreenView.OnShowExitDropdownPressed");
+				Assert.DoesNotContain("_joinQuedeBlock", Engine.Input("screen"));
+			}
+		}
+
+		[Fact]
+		public void KickAPlayerAndBuyProtectionFromAKick()
+		{
+			using (var game = new Game())
+			{
+				EnterRoom(game);
+				Engine.Input("press PlayerSlot.OnPressed");
+				Engine.Input("click _kickButton");
+				Assert.True(Engine.RunUntil(() => Sent(game, "api/kick/kick?&receiverId=7"), 5));
+
+				game.server.Push("kick.kicked", "{\"roomId\":1,\"senderId\":7,\"receiverId\":42}");
+				game.WaitFor<YouKickedDialogView>();
+				string screen = Engine.Input("screen");
+				Assert.Contains("\"Anna kicked you\"", screen);
+				Assert.Contains("_saveCostText \"100\"", screen);
+				Engine.Input("press YouKickedDialogView.OnSavePressed");
+				Assert.True(Engine.RunUntil(() => Sent(game, "api/kick/save?&receiverId=42"), 5));
+			}
+		}
+
+		[Fact]
+		public void ChatSendReceiveAndTranslate()
+		{
+			using (var game = new Game())
+			{
+				EnterRoom(game);
+				Engine.Input("type _textInput ");
+				Engine.Input("type _textInput Hi all");
+				Assert.True(Engine.RunUntil(() => Sent(game, "api/chat/send"), 5));
+				Assert.Contains("HTTP POST api/chat/send {\"message\":\"Hi all\",\"receivers\":[]}", game.server.log);
+				Assert.Single(game.server.log, l => l.Contains("api/chat/send"));
+
+				game.server.Push("chat.new", "{\"roomId\":1,\"chatMessage\":{\"text\":\"Privet\",\"receivers\":[],\"lang\":\"ru\",\"user\":{\"userId\":7,\"firstName\":\"Anna\"}}}");
+				Engine.RunFor(0.5f);
+				string screen = Engine.Input("screen");
+				Assert.Contains("_text \"Hi all\"", screen);
+				Assert.Contains("Anna: </color><color=#1c1c1c>Privet</color>", screen);
+
+				Engine.Input("click ChatMessageView(Clone)/_msgButton");
+				Engine.Input("press RoomChatView.OnTranslateButtonPressed");
+				Assert.True(Engine.RunUntil(() => Sent(game, "api/translator/translate"), 5));
+				Engine.RunFor(0.5f);
+				Assert.Contains("_translatedText \"<color=#1c1c1c>Hello</color>\"", Engine.Input("screen"));
+			}
+		}
+
+		[Fact]
+		public void SendAQuickMessage()
+		{
+			using (var game = new Game())
+			{
+				EnterRoom(game);
+				Engine.Input("press PlayerSlot.OnPressed");
+				Assert.Contains("_quickText \"Hi, beauty!\"", Engine.Input("screen"));
+
+				Engine.Input("click _quickMessageWidgetPrefab(Clone)/_quickButton");
+				Assert.True(Engine.RunUntil(() => Sent(game, "api/quickMessages/send"), 5));
+				Assert.Contains("HTTP POST api/quickMessages/send {\"receiver_id\":7,\"msg_id\":\"hi\",\"placement\":\"room\"}", game.server.log);
+				Engine.RunFor(0.5f);
+				Assert.Contains("\"Sended: \"Hi, beauty!\"\"", Engine.Input("screen"));
+			}
+		}
+
+		[Fact]
+		public void PaidRoomRequestsThatFailGiveTheCoinsBack()
+		{
+			using (var game = new Game())
+			{
+				EnterRoom(game);
+				game.server.Push("room.started", _roundStarted);
+				Engine.RunFor(0.3f);
+				game.server.Stop();
+				game.server = null;
+
+				Engine.Input("press IncreaseChanceButton.OnButtonPressed");
+				Assert.Contains("_valueText \"1400\"", Engine.Input("screen"));
+				Assert.True(Engine.RunUntil(() => Stats.PlayerStats.readOnly.money == 1500, 10));
+
+				Engine.Input("press PlayerSlot.OnPressed");
+				Engine.Input("click _kickButton");
+				Assert.Contains("_valueText \"1450\"", Engine.Input("screen"));
+				Assert.True(Engine.RunUntil(() => Stats.PlayerStats.readOnly.money == 1500, 10));
+				Assert.Contains("_valueText \"1500\"", Engine.Input("screen"));
+			}
+		}
+
+		[Fact]
+		public void RoomStateFollowsTheRoundAndIgnoresStrangersAndOtherRooms()
+		{
+			using (var game = new Game())
+			{
+				EnterRoom(game);
+				RoomStateReadOnly room = RoomState.readOnly;
+				game.server.Push("room.started", _roundStarted);
+				Assert.True(Engine.RunUntil(() => room.spinningPlayer != null, 5));
+				Assert.Equal(7UL, room.spinningPlayer.profile.userId);
+				Assert.Null(room.spinnedToPlayer);
+
+				game.server.Push("room.spinned", _spinnedToMe);
+				Assert.True(Engine.RunUntil(() => room.spinnedToPlayer != null, 5));
+				Assert.Equal(42UL, room.spinnedToPlayer.profile.userId);
+
+				game.server.Push("room.answered", "{\"roomId\":1,\"roundId\":\"r1\",\"answer\":1,\"fromUserId\":7,\"toUserId\":42,\"senderId\":99,\"receiverId\":42}");
+				game.server.Push("room.answered", "{\"roomId\":1,\"roundId\":\"r1\",\"answer\":2,\"fromUserId\":7,\"toUserId\":42,\"senderId\":42,\"receiverId\":7}");
+				Assert.True(Engine.RunUntil(() => room.spinnedToPlayer.answer != PlayerAnswer.Nothing, 5));
+				Assert.Equal(PlayerAnswer.No, room.spinnedToPlayer.answer);
+				Assert.Equal(PlayerAnswer.Nothing, room.spinningPlayer.answer);
+
+				game.server.Push("room.userExit", "{\"roomId\":2,\"userId\":7}");
+				game.server.Push("room.userEnter", "{\"roomId\":1,\"position\":12,\"user\":{\"userId\":9,\"firstName\":\"Vera\"}}");
+				game.server.Push("room.userEnter", "{\"roomId\":1,\"position\":3,\"user\":{\"userId\":8,\"firstName\":\"Olga\"}}");
+				game.server.Push("room.userExit", "{\"roomId\":1,\"userId\":7}");
+				Assert.True(Engine.RunUntil(() => room.players[0] == null, 5));
+				Assert.Equal(8UL, room.players[3].profile.userId);
+				Assert.Equal(12, room.players.Count);
+				Assert.DoesNotContain(room.players, p => p != null && p.profile != null && p.profile.userId == 9);
+			}
+		}
+
+		[Fact]
+		public void AGiftToSeveralPlayersGoesInOneRequestAndCostsForEach()
+		{
+			using (var game = new Game())
+			{
+				EnterRoom(game);
+				var gifts = ((global::Kiss.Game)typeof(GameInitializer).GetField("_game", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game.root.GetComponent<GameInitializer>())).giftsController;
+				var receivers = RoomState.readOnly.players.Take(2).Select(p => RoomState.instance.FindUserPlayer(p.profile.userId).profile).ToList();
+
+				Assert.False(gifts.TrySendGift(receivers, 7, 100, false, out uint required));
+				Assert.Equal(2000u, required);
+				Assert.True(gifts.TrySendGift(receivers, 7, 2, false, out required));
+				Assert.Equal(40u, required);
+				Assert.Equal(1460UL, Stats.PlayerStats.readOnly.money);
+				Assert.True(Engine.RunUntil(() => Sent(game, "api/gift/send"), 5));
+				string request = game.server.log.Single(l => l.Contains("api/gift/send"));
+				Assert.Contains("{\"receiverId\":7,\"gifts\":[{\"goods\":null,\"count\":2,\"giftId\":7,", request);
+				Assert.Contains("{\"receiverId\":42,\"gifts\":[{\"goods\":null,\"count\":2,\"giftId\":7,", request);
+			}
+		}
+
+		[Fact]
+		public void AnswerTheNoviceOfflineKiss()
+		{
+			using (var game = new Game())
+			{
+				EnterRoom(game);
+				game.server.Push("offline_room_kiss.received", "{\"timeout\":10,\"profile\":{\"userId\":7,\"firstName\":\"Anna\",\"sex\":2,\"age\":24}}");
+				game.WaitFor<OfflineKissDialogView>();
+				Assert.Contains("OfflineKissDlg(Clone)", Engine.Input("screen"));
+
+				Engine.Input("press OfflineKissDialogView.OnYesClick");
+				Assert.True(Engine.RunUntil(() => Sent(game, "api/room/novice_offline_answer?&answer=1&userId=7"), 5));
+				game.server.Push("offline_room_kiss.answered", "{\"answer\":1}");
+				Assert.True(Engine.RunUntil(() => !Game.Shows<OfflineKissDialogView>(), 10));
+			}
+		}
+
+		[Fact]
+		public void KingOfTheRoomWinAndCollectThePrize()
+		{
+			using (var game = new Game())
+			{
+				EnterRoom(game);
+				game.server.Push("king_room_state", "{\"players\":[{\"user_id\":42,\"points\":5}],\"time_left\":60,\"king\":42,\"now\":1,\"round_id\":1,\"max_prize\":100}");
+				game.WaitFor<KingOfTheRoomCompetitionStartedDialogView>();
+				Assert.Contains("_text \"The competition has begun\"", Engine.Input("screen"));
+				Assert.Contains("_kingScoresText \"5\"", Engine.Input("screen"));
+
+				game.server.Push("king_room_finish", "{\"winner\":{\"userId\":42,\"firstName\":\"Local User\"},\"reward\":100,\"last_round\":true,\"now\":2,\"round_id\":1}");
+				Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains("_rewardAmount \"100\""), 15));
+				Assert.Contains("_text \"Local User became the king of the room. REWARD 100:heart:\"", Engine.Input("screen"));
+
+				Engine.Input("press KingOfTheRoomRoundWinDialogView.OnCollectRewardButtonPressed");
+				Assert.True(Engine.RunUntil(() => Sent(game, "api/offers/king_of_room_reward"), 5));
+				Assert.True(Engine.RunUntil(() => !Game.Shows<KingOfTheRoomRoundWinDialogView>(), 10));
+			}
+		}
+	}
+}

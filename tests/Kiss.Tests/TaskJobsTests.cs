@@ -1,0 +1,343 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using GameServerStandIn;
+using Kiss.UI;
+using Kiss.UI.Dialogs;
+using UnityEngine;
+using UnityStandIn;
+using Xunit;
+
+namespace Kiss.Tests
+{
+	public class TaskJobsTests
+	{
+		private static void Logged(Game game, string start)
+		{
+			string request = string.Join(" ", start.Split(' ').Take(3)).Split('?')[0];
+			Assert.True(Engine.RunUntil(() => game.server.log.Any(l => l.StartsWith(start)), 10f),
+				start + " was not sent; sent: " + string.Join("; ", game.server.log.Where(l => l.StartsWith(request))));
+		}
+
+		private static void Shown(string text)
+		{
+			Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains(text), 10f), text + " was not shown");
+		}
+
+		private static Game WithOptions(string name, string json)
+		{
+			var game = new Game(startServer: false);
+			string source = Path.Combine(AppContext.BaseDirectory, "data");
+			string folder = Path.Combine(Path.GetTempPath(), "kiss-task-jobs-" + Guid.NewGuid().ToString("N"));
+			foreach (string file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
+			{
+				string target = Path.Combine(folder, Path.GetRelativePath(source, file));
+				Directory.CreateDirectory(Path.GetDirectoryName(target));
+				File.Copy(file, target);
+			}
+			string optionsFile = Path.Combine(folder, "api", "SmartOptions", "get.json");
+			JsonNode options = JsonNode.Parse(File.ReadAllText(optionsFile));
+			JsonNode value = JsonNode.Parse(json);
+			if (options[name] is JsonArray list && value is JsonArray added)
+			{
+				foreach (JsonNode item in added.ToArray())
+				{
+					added.Remove(item);
+					list.Add(item);
+				}
+			}
+			else
+			{
+				options[name] = value;
+			}
+			File.WriteAllText(optionsFile, options.ToJsonString());
+			game.server = Server.Start(game.url, folder);
+			return game;
+		}
+
+		private const string _dailyQuests = "[{\"type\":\"daily_quests\",\"enabled\":true,\"parameters\":{\"finish_time\":4102444800,\"available_daily_tasks\":1,"
+			+ "\"super_prize\":{\"products\":[{\"id\":\"Coins\",\"count\":100}]},\"tasks_data\":[{\"id\":1,\"enabled\":true,\"total_stages\":2,\"completed_stages\":1,"
+			+ "\"title\":\"Kiss twice\",\"description\":\"Kiss 2 players\",\"prize\":{\"products\":[{\"id\":\"Coins\",\"count\":30}]}}]}}]";
+
+		[Fact]
+		public void DailyTaskIsCompletedItsRewardAndTheSuperPrizeCollected()
+		{
+			using (var game = WithOptions("modules", _dailyQuests))
+			{
+				game.Start();
+				game.WaitFor<LobbyScreenView>();
+				Engine.Input("press LobbyScreenView.OnTaskButtonPressed");
+				Shown("_progressText \"1/2\"");
+				Engine.Input("press DailyTasksListDialogView.Hide");
+
+				game.server.Push("dailytasks.progress", "{\"id\":1,\"completed_stages\":2}");
+				Assert.True(Engine.RunUntil(() => Game.Shows<DailyTasksListDialogView>(), 10f));
+				Engine.Input("press DailyTaskWidget.OnTakeRewardClick");
+				Logged(game, "HTTP POST api/dailytasks/accept_reward {\"id\":1");
+				Shown("_valueText \"1530\"");
+
+				game.server.Push("dailytasks.switch", "{\"config_short\":{\"finish_time\":4102444800,\"available_daily_tasks\":1,"
+					+ "\"tasks_data\":[{\"id\":1,\"enabled\":true,\"reward_collected\":true,\"total_stages\":2,\"completed_stages\":2}]}}");
+				Shown("_progressText \"1/1\"");
+				Engine.Input("press DailyTaskPanel.OnTakeSuperRewardPressed");
+				Logged(game, "HTTP POST api/dailytasks/accept_super_reward");
+				Shown("_valueText \"1630\"");
+			}
+		}
+
+		[Fact]
+		public void UserTaskIsFinishedRewardedAndTheNextSkippedWithItsGiftsShown()
+		{
+			using (var game = new Game())
+			{
+				game.Start();
+				game.WaitFor<LobbyScreenView>();
+				game.server.Push("tasks.progress", "{\"taskId\":1,\"isFinished\":true,\"subtasks\":[{\"paramId\":\"kiss\",\"count\":3,\"total\":3}]}");
+				Shown("_taskTitleText \"«Kiss 3 players»\"");
+
+				Engine.Input("press TaskFinishedDialogView.OnTakeRewardButtonPressed");
+				Logged(game, "HTTP GET api/tasks/finish?&taskId=1");
+				Engine.RunFor(2f);
+				Engine.Input("press LobbyScreenView.OnTaskButtonPressed");
+				Shown("_titleText \"Send 2 gifts\"");
+				Engine.Input("press SubtaskWidget.OnHelpButtonPressed");
+				Shown("GiftItemsRow(Clone)");
+
+				Engine.Input("press UserTaskWidget.OnCloseButtonPressed");
+				Engine.Input("click _yesButton");
+				Logged(game, "HTTP POST api/tasks/skip_task {\"taskId\":2}");
+				Assert.True(Engine.RunUntil(() => !Engine.Input("screen").Contains("Send 2 gifts"), 5f));
+			}
+		}
+
+		[Fact]
+		public void SupportTicketIsRefusedWithEmptyFieldsAndSentWhenFilled()
+		{
+			using (var game = new Game())
+			{
+				game.Start();
+				game.WaitFor<LobbyScreenView>();
+				Engine.Input("press ProfilePanel.OnSettingsButtonPressed");
+				game.WaitFor<Kiss.UI.PlayerProfileSettings.ProfileSettingsScreenView>();
+				Engine.Input("press ProfileSettingsScreenView.OnFeedbackButtonPressed");
+				game.WaitFor<Kiss.UI.Support.FeedbackScreenView>();
+
+				Engine.Input("press FeedbackScreenView.OnSendButtonPressed");
+				Shown("_errorText \"Please fill in all fields before sending\"");
+				Assert.DoesNotContain(game.server.log, l => l.Contains("api/support/createTicket"));
+
+				Engine.Input("type _dropdownSubject Payments");
+				Engine.Input("type _fieldEmail local@example.com");
+				Engine.Input("type _fieldComments Coins did not arrive");
+				Engine.Input("press FeedbackScreenView.OnSendButtonPressed");
+				Logged(game, "HTTP POST api/support/createTicket {\"subjectId\":1,\"name\":\"Local User\",\"email\":\"local@example.com\",\"comment\":\"Coins did not arrive\"");
+				Shown("_errorText \"Thank you! Your message has been sent.\"");
+			}
+		}
+
+		[Fact]
+		public void RefusedKissBringsTheRatingDialogAndALowRatingSendsAReview()
+		{
+			using (var game = new Game())
+			{
+				game.Start();
+				game.WaitFor<LobbyScreenView>();
+				Engine.Input("press LobbyScreenView.OnPlayButtonPressed");
+				Logged(game, "HTTP GET api/room/search");
+				game.server.Push("room.changed", "{\"roomId\":1}");
+				game.WaitFor<Kiss.UI.Room.RoomScreenView>();
+				Assert.True(Engine.RunUntil(() => Kiss.Room.RoomState.readOnly.isRoomReady, 10f));
+				game.server.Push("room.started", "{\"roomId\":1,\"roundId\":\"r1\",\"fromUserId\":42,\"userIds\":[7,42]}");
+				game.server.Push("room.spinned", "{\"roomId\":1,\"roundId\":\"r1\",\"fromUserId\":42,\"toUserId\":7}");
+				game.server.Push("room.answered", "{\"roomId\":1,\"roundId\":\"r1\",\"answer\":2,\"fromUserId\":42,\"toUserId\":7,\"senderId\":7,\"receiverId\":42}");
+				game.WaitFor<RateUsDialogView>(10f);
+
+				Engine.Input("press RateUsDialogView.OnRatePressed 3");
+				Engine.Input("press RateUsDialogView.OnGiveReviewPressed");
+				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<SendReviewDialogView>()?.model.isVisible == true, 5f));
+				Engine.Input("type _inputField Too few players");
+				Engine.Input("press SendReviewDialogView.OnSendPressed");
+				Logged(game, "HTTP POST api/support/sendFeedback {\"rating\":3,\"message\":\"Too few players\"");
+				game.WaitFor<ThanksForReviewDialogView>();
+			}
+		}
+
+		[Fact]
+		public void TermsPolicyAndRulesPagesOpenFromTheirButtons()
+		{
+			using (var game = new Game())
+			{
+				var opened = new List<string>();
+				Application.logMessageReceived += (message, stack, type) => opened.Add(message);
+				game.Start();
+				game.WaitFor<LobbyScreenView>();
+				Engine.Input("press LobbyScreenView.OnVipButtonPressed");
+				game.WaitFor<Kiss.UI.Vip.VipScreenView>();
+				Engine.Input("press VipScreenView.OnTermsButtonPressed");
+				Engine.Input("press VipScreenView.OnPolicyButtonPressed");
+				Assert.Contains("OpenURL http://legal-pages.example/agreement/en", opened);
+				Assert.Contains("OpenURL http://legal-pages.example/privacy/en", opened);
+
+				Engine.Input("press VipScreenView.OnBackButtonPressed");
+				game.WaitFor<LobbyScreenView>();
+				Engine.Input("press LobbyScreenView.OnTaskButtonPressed");
+				game.WaitFor<TasksListDialogView>();
+				Engine.Input("press UserTaskWidget.OnLeagueRulesButtonPressed");
+				Assert.Contains("UniWebView: load http://content.example/leagues/rules?user=42", opened);
+				Assert.True(Game.Shows<WebPage>());
+			}
+		}
+
+		[Fact]
+		public void PushedMessageAndMentorNotificationsShowInTurnAndOpenTheChat()
+		{
+			using (var game = new Game())
+			{
+				game.Start();
+				game.WaitFor<LobbyScreenView>();
+				game.server.Push("messenger.receive_message", "{\"message\":{\"message\":{\"text\":\"Hi there\",\"time\":1},\"sender\":{\"userId\":7,\"firstName\":\"Mary\",\"sex\":2}}}");
+				game.server.Push("mentors.online_mentor", "{\"mentor\":{\"userId\":8,\"firstName\":\"Mentor Ann\",\"sex\":2}}");
+				Shown("\"Hi there\"");
+				Assert.DoesNotContain("Mentor Ann", Engine.Input("screen"));
+				Engine.Input("click _messageNotificationView/_closeButton");
+				Shown("_infoText \"Mentor Ann log in\"");
+				Engine.Input("click _writeButton");
+				game.WaitFor<Kiss.UI.UserDialogs.PersonalDialogScreenView>();
+				Shown("_name \"Mentor Ann\"");
+			}
+		}
+
+		[Fact]
+		public void PushTokenFromTheDeviceIsSentOnceConnected()
+		{
+			using (var game = new Game())
+			{
+				game.Start();
+				game.WaitFor<LobbyScreenView>();
+				Logged(game, "HTTP GET api/user/notificationToken?&token=standin-push-token");
+			}
+		}
+
+		[Fact]
+		public void ServerPopupShowsItsTextsAndActsAndTheKissLimitDialogFollowsTheNextScreen()
+		{
+			using (var game = new Game())
+			{
+				var opened = new List<string>();
+				Application.logMessageReceived += (message, stack, type) => opened.Add(message);
+				game.Start();
+				game.WaitFor<LobbyScreenView>();
+				game.server.Push("popup.simple-show", "{\"header_text\":\"New version\",\"body_text\":\"Update the game\",\"button_text\":\"Update\","
+					+ "\"header_image_template\":\"\",\"body_image_template\":\"\",\"type\":2,\"action\":1}");
+				Shown("descriptionText \"Update the game\"");
+				string screen = Engine.Input("screen");
+				Assert.Contains("titleText \"New version\"", screen);
+				Assert.DoesNotContain("exitBtn", screen);
+				Engine.Input("click actionBtn");
+				Assert.Contains(opened, l => l.StartsWith("OpenURL https://play.google.com/store/apps/details?id="));
+
+				game.server.Push("user.kissPointsLimit", "{}");
+				Engine.RunFor(1f);
+				Assert.False(Game.Shows<KissesLimitForLeagueDialogView>());
+				Engine.Input("press ProfilePanel.OnSettingsButtonPressed");
+				game.WaitFor<Kiss.UI.PlayerProfileSettings.ProfileSettingsScreenView>();
+				Engine.Input("press ProfileSettingsScreenView.OnBackButtonPressed");
+				game.WaitFor<KissesLimitForLeagueDialogView>();
+			}
+		}
+
+		[Fact]
+		public void StartupPromoOfTheOptionsIsShownSavedAndLeadsToItsScreen()
+		{
+			using (var game = WithOptions("popups", "[\"league\",\"league_stars\"]"))
+			{
+				game.Start();
+				game.WaitFor<LobbyScreenView>();
+				Logged(game, "HTTP POST api/popup/save_shown {\"popup\":\"league\"");
+				Assert.True(Game.Shows<LeaguePromoDialogView>());
+				Assert.False(Game.Shows<LeagueStarsPromoDialogView>());
+				Engine.Input("press LeaguePromoDialogView.OnShowLeaguePressed");
+				game.WaitFor<Kiss.UI.Leagues.LeaguesScreenView>();
+			}
+		}
+
+		[Fact]
+		public void ServerPickerConnectsToTheChosenServerAndConsoleCommandsReachTheGame()
+		{
+			Server staging = Server.Start("http://127.0.0.1:" + Loopback.FreePort());
+			try
+			{
+				using var game = new Game();
+				game.root = Kiss.Host.SceneBuilder.Build(game.url + "/");
+				var settings = game.root.GetComponent<Kiss.Network.BackendConnectionSettings>();
+				settings.selectServerOnStart = true;
+				settings.serversSettings.Add(new Kiss.Network.BackendConnectionSettings.ServerSettings { name = "Staging", serverUrl = staging.url + "/", socketUrl = "ws" + staging.url.Substring(4) + "/socket" });
+				game.root.SetActive(true);
+				Engine.RunFor(0.5f);
+				Assert.Contains("Label \"Product\"", Engine.Input("screen"));
+
+				Engine.Input("type serversDropdown Staging");
+				Engine.Input("press GameInitializer.OnServerSelected");
+				game.WaitFor<LobbyScreenView>();
+				Assert.Contains(staging.log, l => l.StartsWith("HTTP GET api/me/get"));
+				Assert.DoesNotContain(game.server.log, l => l.StartsWith("HTTP"));
+
+				Engine.Input("SendFakeSocketMessageSelf {\"method\":\"popup.simple-show\",\"data\":{\"header_text\":\"Console\",\"body_text\":\"Injected\",\"header_image_template\":\"\",\"body_image_template\":\"\"}}");
+				Shown("descriptionText \"Injected\"");
+			}
+			finally
+			{
+				staging.Stop();
+			}
+		}
+
+		private static T Parse<T>(string json)
+		{
+			return Newtonsoft.Json.JsonConvert.DeserializeObject<T>(json.Replace('\'', '"'));
+		}
+
+		[Fact]
+		public void UserTaskProgressFinishesOnlyItsTaskAndFinishOrSkipRemovesIt()
+		{
+			var tasks = new Kiss.Stats.Tasks { tasks = Parse<List<Kiss.Player.Task>>(
+				"[{'taskId':1,'title':'a','subtasks':[{'count':0,'total':3}],'prizes':[]},{'taskId':2,'title':'b','subtasks':[],'prizes':[]}]") };
+			int updates = 0;
+			Kiss.Player.Task finished = null;
+			tasks.onTasksUpdated += () => updates++;
+			tasks.onTaskFinished += task => finished = task;
+
+			tasks.UpdateTask(9, Parse<List<Kiss.Player.Subtask>>("[{'count':3,'total':3}]"), true);
+			Assert.Equal(0, updates);
+			tasks.UpdateTask(1, Parse<List<Kiss.Player.Subtask>>("[{'count':2,'total':3}]"), false);
+			Assert.Equal(1, updates);
+			Assert.Null(finished);
+			Assert.Equal(2u, tasks.tasks[0].subtasks[0].count);
+			tasks.UpdateTask(1, Parse<List<Kiss.Player.Subtask>>("[{'count':3,'total':3}]"), true);
+			Assert.Equal(1u, finished.taskId);
+			Assert.True(finished.isFinished);
+
+			tasks.FinishTask(1);
+			Assert.Equal(new uint[] { 2 }, tasks.tasks.Select(t => t.taskId));
+			tasks.SkipTask(2);
+			Assert.Empty(tasks.tasks);
+		}
+
+		[Fact]
+		public void DailyTaskIsInProgressUntilItsStagesAreDoneThenAsksToBeCollected()
+		{
+			int asked = 0;
+			Kiss.Basic.DailyTask Task(string json) => new Kiss.Basic.DailyTask(Parse<Kiss.Config.DailyTaskData>(json), null, null, () => asked++);
+
+			Assert.Equal(Kiss.Basic.DailyTaskStatus.inProgress, Task("{'id':1,'total_stages':2,'completed_stages':1}").dailyTaskData.dailyTaskStatus);
+			Assert.Equal(0, asked);
+			Assert.Equal(Kiss.Basic.DailyTaskStatus.tasksCompleted, Task("{'id':1,'total_stages':2,'completed_stages':2}").dailyTaskData.dailyTaskStatus);
+			Assert.Equal(1, asked);
+			Assert.Equal(Kiss.Basic.DailyTaskStatus.rewardCollected, Task("{'id':1,'total_stages':2,'completed_stages':2,'reward_collected':true}").dailyTaskData.dailyTaskStatus);
+			Assert.Equal(1, asked);
+			Assert.Equal(Kiss.Basic.DailyTaskStatus.tasksCompleted, Kiss.Basic.DailyTaskStatus.done);
+			Assert.Equal(Kiss.Basic.DailyTaskStatus.rewardCollected, Kiss.Basic.DailyTaskStatus.closed);
+		}
+	}
+}
