@@ -20,14 +20,8 @@ namespace Kiss.Tests
 		private static Game WithData(params string[] nameAndJson)
 		{
 			var game = new Game(startServer: false);
-			string source = Path.Combine(AppContext.BaseDirectory, "data");
 			string folder = Path.Combine(game.dataPath, "server");
-			foreach (string file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
-			{
-				string target = Path.Combine(folder, Path.GetRelativePath(source, file));
-				Directory.CreateDirectory(Path.GetDirectoryName(target));
-				File.Copy(file, target);
-			}
+			World.CopyServerData(folder);
 			for (int i = 0; i < nameAndJson.Length; i += 2)
 			{
 				string target = Path.Combine(folder, nameAndJson[i] + ".json");

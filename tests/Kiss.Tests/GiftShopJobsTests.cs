@@ -31,14 +31,7 @@ namespace Kiss.Tests
 
 		private static void EnterRoomAndSelectAPlayer(Game game)
 		{
-			game.Start();
-			game.WaitFor<LobbyScreenView>();
-			Engine.Input("press LobbyScreenView.OnPlayButtonPressed");
-			Assert.True(Engine.RunUntil(() => Sent(game, "api/room/search"), 10));
-			game.server.Push("room.changed", "{\"roomId\":1}");
-			game.WaitFor<RoomScreenView>();
-			Assert.True(Engine.RunUntil(() => RoomState.readOnly.isRoomReady, 10));
-			Engine.RunFor(1.5f);
+			RoomJobsTests.EnterRoom(game);
 			Engine.Input("press PlayerSlot.OnPressed");
 		}
 

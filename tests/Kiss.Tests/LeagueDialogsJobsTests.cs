@@ -17,14 +17,8 @@ namespace Kiss.Tests
 		private static Game GameAnswering(params string[] requestsAndAnswers)
 		{
 			var game = new Game(startServer: false);
-			string source = Path.Combine(AppContext.BaseDirectory, "data");
 			string data = Path.Combine(game.dataPath, "server-data");
-			foreach (string file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
-			{
-				string copy = Path.Combine(data, Path.GetRelativePath(source, file));
-				Directory.CreateDirectory(Path.GetDirectoryName(copy));
-				File.Copy(file, copy);
-			}
+			World.CopyServerData(data);
 			for (int i = 0; i < requestsAndAnswers.Length; i += 2)
 			{
 				string answer = Path.Combine(data, requestsAndAnswers[i] + ".json");

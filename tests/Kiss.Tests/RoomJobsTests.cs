@@ -21,7 +21,7 @@ namespace Kiss.Tests
 			return game.server.log.Any(l => l.StartsWith("HTTP") && l.Split(' ')[2].StartsWith(request));
 		}
 
-		private static void EnterRoom(Game game)
+		internal static void EnterRoom(Game game)
 		{
 			game.Start();
 			game.WaitFor<LobbyScreenView>();

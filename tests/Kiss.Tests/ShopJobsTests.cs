@@ -59,14 +59,8 @@ namespace Kiss.Tests
 		private static Game StartInLobbyWithOwnData(out string data, int money = 1500, string options = null, Action beforeStart = null)
 		{
 			var game = new Game(startServer: false);
-			string source = Path.Combine(AppContext.BaseDirectory, "data");
 			data = Path.Combine(game.dataPath, "server");
-			foreach (string file in Directory.GetFiles(source, "*.json", SearchOption.AllDirectories))
-			{
-				string copy = Path.Combine(data, Path.GetRelativePath(source, file));
-				Directory.CreateDirectory(Path.GetDirectoryName(copy));
-				File.Copy(file, copy);
-			}
+			World.CopyServerData(data);
 			Edit(data, "status.json", "1500", money.ToString());
 			if (options != null)
 			{

@@ -56,13 +56,7 @@ namespace Kiss.Tests
 		{
 			var game = new Game(startServer: false);
 			string folder = Path.Combine(game.dataPath, "server");
-			string data = Path.Combine(AppContext.BaseDirectory, "data");
-			foreach (string file in Directory.GetFiles(data, "*.json", SearchOption.AllDirectories))
-			{
-				string copy = Path.Combine(folder, Path.GetRelativePath(data, file));
-				Directory.CreateDirectory(Path.GetDirectoryName(copy));
-				File.Copy(file, copy);
-			}
+			World.CopyServerData(folder);
 			foreach (var answer in answers)
 			{
 				File.WriteAllText(Path.Combine(folder, answer.request + ".json"), answer.json);

@@ -29,14 +29,8 @@ namespace Kiss.Tests
 		private static Game WithOptions(string name, string json)
 		{
 			var game = new Game(startServer: false);
-			string source = Path.Combine(AppContext.BaseDirectory, "data");
 			string folder = Path.Combine(Path.GetTempPath(), "kiss-task-jobs-" + Guid.NewGuid().ToString("N"));
-			foreach (string file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
-			{
-				string target = Path.Combine(folder, Path.GetRelativePath(source, file));
-				Directory.CreateDirectory(Path.GetDirectoryName(target));
-				File.Copy(file, target);
-			}
+			World.CopyServerData(folder);
 			string optionsFile = Path.Combine(folder, "api", "SmartOptions", "get.json");
 			JsonNode options = JsonNode.Parse(File.ReadAllText(optionsFile));
 			JsonNode value = JsonNode.Parse(json);

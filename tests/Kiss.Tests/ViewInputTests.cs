@@ -16,14 +16,8 @@ namespace Kiss.Tests
 	{
 		public static string Copy(params (string name, string json)[] patches)
 		{
-			string source = Path.Combine(AppContext.BaseDirectory, "data");
 			string target = Path.Combine(Path.GetTempPath(), "kiss-tests", Guid.NewGuid().ToString("N") + "-data");
-			foreach (string file in Directory.GetFiles(source, "*.json", SearchOption.AllDirectories))
-			{
-				string copy = Path.Combine(target, Path.GetRelativePath(source, file));
-				Directory.CreateDirectory(Path.GetDirectoryName(copy));
-				File.Copy(file, copy);
-			}
+			World.CopyServerData(target);
 			foreach (var (name, json) in patches)
 			{
 				Patch(target, name, json);

@@ -26,14 +26,8 @@ namespace Kiss.Tests
 		private static Game StartInLobbyWithOptions(string options, bool superVipPacks = false)
 		{
 			var game = new Game(startServer: false);
-			string source = Path.Combine(AppContext.BaseDirectory, "data");
 			string data = Path.Combine(game.dataPath, "server");
-			foreach (string file in Directory.GetFiles(source, "*.json", SearchOption.AllDirectories))
-			{
-				string copy = Path.Combine(data, Path.GetRelativePath(source, file));
-				Directory.CreateDirectory(Path.GetDirectoryName(copy));
-				File.Copy(file, copy);
-			}
+			World.CopyServerData(data);
 			string path = Path.Combine(data, "api/SmartOptions/get.json");
 			string text = File.ReadAllText(path);
 			if (superVipPacks)

@@ -20,6 +20,17 @@ namespace Kiss.Tests
 			return path;
 		}
 
+		public static void CopyServerData(string target)
+		{
+			string source = Path.Combine(AppContext.BaseDirectory, "data");
+			foreach (string file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
+			{
+				string copy = Path.Combine(target, Path.GetRelativePath(source, file));
+				Directory.CreateDirectory(Path.GetDirectoryName(copy));
+				File.Copy(file, copy);
+			}
+		}
+
 		public static void Run(IEnumerator routine, float timeoutSeconds = 10f)
 		{
 			bool done = false;
