@@ -6,11 +6,6 @@ namespace Mellemex.Socnet
 {
 	public class GoogleSocialNetwork : ISocialNetworkImpl
 	{
-		public override bool isLogged
-		{
-			get { return meUser != null; }
-		}
-
 		public override SocnetType socnetType
 		{
 			get { return SocnetType.Google; }
@@ -21,13 +16,6 @@ namespace Mellemex.Socnet
 			string id = Setting("KISS_SOCIAL_ID", "local-user");
 			string[] name = Setting("KISS_SOCIAL_NAME", "Local User").Split(' ', 2);
 			meUser = new MeUser(id, "token-" + id, name[0], name.Length > 1 ? name[1] : string.Empty, Gender.Unknown, 0, string.Empty);
-			state.Complete();
-			yield break;
-		}
-
-		public override IEnumerator LogoutAsync(ProgressState state)
-		{
-			meUser = null;
 			state.Complete();
 			yield break;
 		}

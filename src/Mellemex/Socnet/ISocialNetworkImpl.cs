@@ -6,7 +6,11 @@ namespace Mellemex.Socnet
 {
 	public abstract class ISocialNetworkImpl
 	{
-		public abstract bool isLogged { get; }
+		public virtual bool isLogged
+		{
+			get { return meUser != null; }
+		}
+
 		public abstract SocnetType socnetType { get; }
 
 		public MeUser meUser { get; protected set; }
@@ -18,7 +22,13 @@ namespace Mellemex.Socnet
 		}
 
 		public abstract IEnumerator LoginAsync(ProgressState state);
-		public abstract IEnumerator LogoutAsync(ProgressState state);
+
+		public virtual IEnumerator LogoutAsync(ProgressState state)
+		{
+			meUser = null;
+			state.Complete();
+			yield break;
+		}
 
 		public virtual IEnumerator LoadPhotoAlbumsAsync(ProgressWithResultState<List<PhotoAlbum>> state)
 		{
