@@ -17,26 +17,6 @@ namespace Kiss.Tests
 {
 	public class AccountJobsTests
 	{
-		private static Game WithData(params string[] nameAndJson)
-		{
-			var game = new Game(startServer: false);
-			string folder = Path.Combine(game.dataPath, "server");
-			World.CopyServerData(folder);
-			for (int i = 0; i < nameAndJson.Length; i += 2)
-			{
-				string target = Path.Combine(folder, nameAndJson[i] + ".json");
-				Directory.CreateDirectory(Path.GetDirectoryName(target));
-				File.WriteAllText(target, nameAndJson[i + 1]);
-			}
-			game.server = Server.Start(game.url, folder);
-			return game;
-		}
-
-		private static void SetData(Game game, string name, string json)
-		{
-			File.WriteAllText(Path.Combine(game.dataPath, "server", name + ".json"), json);
-		}
-
 		private static void StartAtAuthorization(Game game, params int[] connectRetryDelay)
 		{
 			PlayerPrefs.SetInt(PlayerPrefsKeys.mobileDeviceLinked, 1);
@@ -57,11 +37,6 @@ namespace Kiss.Tests
 			OpenSettings(game);
 			Engine.Input("press ProfileSettingsScreenView.OnAuthenticateButtonPressed");
 			game.WaitFor<LinkSocnetDialogView>();
-		}
-
-		private static bool Sent(Game game, string request)
-		{
-			return game.server.log.Any(l => l.StartsWith("HTTP ") && l.Split(' ')[2].StartsWith(request));
 		}
 
 		[Theory]
@@ -91,7 +66,7 @@ namespace Kiss.Tests
 				Engine.Input("EnableSocnetLoginFailTest");
 				Engine.Input("press AuthorizationScreenView.OnVKButtonPressed");
 				game.WaitFor<SocnetConnectionErrorDialogView>();
-				Assert.False(Sent(game, "api/session"));
+				Assert.False(game.Sent("api/session"));
 
 				Engine.Input("press SocnetConnectionErrorDialogView.OnChooseOtherPressed");
 				game.WaitFor<AuthorizationScreenView>();
@@ -111,7 +86,7 @@ namespace Kiss.Tests
 				game.Start(0);
 				BackendConnectionSettings.instance.testNoInternet = true;
 				game.WaitFor<NoInternetDialogView>();
-				Assert.False(Sent(game, "api/session"));
+				Assert.False(game.Sent("api/session"));
 
 				BackendConnectionSettings.instance.testNoInternet = false;
 				Engine.Input("press NoInternetDialogView.OnRetryPressed");
@@ -134,14 +109,14 @@ namespace Kiss.Tests
 				game.StartServer();
 				BackendConnectionSettings.instance.testNoInternet = false;
 				game.WaitFor<LobbyScreenView>();
-				Assert.True(Sent(game, "api/session"));
+				Assert.True(game.Sent("api/session"));
 			}
 		}
 
 		[Fact]
 		public void BannedPlayerSeesTheBannedMessageAndExits()
 		{
-			using (var game = WithData("api/session.error", "{\"code\":110,\"message\":\"banned\"}"))
+			using (var game = Game.Answering(("api/session.error", "{\"code\":110,\"message\":\"banned\"}")))
 			{
 				PlayerPrefs.SetString(PlayerPrefsKeys.lastUsedSocnetPrefsKey, "MobileDeviceNetwork");
 				game.Start(0);
@@ -160,7 +135,7 @@ namespace Kiss.Tests
 		[Fact]
 		public void FailingSessionIsRetriedTheSetNumberOfTimesAfterTheSetDelayBeforeTheErrorDialog()
 		{
-			using (var game = WithData("api/session.error", "{\"code\":500,\"message\":\"down\"}"))
+			using (var game = Game.Answering(("api/session.error", "{\"code\":500,\"message\":\"down\"}")))
 			{
 				PlayerPrefs.SetString(PlayerPrefsKeys.lastUsedSocnetPrefsKey, "MobileDeviceNetwork");
 				game.Start(1);
@@ -176,7 +151,7 @@ namespace Kiss.Tests
 		[Fact]
 		public void GuestWhoseProfileNeedsConfirmingChoosesGenderAndReachesTheLobby()
 		{
-			using (var game = WithData("api/me/get", "{\"userId\":42,\"firstName\":\"Local User\",\"sex\":0,\"need_confirm\":true}"))
+			using (var game = Game.Answering(("api/me/get", "{\"userId\":42,\"firstName\":\"Local User\",\"sex\":0,\"need_confirm\":true}")))
 			{
 				game.Start();
 				game.WaitFor<SexSelectDialogView>();
@@ -207,7 +182,7 @@ namespace Kiss.Tests
 		[Fact]
 		public void MergeConflictConfirmedKeepsTheSocialAccount()
 		{
-			using (var game = WithData("api/session/merge_account", "{\"result\":\"conflict\"}"))
+			using (var game = Game.Answering(("api/session/merge_account", "{\"result\":\"conflict\"}")))
 			{
 				OpenLinkDialogAsGuest(game);
 				Engine.Input("press LinkSocnetDialogView.OnOKBtnPressed");
@@ -215,7 +190,7 @@ namespace Kiss.Tests
 
 				Engine.Input("press MergeConflictDialogView.ShowMergeConfirmDialog");
 				game.WaitFor<MessageConfirmationDialogView>();
-				SetData(game, "api/session/merge_account", "{}");
+				game.Answer("api/session/merge_account", "{\"result\":null}");
 				Engine.Input("click MessageConfirmationDlg(Clone)/_yesButton");
 				Assert.True(Engine.RunUntil(() => game.server.log.Count(l => l.StartsWith("HTTP GET api/session?")) == 2, 30f));
 				game.WaitFor<LobbyScreenView>();
@@ -227,7 +202,7 @@ namespace Kiss.Tests
 		[Fact]
 		public void MergeConflictAsksWhichAccountToKeepAndCancellingStaysAGuest()
 		{
-			using (var game = WithData("api/session/merge_account", "{\"result\":\"conflict\"}"))
+			using (var game = Game.Answering(("api/session/merge_account", "{\"result\":\"conflict\"}")))
 			{
 				OpenLinkDialogAsGuest(game);
 				Engine.Input("press LinkSocnetDialogView.OnOKBtnPressed");
@@ -271,7 +246,7 @@ namespace Kiss.Tests
 				Engine.Input("press AuthorizationScreenView.OnFBButtonPressed");
 				game.WaitFor<LobbyScreenView>();
 				Engine.Input("press LobbyScreenView.OnPlayButtonPressed");
-				Assert.True(Engine.RunUntil(() => Sent(game, "api/room/search"), 10f));
+				Assert.True(Engine.RunUntil(() => game.Sent("api/room/search"), 10f));
 				game.server.Push("room.changed", "{\"roomId\":1}");
 				game.WaitFor<RoomScreenView>();
 
@@ -300,7 +275,7 @@ namespace Kiss.Tests
 		[Fact]
 		public void GuestFillsInNameBirthdayAndPhotoAtTheEndOfTheTutorial()
 		{
-			using (var game = WithData("api/tutorial/get", TutorialAtItsLastStep()))
+			using (var game = Game.Answering(("api/tutorial/get", TutorialAtItsLastStep())))
 			{
 				game.Start();
 				game.WaitFor<LobbyScreenView>();
@@ -325,7 +300,7 @@ namespace Kiss.Tests
 				NativeGallery.PickNextImage(photo);
 				Engine.Input("press PersonalDataDialogView.OnUpdatePhotoButtonPressed");
 				Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains("\"Photo successfully updated\""), 10f));
-				Assert.True(Sent(game, "api/me/update_photo"));
+				Assert.True(game.Sent("api/me/update_photo"));
 
 				NativePicker.PickNextDate(new DateTime(1990, 1, 1));
 				Engine.Input("press PersonalDataDialogView.OnAgeButtonPressed");
@@ -334,21 +309,21 @@ namespace Kiss.Tests
 				Engine.Input("press PersonalDataDialogView.OnPlayButtonPressed");
 				Assert.True(Engine.RunUntil(() => !Game.Shows<PersonalDataDialogView>(), 10f));
 				Assert.Contains(game.server.log, l => l.StartsWith("HTTP GET api/me/confirm_profile?&name=Anna&birthday=631152000&sex=1"));
-				Assert.True(Engine.RunUntil(() => Sent(game, "api/room/change"), 10f));
+				Assert.True(Engine.RunUntil(() => game.Sent("api/room/change"), 10f));
 			}
 		}
 
 		[Fact]
 		public void SettingsOfAMinorRefuseAnAdultAge()
 		{
-			using (var game = WithData("api/me/get", "{\"userId\":42,\"firstName\":\"Local User\",\"sex\":1,\"age\":15,\"pushSettings\":[]}"))
+			using (var game = Game.Answering(("api/me/get", "{\"userId\":42,\"firstName\":\"Local User\",\"sex\":1,\"age\":15,\"pushSettings\":[]}")))
 			{
 				OpenSettings(game);
 
 				NativePicker.PickNextDate(DateTime.Now.AddYears(-30));
 				Engine.Input("press ProfileSettingsScreenView.OnAgeButtonPressed");
 				Assert.Contains("\"You can not set an age less than 4 or more than 17 years\"", Engine.Input("screen"));
-				Assert.False(Sent(game, "api/me/save"));
+				Assert.False(game.Sent("api/me/save"));
 			}
 		}
 

@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
 using GameServerStandIn;
 using Kiss.Host;
 using UnityEngine;
@@ -24,6 +26,50 @@ namespace Kiss.Tests
 			{
 				StartServer();
 			}
+		}
+
+		// A game whose server answers each named request with the given fields over its own copy of the data.
+		public static Game Answering(params (string request, string json)[] answers)
+		{
+			var game = new Game(startServer: false);
+			World.CopyServerData(game.serverData);
+			foreach (var answer in answers)
+			{
+				game.Answer(answer.request, answer.json);
+			}
+			game.server = Server.Start(game.url, game.serverData);
+			return game;
+		}
+
+		public string serverData
+		{
+			get { return Path.Combine(dataPath, "server-data"); }
+		}
+
+		public void Answer(string request, string json)
+		{
+			string answer = Path.Combine(serverData, request + ".json");
+			Directory.CreateDirectory(Path.GetDirectoryName(answer));
+			JsonNode given = JsonNode.Parse(json);
+			if (File.Exists(answer) && given is JsonObject fields && JsonNode.Parse(File.ReadAllText(answer)) is JsonObject merged)
+			{
+				foreach (var field in fields.ToArray())
+				{
+					merged[field.Key] = field.Value?.DeepClone();
+				}
+				given = merged;
+			}
+			File.WriteAllText(answer, given.ToJsonString());
+		}
+
+		public int Count(string request, string fragment = "")
+		{
+			return server.log.Count(l => l.StartsWith("HTTP") && l.Split(' ')[2].Split('?')[0] == request && l.Contains(fragment));
+		}
+
+		public bool Sent(string request, string fragment = "")
+		{
+			return Count(request, fragment) > 0;
 		}
 
 		public void StartServer()

@@ -27,14 +27,9 @@ namespace Kiss.Tests
 			Engine.RunUntil(condition ?? (() => false), 0.5f);
 		}
 
-		private static bool Sent(Game game, string request)
-		{
-			return game.server.log.Any(l => l.StartsWith("HTTP GET " + request) || l.StartsWith("HTTP POST " + request));
-		}
-
 		private void WaitSent(Game game, string request)
 		{
-			Assert.True(Engine.RunUntil(() => Sent(game, request), 10f), request + " was not sent");
+			Assert.True(Engine.RunUntil(() => game.Sent(request), 10f), request + " was not sent");
 		}
 
 		private static bool Shows(string text)
@@ -54,14 +49,7 @@ namespace Kiss.Tests
 
 		private static Game StartWith(params (string request, string json)[] answers)
 		{
-			var game = new Game(startServer: false);
-			string folder = Path.Combine(game.dataPath, "server");
-			World.CopyServerData(folder);
-			foreach (var answer in answers)
-			{
-				File.WriteAllText(Path.Combine(folder, answer.request + ".json"), answer.json);
-			}
-			game.server = Server.Start(game.url, folder);
+			var game = Game.Answering(answers);
 			game.Start();
 			game.WaitFor<LobbyScreenView>();
 			return game;
@@ -81,11 +69,6 @@ namespace Kiss.Tests
 			var initializer = UnityEngine.Object.FindObjectOfType<GameInitializer>();
 			var game = (Kiss.Game)typeof(GameInitializer).GetField("_game", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(initializer);
 			return game.clans;
-		}
-
-		private static void Answer(Game game, string request, string json)
-		{
-			File.WriteAllText(Path.Combine(game.dataPath, "server", request + ".json"), json);
 		}
 
 		private static Game StartInMySettings()
@@ -154,7 +137,7 @@ namespace Kiss.Tests
 
 				Engine.Input("press ClanCreatingSettingsDialogView.OnClanCreateButtonPressed");
 				Settle();
-				Assert.False(Sent(game, "api/clan/check_name"));
+				Assert.False(game.Sent("api/clan/check_name"));
 
 				Engine.Input("type _nameField Sunrise");
 				Engine.Input("press ClanCreatingSettingsDialogView.OnEmblemSwitchButtonPressed");
@@ -253,14 +236,14 @@ namespace Kiss.Tests
 				World.Run(Clans().Leave(leave));
 				Assert.Equal("User not in clan", invite.error);
 				Assert.Equal("User not in clan", leave.error);
-				Assert.False(Sent(game, "api/clan/invite_user") || Sent(game, "api/clan/leave"));
+				Assert.False(game.Sent("api/clan/invite_user") || game.Sent("api/clan/leave"));
 
-				Answer(game, "api/clan/accept_clan_invite", "{\"error\":\"clan_cooldown_error\"}");
+				game.Answer("api/clan/accept_clan_invite", "{\"error\":\"clan_cooldown_error\"}");
 				var accept = new ProgressState();
 				World.Run(Clans().AcceptInvite(accept, 43, 5, 9));
 				Assert.Equal("clan_cooldown_error", accept.error);
 
-				Answer(game, "api/clan/join", "{\"error\":\"clan_cooldown_error\"}");
+				game.Answer("api/clan/join", "{\"error\":\"clan_cooldown_error\"}");
 				var join = new ProgressState();
 				World.Run(Clans().Join(join, 7));
 				Assert.Equal("clan_cooldown_error", join.error);
@@ -286,8 +269,8 @@ namespace Kiss.Tests
 				Assert.Contains("_buttonName \"Leave\"", Screen());
 				Engine.Input("click ClanLeaveDialog(Clone)/_button");
 				game.WaitFor<ClanSearchScreenView>();
-				Assert.True(Sent(game, "api/clan/leave"));
-				Assert.False(Sent(game, "api/clan/change_owner"));
+				Assert.True(game.Sent("api/clan/leave"));
+				Assert.False(game.Sent("api/clan/change_owner"));
 			}
 		}
 
@@ -356,7 +339,7 @@ namespace Kiss.Tests
 				Engine.Input("press ProfileScreenView.OnChangePhotoButtonPressed");
 				Settle();
 				Assert.False(Game.Shows<Kiss.UI.PlayerProfile.ChangePhoto.PhotoAlbumsScreenView>());
-				Assert.False(Sent(game, "api/me/update_photo"));
+				Assert.False(game.Sent("api/me/update_photo"));
 			}
 		}
 
@@ -538,7 +521,7 @@ namespace Kiss.Tests
 				Engine.Input("press VipSalePointGuestDialogContent.OnGetVipPressed");
 				game.WaitFor<Kiss.UI.Vip.VipScreenView>();
 				Assert.False(Game.Shows<Kiss.UI.Guests.GuestsScreenView>());
-				Assert.False(Sent(game, "api/guest/list"));
+				Assert.False(game.Sent("api/guest/list"));
 			}
 		}
 
@@ -562,7 +545,7 @@ namespace Kiss.Tests
 
 				Engine.Input("press ComplainScreenView.OnSendButtonPressed");
 				Assert.True(Shows("Please fill in all fields before sending"));
-				Assert.False(Sent(game, "api/user/complain"));
+				Assert.False(game.Sent("api/user/complain"));
 
 				UnityEngine.Object.FindObjectOfType<Kiss.UI.Support.ComplainScreenView>().GetComponentInChildren<UnityEngine.UI.Dropdown>().value = 3;
 				Engine.Input("type _fieldReason Rude in chat");
@@ -615,7 +598,7 @@ namespace Kiss.Tests
 				Assert.True(Engine.RunUntil(() => game.server.log.Count(l => l.StartsWith("HTTP GET api/messenger/get_chats")) == 2, 5f));
 				Settle();
 
-				Answer(game, "api/messenger/read_messages", "{\"result\":[{\"time\":1796947100,\"text\":\"Hi there\",\"direction\":true},{\"time\":1796947150,\"text\":\"Anyone?\",\"direction\":true}]}");
+				game.Answer("api/messenger/read_messages", "{\"result\":[{\"time\":1796947100,\"text\":\"Hi there\",\"direction\":true},{\"time\":1796947150,\"text\":\"Anyone?\",\"direction\":true}]}");
 				Engine.Input("press DialogElementWidget.OnDialogButtonPressed");
 				game.WaitFor<Kiss.UI.UserDialogs.PersonalDialogScreenView>();
 				Assert.True(Engine.RunUntil(() => Shows("Anyone?"), 5f));
