@@ -12,9 +12,9 @@ namespace Kiss.Tests
 		public readonly string url;
 		public readonly List<string> requests = new List<string>();
 		private readonly HttpListener _listener = new HttpListener();
-		private readonly Func<HttpListenerRequest, string, (int status, string body)> _answer;
+		private readonly Func<HttpListenerContext, string, (int status, string body)> _answer;
 
-		public Loopback(Func<HttpListenerRequest, string, (int status, string body)> answer)
+		public Loopback(Func<HttpListenerContext, string, (int status, string body)> answer)
 		{
 			_answer = answer;
 			url = "http://127.0.0.1:" + FreePort() + "/";
@@ -50,7 +50,7 @@ namespace Kiss.Tests
 				{
 					requests.Add(context.Request.HttpMethod + " " + context.Request.RawUrl + " " + body);
 				}
-				var (status, answer) = _answer(context.Request, body);
+				var (status, answer) = _answer(context, body);
 				context.Response.StatusCode = status;
 				using (var writer = new StreamWriter(context.Response.OutputStream))
 				{

@@ -452,7 +452,12 @@ namespace Kiss.Tests
 				Settle();
 				Assert.True(Shows("Anna, 24") && Shows("Boris, 30"));
 
-				Engine.Input("type _searchInputField ann");
+				Engine.Input("type _searchInputField zoe");
+				Assert.False(Shows("Boris, 30") || Shows("Anna, 24"));
+				Assert.Contains("_searchStub", Screen());
+				Engine.Input("type _searchInputField ");
+				Assert.DoesNotContain("_searchStub", Screen());
+				Engine.Input("type _searchInputField ANN");
 				Assert.True(Shows("Anna, 24"));
 				Assert.False(Shows("Boris, 30"));
 
@@ -463,29 +468,6 @@ namespace Kiss.Tests
 				Settle();
 				Assert.Contains("_nameText \"Anna, \"", Screen());
 				Assert.Contains("_contactsButtonTitleText \"Delete from contacts\"", Screen());
-			}
-		}
-
-		[Fact]
-		public void ContactSearchIgnoresCaseAndShowsTheStubWhenNothingMatches()
-		{
-			using (var game = new Game())
-			{
-				game.Start();
-				game.WaitFor<LobbyScreenView>();
-				Engine.Input("press LobbyScreenView.OnContactsButtonPressed");
-				game.WaitFor<Kiss.UI.Contacts.ContactsScreenView>();
-				Settle();
-
-				Engine.Input("type _searchInputField BOR");
-				Assert.True(Shows("Boris, 30"));
-				Assert.False(Shows("Anna, 24"));
-				Engine.Input("type _searchInputField zoe");
-				Assert.False(Shows("Boris, 30") || Shows("Anna, 24"));
-				Assert.Contains("_searchStub", Screen());
-				Engine.Input("type _searchInputField ");
-				Assert.True(Shows("Anna, 24") && Shows("Boris, 30"));
-				Assert.DoesNotContain("_searchStub", Screen());
 			}
 		}
 

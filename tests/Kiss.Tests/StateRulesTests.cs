@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Threading;
 using Kiss.Config;
 using Kiss.Network;
 using Kiss.Player;
@@ -18,54 +16,6 @@ namespace Kiss.Tests
 {
 	public class StateRulesTests
 	{
-		private sealed class TaggingServer : IDisposable
-		{
-			public readonly string url;
-			public readonly List<string> sentTags = new List<string>();
-			public readonly Queue<(string tags, string response)> answers = new Queue<(string tags, string response)>();
-			private readonly HttpListener _listener = new HttpListener();
-
-			public TaggingServer()
-			{
-				url = "http://127.0.0.1:" + Loopback.FreePort() + "/";
-				_listener.Prefixes.Add(url);
-				_listener.Start();
-				new Thread(Serve) { IsBackground = true }.Start();
-			}
-
-			private void Serve()
-			{
-				while (_listener.IsListening)
-				{
-					HttpListenerContext context;
-					try
-					{
-						context = _listener.GetContext();
-					}
-					catch (HttpListenerException)
-					{
-						return;
-					}
-					(string tags, string response) answer;
-					lock (answers)
-					{
-						sentTags.Add(context.Request.Headers["smartetag"]);
-						answer = answers.Dequeue();
-					}
-					context.Response.AddHeader("smartetag", answer.tags);
-					using (var writer = new StreamWriter(context.Response.OutputStream))
-					{
-						writer.Write("{\"response\":" + answer.response + ",\"status\":{\"money\":10}}");
-					}
-				}
-			}
-
-			public void Dispose()
-			{
-				_listener.Close();
-			}
-		}
-
 		private static void BuildServerSettings(string serverUrl)
 		{
 			var settingsObject = new GameObject("BackendConnectionSettings");
@@ -104,11 +54,19 @@ namespace Kiss.Tests
 		public void SmartTagCacheFillsInTheFieldsOfAnUnchangedTagThatTheServerOmitted()
 		{
 			World.Fresh();
-			using (var server = new TaggingServer())
+			var sentTags = new List<string>();
+			var answers = new Queue<(string tags, string response)>();
+			answers.Enqueue(("a0|a1|a2|a3", "{\"giftUrlTemplate\":\"http://gifts/{id}.png\",\"translator_lang\":\"ru\"}"));
+			answers.Enqueue(("a0|a1|b2|a3", "{\"translator_lang\":\"en\"}"));
+			answers.Enqueue(("a0|a1|b2|a3", "{}"));
+			using (var server = new Loopback((context, body) =>
 			{
-				server.answers.Enqueue(("a0|a1|a2|a3", "{\"giftUrlTemplate\":\"http://gifts/{id}.png\",\"translator_lang\":\"ru\"}"));
-				server.answers.Enqueue(("a0|a1|b2|a3", "{\"translator_lang\":\"en\"}"));
-				server.answers.Enqueue(("a0|a1|b2|a3", "{}"));
+				sentTags.Add(context.Request.Headers["smartetag"]);
+				var answer = answers.Dequeue();
+				context.Response.AddHeader("smartetag", answer.tags);
+				return (200, "{\"response\":" + answer.response + ",\"status\":{\"money\":10}}");
+			}))
+			{
 
 				BuildServerSettings(server.url);
 				BackendConnection connection = Connect();
@@ -124,7 +82,7 @@ namespace Kiss.Tests
 				OptionsGetResponse afterRestart = RequestOptions(Connect());
 				Assert.Equal("http://gifts/{id}.png", afterRestart.giftUrlTemplate);
 				Assert.Equal("en", afterRestart.translatorLang);
-				Assert.Equal(new string[] { null, "a0|a1|a2|a3", "a0|a1|b2|a3" }, server.sentTags);
+				Assert.Equal(new string[] { null, "a0|a1|a2|a3", "a0|a1|b2|a3" }, sentTags);
 			}
 		}
 

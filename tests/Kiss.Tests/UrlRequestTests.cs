@@ -52,7 +52,7 @@ namespace Kiss.Tests
 		public void ErrorStatusBodyBecomesTheErrorAndAnEmptyBodyFails()
 		{
 			World.Fresh();
-			using (var server = new Loopback((r, b) => r.RawUrl.Contains("empty") ? (200, "") : (500, "{\"code\":110}")))
+			using (var server = new Loopback((r, b) => r.Request.RawUrl.Contains("empty") ? (200, "") : (500, "{\"code\":110}")))
 			{
 				var (_, error) = Run(new UrlGetRequest<JObject>(server.url + "api/session", new Dictionary<string, string>(), null));
 				Assert.Equal("{\"code\":110}", error);
