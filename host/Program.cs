@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using UnityEngine;
 using UnityStandIn;
 
 namespace Kiss.Host
@@ -12,6 +13,7 @@ namespace Kiss.Host
 			string dataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "kiss");
 			Directory.CreateDirectory(dataPath);
 			Engine.Reset(dataPath);
+			Application.absoluteURL = args.Length > 1 ? args[1] : string.Empty;
 			SceneBuilder.Build(serverUrl).SetActive(true);
 			Engine.Run(Console.In);
 		}

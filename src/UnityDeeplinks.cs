@@ -1,4 +1,8 @@
+using System;
+using System.Linq;
 using Kiss;
+using Kiss.UI;
+using Mellemex.Utils;
 using UnityEngine;
 
 public class UnityDeeplinks : MonoBehaviour
@@ -12,6 +16,13 @@ public class UnityDeeplinks : MonoBehaviour
 
 	public bool CheckLinkingToScreen()
 	{
-		return false;
+		string name = (Application.absoluteURL ?? string.Empty).Split('?', '#')[0].TrimEnd('/').Split('/').Last();
+		Type screen = typeof(IScreenViewModel).Assembly.GetTypes().FirstOrDefault(t => t.Name == name && typeof(IScreenViewModel).IsAssignableFrom(t));
+		if (screen == null)
+		{
+			return false;
+		}
+		new FunctionalTaskWithParameter<Type>((state, type) => _game.uiManager.ShowScreenAsync(state, type), screen).Start();
+		return true;
 	}
 }

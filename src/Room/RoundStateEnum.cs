@@ -4,8 +4,8 @@ namespace Kiss.Room
 	{
 		Unknown,
 		Begin,
-		Spin,
 		WaitingAnswers,
+		Spin,
 		WaitingNextRound,
 		End
 	}

@@ -115,7 +115,7 @@ namespace GameServerStandIn
 			if (requestName == "api/session")
 			{
 				long userId = UserId(socialId);
-				return new JsonObject { ["userId"] = userId, ["sid"] = "s" + userId, ["is_new"] = false };
+				return new JsonObject { ["userId"] = userId, ["sid"] = "s" + userId, ["is_new"] = (bool?)ReadData(requestName)?["is_new"] ?? false };
 			}
 			JsonNode response = ReadData(requestName) ?? new JsonObject();
 			if (requestName.StartsWith(_paymentPrefix) && paymentsVerified)

@@ -1,11 +1,7 @@
 using System;
-using System.Collections;
-using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
-using GameServerStandIn;
+using Kiss.IAP;
 using Kiss.Network;
 using Kiss.Stats;
 using Kiss.UI;
@@ -15,6 +11,7 @@ using Kiss.UI.Contest;
 using Kiss.UI.Dialogs;
 using Kiss.UI.Inventory;
 using Kiss.UI.Leagues;
+using Newtonsoft.Json;
 using UnityEngine;
 using UnityStandIn;
 using Xunit;
@@ -23,46 +20,24 @@ namespace Kiss.Tests
 {
 	public class CollectionJobsTests
 	{
-		private static Game GameAnswering(params string[] requestsAndAnswers)
-		{
-			var game = new Game(startServer: false);
-			string data = Path.Combine(game.dataPath, "server-data");
-			World.CopyServerData(data);
-			for (int i = 0; i < requestsAndAnswers.Length; i += 2)
-			{
-				Answer(game, requestsAndAnswers[i], requestsAndAnswers[i + 1]);
-			}
-			game.server = Server.Start(game.url, data);
-			return game;
-		}
-
-		private static void Answer(Game game, string request, string json)
-		{
-			string answer = Path.Combine(game.dataPath, "server-data", request + ".json");
-			Directory.CreateDirectory(Path.GetDirectoryName(answer));
-			JsonObject merged = File.Exists(answer) ? JsonNode.Parse(File.ReadAllText(answer)).AsObject() : new JsonObject();
-			foreach (var field in JsonNode.Parse(json).AsObject())
-			{
-				merged[field.Key] = field.Value?.DeepClone();
-			}
-			File.WriteAllText(answer, merged.ToJsonString());
-		}
-
 		private static void StartToTheLobby(Game game)
 		{
 			game.Start();
 			game.WaitFor<LobbyScreenView>();
 		}
 
-		private static bool Logged(Game game, string request, string fragment = "")
-		{
-			return game.server.log.Any(l => l.StartsWith("HTTP") && l.Contains(" " + request) && l.Contains(fragment));
-		}
-
 		private static string Line(string screen)
 		{
 			int at = screen.IndexOf("_linePlaceholder");
 			return at < 0 ? "" : screen.Substring(at);
+		}
+
+		private static string Item(string name, string end)
+		{
+			string screen = Engine.Input("screen");
+			int at = screen.IndexOf(name);
+			int stop = at < 0 ? -1 : screen.IndexOf(end, at);
+			return stop < 0 ? "" : screen.Substring(at, stop - at);
 		}
 
 		[Fact]
@@ -81,8 +56,40 @@ namespace Kiss.Tests
 				game.server.Push("sticker_received", "{\"user_id\":42,\"sticker_id\":12}");
 				Assert.True(Engine.RunUntil(() => Line(Engine.Input("screen")).Contains("_exchangeBtn [button]"), 5f));
 				Engine.Input("press AlbumStickersLine.OnExchangePressed");
-				Assert.True(Engine.RunUntil(() => Logged(game, "api/sticker/exchange", "\"collection_id\":1"), 5f));
+				Assert.True(Engine.RunUntil(() => game.Sent("api/sticker/exchange", "\"collection_id\":1"), 5f));
 				Assert.True(Engine.RunUntil(() => Line(Engine.Input("screen")).Contains("_exchangeInfoBtn [button]"), 5f));
+			}
+		}
+
+		[Fact]
+		public void AlbumsPromoLeadsToTheAlbumPackWhosePurchaseIsDeclinedUnpaidAndVerifiedWhenPaid()
+		{
+			string options = "{\"popups\":[\"album_may2\"],\"albums\":{\"name\":\"Summer album\",\"remain_time\":86400,\"promo\":{\"title\":\"Summer stickers\",\"promo_description\":\"Collect them\",\"promo_image\":\"\"},"
+				+ "\"actions\":[{\"action_id\":1},{\"action_id\":2}],\"collections\":[{\"collection_id\":1,\"name\":\"Hearts\",\"stickers\":[{\"id\":11},{\"id\":12}],\"prizes\":{}}]},"
+				+ "\"products\":{\"coins\":{\"packs\":[{\"sku\":\"coins_100\",\"count\":100,\"price\":0.99,\"stickers\":[],\"sale_bonus\":{\"products\":[{\"productId\":13,\"count\":3}]}}]},\"vips\":[]}}";
+			using (var game = Game.Answering(("api/SmartOptions/get", options), ("api/sticker/get", "{\"offer_pack\":\"coins_100\"}")))
+			{
+				StartToTheLobby(game);
+				game.WaitFor<AlbumsPromoDialogView>();
+				Assert.Contains("_title \"Summer stickers\"", Engine.Input("screen"));
+				Engine.Input("press AlbumsPromoDialogView.OnToAlbumsBtnPressed");
+				game.WaitFor<AlbumBankPack>();
+				Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains("_stickerCount \"3\""), 5f));
+				Engine.Input("press AlbumBankPack.OnAlbumStickerIconPressed");
+				Assert.Contains("_description \"AlbumsSticker\"", Engine.Input("screen"));
+
+				Engine.Input("press AlbumBankPack.OnBuyButtonPressed");
+				Engine.RunFor(0.5f);
+				Assert.Contains("_buyButton [button]", Engine.Input("screen"));
+				Assert.False(game.Sent("api/payment/googlePlay"));
+
+				game.server.paymentsVerified = true;
+				Billing.AllowNextPurchase(JsonConvert.SerializeObject(new { store = "GooglePlay", transactionID = "order-1", payload = JsonConvert.SerializeObject(new { json = "{\"orderId\":\"order-1\",\"productId\":\"coins_100\"}", signature = "s" }) }));
+				Engine.Input("press AlbumBankPack.OnBuyButtonPressed");
+				Assert.True(Engine.RunUntil(() => game.Sent("api/payment/get_coin_packs"), 5f));
+				Assert.True(game.Sent("api/payment/googlePlay", "coins_100"));
+				game.server.Push("sticker_received", "{\"user_id\":42,\"sticker_id\":12}");
+				Assert.True(Engine.RunUntil(() => Line(Engine.Input("screen")).Contains("_exchangeBtn [button]"), 5f));
 			}
 		}
 
@@ -97,7 +104,7 @@ namespace Kiss.Tests
 				Assert.Contains("\"Buy for 50\"", Engine.Input("screen"));
 
 				Engine.Input("press StickersBoostersDialogView.OnBuyPressed");
-				Assert.True(Engine.RunUntil(() => Logged(game, "api/sticker/buy_booster"), 5f));
+				Assert.True(Engine.RunUntil(() => game.Sent("api/sticker/buy_booster"), 5f));
 				Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains("_rarenessText \"Common\""), 5f));
 			}
 		}
@@ -115,15 +122,49 @@ namespace Kiss.Tests
 				Engine.RunFor(0.3f);
 				Assert.Contains("_wearButtonText \"Equip\"", Engine.Input("screen"));
 				Engine.Input("click _wearButton");
-				Assert.True(Engine.RunUntil(() => Logged(game, "api/inventory_hats/activate", "\"id\":\"7\""), 5f));
+				Assert.True(Engine.RunUntil(() => game.Sent("api/inventory_hats/activate", "\"id\":\"7\""), 5f));
 				Assert.Contains("_selectedCheckmark", Engine.Input("screen"));
 
 				Engine.Input("press ExpiredGoodView.OnPressed");
 				Engine.RunFor(0.3f);
 				Assert.Contains("_wearButtonText \"Unequip\"", Engine.Input("screen"));
 				Engine.Input("click _wearButton");
-				Assert.True(Engine.RunUntil(() => Logged(game, "api/inventory_hats/deactivate"), 5f));
+				Assert.True(Engine.RunUntil(() => game.Sent("api/inventory_hats/deactivate"), 5f));
 				Assert.DoesNotContain("_selectedCheckmark", Engine.Input("screen"));
+			}
+		}
+
+		[Fact]
+		public void InventoryEquipsAnEffectAndAnActionFrameAndFollowsThePushedActivation()
+		{
+			string options = "{\"effectsEnabled\":true,\"effects\":{\"template\":\"\",\"room_enter_effect\":[{\"effectId\":1,\"rarity\":1}]},\"unique_animation_items_enabled\":true,"
+				+ "\"unique_animation_items\":[{\"name\":\"Action frames\",\"type\":\"frames\",\"actions_images\":\"\",\"items\":[{\"id\":\"21\",\"type\":\"frames\",\"action_id\":1,\"action_cost\":5}]}],"
+				+ "\"inventory\":[{\"type\":\"frames\",\"template\":\"\",\"items\":[{\"id\":\"21\",\"type\":\"frames\",\"rarity\":1},{\"id\":\"22\",\"type\":\"frames\",\"rarity\":1}]}]}";
+			using (var game = Game.Answering(("api/SmartOptions/get", options), ("api/inventory/effects", "{\"result\":{\"room_enter_effect\":[{\"effectId\":1}]}}"),
+				("api/inventory/bags", "{\"result\":[{\"type\":\"frames\",\"states\":[{\"id\":\"21\",\"type\":\"frames\",\"finish_time\":1893456000},{\"id\":\"22\",\"type\":\"frames\"}]}]}")))
+			{
+				StartToTheLobby(game);
+				Engine.Input("press LobbyScreenView.OnInventoryButtonPressed");
+				game.WaitFor<InventoryScreenView>();
+				Engine.RunFor(0.3f);
+				Engine.Input("press CategoryView.OnPressed");
+				Engine.RunFor(0.5f);
+				Engine.Input("press EffectView.OnPressed");
+				Engine.Input("press EffectView.ShowPreviewDialog");
+				game.WaitFor<PreviewEffectDialogView>(5f);
+				Assert.Contains("_equipButton [button]", Item("PreviewEffectDlg(Clone)", "_place"));
+				Engine.Input("press PreviewEffectDialogView.OnEquipPressed");
+				Assert.True(Engine.RunUntil(() => game.Sent("api/inventory_effects/activate", "\"effect_id\":1"), 5f));
+				Assert.True(Engine.RunUntil(() => Item("EffectView(Clone)", "_titleText").Contains("_selectedCheckmark"), 5f));
+				Assert.DoesNotContain("_equipButton", Item("EffectView(Clone)", "_titleText"));
+
+				Assert.DoesNotContain("_selectedCheckmark", Item("ActionItemView(Clone)", "_titleText"));
+				Engine.Input("press ActionItemView.OnPressed");
+				Engine.Input("press ActionItemView.Equip");
+				Assert.True(Engine.RunUntil(() => game.Sent("api/inventory_frames/activate", "\"id\":\"21\""), 5f));
+				Assert.True(Engine.RunUntil(() => Item("ActionItemView(Clone)", "_titleText").Contains("_selectedCheckmark"), 5f));
+				game.server.Push("inventory.activated", "{\"user_id\":42,\"goods\":{\"id\":\"22\",\"type\":\"frames\"}}");
+				Assert.True(Engine.RunUntil(() => !Item("ActionItemView(Clone)", "_titleText").Contains("_selectedCheckmark"), 5f));
 			}
 		}
 
@@ -135,7 +176,7 @@ namespace Kiss.Tests
 				StartToTheLobby(game);
 				Engine.Input("press LeagueStatPanelWithSuperVip.OnPressed");
 				game.WaitFor<LeaguesScreenView>();
-				Assert.True(Engine.RunUntil(() => Logged(game, "api/league/getAll"), 5f));
+				Assert.True(Engine.RunUntil(() => game.Sent("api/league/getAll"), 5f));
 				Engine.RunFor(0.5f);
 				string screen = Engine.Input("screen");
 				Assert.Contains("_nameCaption \"Anna\"", screen);
@@ -159,7 +200,7 @@ namespace Kiss.Tests
 				game.WaitFor<LeagueRewardDialogView>();
 				Assert.Contains("\"You get reward for 2 place in Bronze league\"", Engine.Input("screen"));
 				Engine.Input("press LeagueRewardDialogView.OnGetRewardPressed");
-				Assert.True(Engine.RunUntil(() => Logged(game, "api/league/givePrizes", "\"leagueId\":1"), 5f));
+				Assert.True(Engine.RunUntil(() => game.Sent("api/league/givePrizes", "\"leagueId\":1"), 5f));
 				Assert.True(Engine.RunUntil(() => !Game.Shows<LeagueRewardDialogView>(), 10f));
 			}
 		}
@@ -177,7 +218,7 @@ namespace Kiss.Tests
 				Engine.RunFor(0.3f);
 				Assert.Contains("_leagueName \"Bronze league\"", Engine.Input("screen"));
 				Engine.Input("click _getRewardsBtn");
-				Assert.True(Engine.RunUntil(() => Logged(game, "api/league/getRewards", "\"league_id\":1"), 5f));
+				Assert.True(Engine.RunUntil(() => game.Sent("api/league/getRewards", "\"league_id\":1"), 5f));
 				Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains("_rewardCostText \":coins: 500\""), 5f));
 			}
 		}
@@ -185,10 +226,10 @@ namespace Kiss.Tests
 		[Fact]
 		public void NewLeagueStarsGroupIsShownAtTheStartAndMarkedSeen()
 		{
-			using (var game = GameAnswering("api/league/get_stars_group", "{\"group\":[{\"profile\":{\"userId\":42,\"firstName\":\"Local User\"},\"stars\":2,\"points\":30},{\"profile\":{\"userId\":43,\"firstName\":\"Anna\"},\"stars\":1,\"points\":20}]}"))
+			using (var game = Game.Answering(("api/league/get_stars_group", "{\"group\":[{\"profile\":{\"userId\":42,\"firstName\":\"Local User\"},\"stars\":2,\"points\":30},{\"profile\":{\"userId\":43,\"firstName\":\"Anna\"},\"stars\":1,\"points\":20}]}")))
 			{
 				StartToTheLobby(game);
-				Assert.True(Engine.RunUntil(() => Logged(game, "api/league/get_stars_group"), 5f));
+				Assert.True(Engine.RunUntil(() => game.Sent("api/league/get_stars_group"), 5f));
 				Engine.Input("press LeagueStatPanelWithSuperVip.OnPressed");
 				game.WaitFor<LeaguesScreenView>();
 				Engine.Input("press LeaguesScreenView.OnBackPressed");
@@ -198,7 +239,7 @@ namespace Kiss.Tests
 				Assert.Contains("1 place", screen);
 				Assert.Contains("_nameCaption \"Anna\"", screen);
 				Engine.Input("press LeagueStarsDialogView.OnGetStartsPressed");
-				Assert.True(Engine.RunUntil(() => Logged(game, "api/league/seen_stars_group"), 5f));
+				Assert.True(Engine.RunUntil(() => game.Sent("api/league/seen_stars_group"), 5f));
 			}
 		}
 
@@ -221,7 +262,7 @@ namespace Kiss.Tests
 				game.WaitFor<ClanLeagueRewardsDialogView>();
 				Assert.Contains("1 place</color> in Wood clubs", Engine.Input("screen"));
 				Engine.Input("press ClanLeagueRewardsDialogView.OnGetRewardPressed");
-				Assert.True(Engine.RunUntil(() => Logged(game, "api/clan/get_prizes", "\"league_id\":1"), 5f));
+				Assert.True(Engine.RunUntil(() => game.Sent("api/clan/get_prizes", "\"league_id\":1"), 5f));
 			}
 		}
 
@@ -245,14 +286,14 @@ namespace Kiss.Tests
 		{
 			string state = "{\"contest\":{\"id\":\"c2\",\"name\":\"Kiss marathon\",\"finish_time\":1893456000,\"rewards\":[]},\"users\":[],"
 				+ "\"rewards\":[{\"contest_id\":\"c1\",\"contest_code\":\"c1\",\"rewards\":{\"place\":1,\"products\":[{\"product\":1,\"count\":500}]}}]}";
-			using (var game = GameAnswering("api/contest/get_state", state))
+			using (var game = Game.Answering(("api/contest/get_state", state)))
 			{
 				StartToTheLobby(game);
 				Engine.Input("press ContestStatPanel.OnPressed");
 				game.WaitFor<ContestRewardsDialogView>();
 				Assert.Contains("1 place in the event \"Kiss marathon\"", Engine.Input("screen"));
 				Engine.Input("press ContestRewardsDialogView.OnGetRewardPressed");
-				Assert.True(Engine.RunUntil(() => Logged(game, "api/contest/accept_prize", "\"id\":\"c1\""), 5f));
+				Assert.True(Engine.RunUntil(() => game.Sent("api/contest/accept_prize", "\"id\":\"c1\""), 5f));
 			}
 		}
 
@@ -260,7 +301,7 @@ namespace Kiss.Tests
 		public void ActionLeagueGivesARoleAndCountsThePoints()
 		{
 			string me = "{\"actions_state\":{\"role\":0,\"is_prepare\":true,\"timeout\":1893456000}}";
-			using (var game = GameAnswering("api/me/get", me))
+			using (var game = Game.Answering(("api/me/get", me)))
 			{
 				StartToTheLobby(game);
 				Engine.RunFor(0.3f);
@@ -308,18 +349,18 @@ namespace Kiss.Tests
 		[Fact]
 		public void FailedExchangeGivesTheStickersBack()
 		{
-			using (var game = GameAnswering("api/sticker/exchange.error", "{\"error\":\"busy\"}"))
+			using (var game = Game.Answering(("api/sticker/exchange.error", "{\"error\":\"busy\"}")))
 			{
 				StartToTheLobby(game);
 				Engine.Input("press LobbyScreenView.OnAlbumsButtonPressed");
 				game.WaitFor<AlbumScreenView>();
-				Assert.True(Engine.RunUntil(() => game.server.log.Count(l => l.Contains(" api/sticker/get")) == 2, 5f));
+				Assert.True(Engine.RunUntil(() => game.Count("api/sticker/get") == 2, 5f));
 				Engine.RunFor(0.3f);
 				game.server.Push("sticker_received", "{\"user_id\":42,\"sticker_id\":12}");
 				Assert.True(Engine.RunUntil(() => Line(Engine.Input("screen")).Contains("_exchangeBtn [button]"), 5f));
 
 				Engine.Input("press AlbumStickersLine.OnExchangePressed");
-				Assert.True(Engine.RunUntil(() => Logged(game, "api/sticker/exchange"), 5f));
+				Assert.True(Engine.RunUntil(() => game.Sent("api/sticker/exchange"), 5f));
 				Engine.RunFor(0.5f);
 				Assert.Equal(new[] { 2, 1 }, new[] { Stickers(11), Stickers(12) });
 				Assert.Contains("_exchangeBtn [button]", Line(Engine.Input("screen")));
@@ -336,7 +377,7 @@ namespace Kiss.Tests
 				+ "{\"place\":4,\"user\":{\"userId\":45,\"firstName\":\"Vera\",\"contest_points\":30}}],"
 				+ "\"contest\":{\"id\":\"c1\",\"name\":\"Kiss marathon\",\"limit\":10,\"finish_time\":1893456000,\"rewards\":["
 				+ "{\"place\":1,\"products\":[{\"product\":1,\"count\":500}]},{\"place\":2,\"products\":[{\"product\":1,\"count\":300}]}]}}";
-			using (var game = GameAnswering("api/contest/get_state", state))
+			using (var game = Game.Answering(("api/contest/get_state", state)))
 			{
 				StartToTheLobby(game);
 				Engine.Input("press ContestStatPanel.OnPressed");
@@ -384,11 +425,11 @@ namespace Kiss.Tests
 		[Fact]
 		public void ActionLeagueStageEndsWithItsTimerAndTakesTheRoleBack()
 		{
-			using (var game = GameAnswering("api/me/get", "{\"actions_state\":{\"role\":1,\"is_prepare\":false,\"event\":\"a1\",\"timeout\":1893456000}}"))
+			using (var game = Game.Answering(("api/me/get", "{\"actions_state\":{\"role\":1,\"is_prepare\":false,\"event\":\"a1\",\"timeout\":1893456000}}")))
 			{
 				StartToTheLobby(game);
 				long finish = DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 3;
-				Answer(game, "api/contest/get_action_state", "{\"contest\":{\"id\":\"a1\",\"limit\":5,\"finish_time\":" + finish + ",\"rewards\":[]}}");
+				game.Answer("api/contest/get_action_state", "{\"contest\":{\"id\":\"a1\",\"limit\":5,\"finish_time\":" + finish + ",\"rewards\":[]}}");
 				Engine.Input("click actionLeagueButton/_button");
 				game.WaitFor<ActionLeaguesScreenView>();
 				Assert.True(Engine.RunUntil(() => Regex.IsMatch(Engine.Input("screen"), "_contestTimer \"[1-3]s\\.\""), 5f));

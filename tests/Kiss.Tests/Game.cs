@@ -89,7 +89,7 @@ namespace Kiss.Tests
 
 		public void Restart()
 		{
-			Engine.Reset(dataPath);
+			World.NewProcess(dataPath);
 			Start();
 		}
 

@@ -1,4 +1,3 @@
-using System.Linq;
 using Kiss.Room;
 using Kiss.UI;
 using Kiss.UI.Room;
@@ -15,11 +14,6 @@ namespace Kiss.Tests
 		public GiftShopJobsTests(ITestOutputHelper output)
 		{
 			_out = output;
-		}
-
-		private static bool Sent(Game game, string request)
-		{
-			return game.server.log.Any(l => l.StartsWith("HTTP") && l.Split(' ')[2].StartsWith(request));
 		}
 
 		private string Screen()
@@ -46,7 +40,7 @@ namespace Kiss.Tests
 				Engine.RunFor(0.5f);
 				Screen();
 				Engine.Input("press GiftItemView.OnPressed");
-				Assert.True(Engine.RunUntil(() => Sent(game, "api/gift/send"), 10));
+				Assert.True(Engine.RunUntil(() => game.Sent("api/gift/send"), 10));
 				Assert.Contains(game.server.log, l => l.Contains("api/gift/send") && l.Contains("\"giftId\":7"));
 				Assert.Equal(1490UL, Stats.PlayerStats.readOnly.money);
 				Assert.Contains("\"1490\"", Screen());
@@ -67,7 +61,7 @@ namespace Kiss.Tests
 				game.WaitFor<Kiss.UI.Shop.GiftsAndCollectionsShopView>();
 				Engine.RunFor(0.5f);
 				Engine.Input("press GiftItemView.OnPressed");
-				Assert.True(Engine.RunUntil(() => Sent(game, "api/gift/send"), 10));
+				Assert.True(Engine.RunUntil(() => game.Sent("api/gift/send"), 10));
 				Assert.Contains(game.server.log, l => l.Contains("api/gift/send") && l.Contains("\"receiverId\":7") && l.Contains("\"giftId\":7"));
 				Assert.Equal(1490UL, Stats.PlayerStats.readOnly.money);
 				Assert.True(Engine.RunUntil(() => Screen().Contains("_giftsCountText \"1\""), 5));

@@ -1,8 +1,3 @@
-using System;
-using System.IO;
-using System.Linq;
-using System.Text.Json.Nodes;
-using GameServerStandIn;
 using Kiss.UI;
 using Kiss.UI.Dialogs;
 using Kiss.UI.Inventory;
@@ -14,48 +9,37 @@ namespace Kiss.Tests
 {
 	public class LeagueDialogsJobsTests
 	{
-		private static Game GameAnswering(params string[] requestsAndAnswers)
-		{
-			var game = new Game(startServer: false);
-			string data = Path.Combine(game.dataPath, "server-data");
-			World.CopyServerData(data);
-			for (int i = 0; i < requestsAndAnswers.Length; i += 2)
-			{
-				string answer = Path.Combine(data, requestsAndAnswers[i] + ".json");
-				Directory.CreateDirectory(Path.GetDirectoryName(answer));
-				JsonObject merged = File.Exists(answer) ? JsonNode.Parse(File.ReadAllText(answer)).AsObject() : new JsonObject();
-				foreach (var field in JsonNode.Parse(requestsAndAnswers[i + 1]).AsObject())
-				{
-					merged[field.Key] = field.Value?.DeepClone();
-				}
-				File.WriteAllText(answer, merged.ToJsonString());
-			}
-			game.server = Server.Start(game.url, data);
-			return game;
-		}
-
 		private static void StartToTheLobby(Game game)
 		{
 			game.Start();
 			game.WaitFor<LobbyScreenView>();
 		}
 
-		private static bool Logged(Game game, string request, string fragment = "")
-		{
-			return game.server.log.Any(l => l.StartsWith("HTTP") && l.Contains(" " + request) && l.Contains(fragment));
-		}
-
 		[Fact]
 		public void LeaguePromoAtTheStartIsMarkedShownAndOpensTheLeagues()
 		{
-			using (var game = GameAnswering("api/SmartOptions/get", "{\"popups\":[\"league\"]}"))
+			using (var game = Game.Answering(("api/SmartOptions/get", "{\"popups\":[\"league\"]}")))
 			{
 				StartToTheLobby(game);
 				game.WaitFor<LeaguePromoDialogView>();
-				Assert.True(Engine.RunUntil(() => Logged(game, "api/popup/save_shown", "league"), 5f));
+				Assert.True(Engine.RunUntil(() => game.Sent("api/popup/save_shown", "league"), 5f));
 				Engine.Input("press LeaguePromoDialogView.OnShowLeaguePressed");
 				game.WaitFor<LeaguesScreenView>();
-				Assert.True(Engine.RunUntil(() => Logged(game, "api/league/getAll"), 5f));
+				Assert.True(Engine.RunUntil(() => game.Sent("api/league/getAll"), 5f));
+			}
+		}
+
+		[Fact]
+		public void LeagueStarsPromoAtTheStartIsMarkedShownAndOpensTheLeagues()
+		{
+			using (var game = Game.Answering(("api/SmartOptions/get", "{\"popups\":[\"league_stars\"],\"league_stars_enabled\":true}"), ("api/league/get_stars_state", "{\"state\":{}}")))
+			{
+				StartToTheLobby(game);
+				game.WaitFor<LeagueStarsPromoDialogView>();
+				Assert.True(Engine.RunUntil(() => game.Sent("api/popup/save_shown", "league_stars"), 5f));
+				Engine.Input("press LeagueStarsPromoDialogView.OnShowLeaguePressed");
+				game.WaitFor<LeaguesScreenView>();
+				Assert.True(Engine.RunUntil(() => !Game.Shows<LeagueStarsPromoDialogView>(), 5f));
 			}
 		}
 
@@ -77,10 +61,10 @@ namespace Kiss.Tests
 		[Fact]
 		public void StarsHelpOpensFromTheNewStarsGroup()
 		{
-			using (var game = GameAnswering("api/league/get_stars_group", "{\"group\":[{\"profile\":{\"userId\":42,\"firstName\":\"Local User\"},\"stars\":2,\"points\":30},{\"profile\":{\"userId\":43,\"firstName\":\"Anna\"},\"stars\":1,\"points\":20}]}"))
+			using (var game = Game.Answering(("api/league/get_stars_group", "{\"group\":[{\"profile\":{\"userId\":42,\"firstName\":\"Local User\"},\"stars\":2,\"points\":30},{\"profile\":{\"userId\":43,\"firstName\":\"Anna\"},\"stars\":1,\"points\":20}]}")))
 			{
 				StartToTheLobby(game);
-				Assert.True(Engine.RunUntil(() => Logged(game, "api/league/get_stars_group"), 5f));
+				Assert.True(Engine.RunUntil(() => game.Sent("api/league/get_stars_group"), 5f));
 				Engine.Input("press LeagueStatPanelWithSuperVip.OnPressed");
 				game.WaitFor<LeaguesScreenView>();
 				Engine.Input("press LeaguesScreenView.OnBackPressed");
@@ -105,9 +89,10 @@ namespace Kiss.Tests
 		[Fact]
 		public void ActionFramesPromoIsShownAtTheFirstStart()
 		{
-			using (var game = GameAnswering("api/SmartOptions/get", "{\"popups\":[],\"unique_animation_items_enabled\":true}"))
+			using (var game = Game.Answering(("api/SmartOptions/get", "{\"popups\":[],\"unique_animation_items_enabled\":true}")))
 			{
 				StartToTheLobby(game);
+				game.WaitFor<PromoActionFramesDialogView>(5f);
 			}
 		}
 
@@ -116,7 +101,7 @@ namespace Kiss.Tests
 		{
 			string leagues = "[{\"leagueId\":1,\"name\":\"Bronze league\",\"min_points\":0,\"prizes\":{}},{\"leagueId\":2,\"name\":\"Silver league\",\"min_points\":10,\"prizes\":{}},"
 				+ "{\"leagueId\":15,\"name\":\"Ruby league\",\"prizes\":{}},{\"leagueId\":16,\"name\":\"Emerald league\",\"prizes\":{}},{\"leagueId\":17,\"name\":\"Diamond league\",\"prizes\":{}}]";
-			using (var game = GameAnswering("api/SmartOptions/get", "{\"popups\":[],\"effectsEnabled\":true,\"effects\":{\"template\":\"\",\"room_enter_effect\":[{\"effectId\":1,\"rarity\":1}],\"room_exit_effect\":[{\"effectId\":1,\"rarity\":1}],\"move_to_center_effect\":[{\"effectId\":1,\"rarity\":1}]},\"leagueConfig\":" + leagues + "}"))
+			using (var game = Game.Answering(("api/SmartOptions/get", "{\"popups\":[],\"effectsEnabled\":true,\"effects\":{\"template\":\"\",\"room_enter_effect\":[{\"effectId\":1,\"rarity\":1}],\"room_exit_effect\":[{\"effectId\":1,\"rarity\":1}],\"move_to_center_effect\":[{\"effectId\":1,\"rarity\":1}]},\"leagueConfig\":" + leagues + "}")))
 			{
 				StartToTheLobby(game);
 				game.WaitFor<PromoEffectsDialogView>(5f);
@@ -135,7 +120,7 @@ namespace Kiss.Tests
 			string options = "{\"unique_animation_items_enabled\":true,"
 				+ "\"unique_animation_items\":[{\"name\":\"Action frames\",\"type\":\"frames\",\"actions_images\":\"\",\"items\":[{\"id\":\"21\",\"type\":\"frames\",\"action_id\":1,\"action_cost\":5}]}],"
 				+ "\"inventory\":[{\"type\":\"hats\",\"template\":\"\",\"items\":[{\"id\":\"7\",\"type\":\"hats\",\"rarity\":1}]},{\"type\":\"frames\",\"template\":\"\",\"items\":[{\"id\":\"21\",\"type\":\"frames\",\"rarity\":1}]}]}";
-			using (var game = GameAnswering("api/SmartOptions/get", options))
+			using (var game = Game.Answering(("api/SmartOptions/get", options)))
 			{
 				StartToTheLobby(game);
 				Engine.Input("press LobbyScreenView.OnInventoryButtonPressed");
@@ -151,7 +136,7 @@ namespace Kiss.Tests
 		public void InventoryEffectPreviewOpensFromItsCategory()
 		{
 			string options = "{\"effectsEnabled\":true,\"effects\":{\"template\":\"\",\"room_enter_effect\":[{\"effectId\":1,\"effectName\":\"Hearts rain\",\"rarity\":1}]}}";
-			using (var game = GameAnswering("api/SmartOptions/get", options))
+			using (var game = Game.Answering(("api/SmartOptions/get", options)))
 			{
 				StartToTheLobby(game);
 				Engine.Input("press LobbyScreenView.OnInventoryButtonPressed");

@@ -16,17 +16,12 @@ namespace Kiss.Tests
 		private const string _roundStarted = "{\"roomId\":1,\"roundId\":\"r1\",\"fromUserId\":7,\"userIds\":[7,42]}";
 		private const string _spinnedToMe = "{\"roomId\":1,\"roundId\":\"r1\",\"fromUserId\":7,\"toUserId\":42}";
 
-		private static bool Sent(Game game, string request)
-		{
-			return game.server.log.Any(l => l.StartsWith("HTTP") && l.Split(' ')[2].StartsWith(request));
-		}
-
 		internal static void EnterRoom(Game game)
 		{
 			game.Start();
 			game.WaitFor<LobbyScreenView>();
 			Engine.Input("press LobbyScreenView.OnPlayButtonPressed");
-			Assert.True(Engine.RunUntil(() => Sent(game, "api/room/search"), 10));
+			Assert.True(Engine.RunUntil(() => game.Sent("api/room/search"), 10));
 			game.server.Push("room.changed", "{\"roomId\":1}");
 			game.WaitFor<RoomScreenView>();
 			Assert.True(Engine.RunUntil(() => RoomState.readOnly.isRoomReady, 10));
@@ -61,9 +56,9 @@ namespace Kiss.Tests
 				Engine.Input("press PlayerSlot.OnPressed");
 
 				Assert.Contains("\"Anna\"", Engine.Input("screen"));
-				Assert.True(Sent(game, "api/tutorial/get"));
-				Assert.True(Sent(game, "api/room/get"));
-				Assert.True(Sent(game, "api/chat/list?&roomId=1"));
+				Assert.True(game.Sent("api/tutorial/get"));
+				Assert.True(game.Sent("api/room/get"));
+				Assert.True(game.Sent("api/chat/list", "roomId=1"));
 			}
 		}
 
@@ -79,7 +74,7 @@ namespace Kiss.Tests
 				Assert.Contains("\"Wanna kiss?\"", Engine.Input("screen"));
 
 				Engine.Input("press AnswerButtons.OnYesPressed");
-				Assert.True(Engine.RunUntil(() => Sent(game, "api/room/answer?&answer=1"), 5));
+				Assert.True(Engine.RunUntil(() => game.Sent("api/room/answer", "answer=1"), 5));
 				game.server.Push("room.answered", "{\"roomId\":1,\"roundId\":\"r1\",\"answer\":1,\"fromUserId\":7,\"toUserId\":42,\"senderId\":7,\"receiverId\":42}");
 				game.server.Push("room.league_points", "{\"roomId\":1,\"points\":5,\"tour_points\":5,\"userId\":42}");
 				Engine.RunFor(0.5f);
@@ -97,7 +92,7 @@ namespace Kiss.Tests
 				game.server.Push("room.started", _roundStarted);
 				Engine.RunFor(0.3f);
 				Engine.Input("press IncreaseChanceButton.OnButtonPressed");
-				Assert.True(Engine.RunUntil(() => Sent(game, "api/room/incrementChance"), 5));
+				Assert.True(Engine.RunUntil(() => game.Sent("api/room/incrementChance"), 5));
 				Engine.RunFor(0.3f);
 				Assert.Contains("_amountCaption \"2000\"", Engine.Input("screen"));
 
@@ -116,20 +111,20 @@ namespace Kiss.Tests
 				EnterRoom(game);
 				Engine.Input("press RoomScreenView.OnShowExitDropdownPressed");
 				Engine.Input("press ChangeRoomDropdown.OnRandomRoomPressed");
-				Assert.True(Engine.RunUntil(() => Sent(game, "api/room/change?&is_foreign=false"), 5));
+				Assert.True(Engine.RunUntil(() => game.Sent("api/room/change", "is_foreign=false"), 5));
 				game.server.Push("room.changed", "{\"roomId\":1}");
 				Engine.RunFor(2f);
 
 				Engine.Input("press RoomScreenView.OnShowExitDropdownPressed");
 				Engine.Input("press ChangeRoomDropdown.OnInternationalRoomPressed");
-				Assert.True(Engine.RunUntil(() => Sent(game, "api/room/change?&is_foreign=true"), 5));
+				Assert.True(Engine.RunUntil(() => game.Sent("api/room/change", "is_foreign=true"), 5));
 				game.server.Push("room.changed", "{\"roomId\":1}");
 				Engine.RunFor(2f);
 
 				Engine.Input("press RoomScreenView.OnShowExitDropdownPressed");
 				Engine.Input("press ChangeRoomDropdown.OnExitRoomPressed");
 				game.WaitFor<LobbyScreenView>();
-				Assert.True(Sent(game, "api/room/exit?&exit_now=true"));
+				Assert.True(game.Sent("api/room/exit", "exit_now=true"));
 				Assert.Equal(3, game.server.log.Count(l => l.StartsWith("HTTP GET api/room/get")));
 			}
 		}
@@ -153,7 +148,7 @@ namespace Kiss.Tests
 				Assert.Contains("_friendName \"Boris\"", screen);
 
 				Engine.Input("press ChangeRoomDropdown.OnLeaveQueuePressed");
-				Assert.True(Engine.RunUntil(() => Sent(game, "api/room/remove_from_queue"), 5));
+				Assert.True(Engine.RunUntil(() => game.Sent("api/room/remove_from_queue"), 5));
 				Engine.RunFor(0.3f);
 				Engine.Input("press RoomScreenView.OnShowExitDropdownPressed");
 				Assert.DoesNotContain("_joinQuedeBlock", Engine.Input("screen"));
@@ -168,7 +163,7 @@ namespace Kiss.Tests
 				EnterRoom(game);
 				Engine.Input("press PlayerSlot.OnPressed");
 				Engine.Input("click _kickButton");
-				Assert.True(Engine.RunUntil(() => Sent(game, "api/kick/kick?&receiverId=7"), 5));
+				Assert.True(Engine.RunUntil(() => game.Sent("api/kick/kick", "receiverId=7"), 5));
 
 				game.server.Push("kick.kicked", "{\"roomId\":1,\"senderId\":7,\"receiverId\":42}");
 				game.WaitFor<YouKickedDialogView>();
@@ -176,7 +171,7 @@ namespace Kiss.Tests
 				Assert.Contains("\"Anna kicked you\"", screen);
 				Assert.Contains("_saveCostText \"100\"", screen);
 				Engine.Input("press YouKickedDialogView.OnSavePressed");
-				Assert.True(Engine.RunUntil(() => Sent(game, "api/kick/save?&receiverId=42"), 5));
+				Assert.True(Engine.RunUntil(() => game.Sent("api/kick/save", "receiverId=42"), 5));
 			}
 		}
 
@@ -188,7 +183,7 @@ namespace Kiss.Tests
 				EnterRoom(game);
 				Engine.Input("type _textInput ");
 				Engine.Input("type _textInput Hi all");
-				Assert.True(Engine.RunUntil(() => Sent(game, "api/chat/send"), 5));
+				Assert.True(Engine.RunUntil(() => game.Sent("api/chat/send"), 5));
 				Assert.Contains("HTTP POST api/chat/send {\"message\":\"Hi all\",\"receivers\":[]}", game.server.log);
 				Assert.Single(game.server.log, l => l.Contains("api/chat/send"));
 
@@ -200,7 +195,7 @@ namespace Kiss.Tests
 
 				Engine.Input("click ChatMessageView(Clone)/_msgButton");
 				Engine.Input("press RoomChatView.OnTranslateButtonPressed");
-				Assert.True(Engine.RunUntil(() => Sent(game, "api/translator/translate"), 5));
+				Assert.True(Engine.RunUntil(() => game.Sent("api/translator/translate"), 5));
 				Engine.RunFor(0.5f);
 				Assert.Contains("_translatedText \"<color=#1c1c1c>Hello</color>\"", Engine.Input("screen"));
 			}
@@ -216,10 +211,78 @@ namespace Kiss.Tests
 				Assert.Contains("_quickText \"Hi, beauty!\"", Engine.Input("screen"));
 
 				Engine.Input("click _quickMessageWidgetPrefab(Clone)/_quickButton");
-				Assert.True(Engine.RunUntil(() => Sent(game, "api/quickMessages/send"), 5));
+				Assert.True(Engine.RunUntil(() => game.Sent("api/quickMessages/send"), 5));
 				Assert.Contains("HTTP POST api/quickMessages/send {\"receiver_id\":7,\"msg_id\":\"hi\",\"placement\":\"room\"}", game.server.log);
 				Engine.RunFor(0.5f);
 				Assert.Contains("\"Sended: \"Hi, beauty!\"\"", Engine.Input("screen"));
+			}
+		}
+
+		[Fact]
+		public void SendAnActionToAPlayer()
+		{
+			using (var game = Game.Answering(
+				("api/me/get", "{\"actions_state\":{},\"active_goods\":[{\"id\":\"f1\",\"type\":\"frames\"}]}"),
+				("api/SmartOptions/get", "{\"unique_animation_items_enabled\":true,\"unique_animation_items\":[{\"type\":\"frames\",\"items\":[{\"id\":\"f1\",\"type\":\"frames\",\"action_id\":1,\"action_cost\":10}]}]}")))
+			{
+				EnterRoom(game);
+				Engine.Input("press PlayerSlot.OnPressed");
+				Engine.Input("click _actionButton");
+				Assert.True(Engine.RunUntil(() => game.Sent("api/actions/execute", "{\"action_id\":1,\"receiver_id\":7,"), 5));
+
+				game.server.Push("actions.got_action", "{\"actionId\":1,\"receiverId\":7,\"roomId\":1,\"sender\":{\"userId\":42,\"firstName\":\"Local User\"},\"message\":\"Local User gave Anna five\"}");
+				Engine.RunFor(0.5f);
+				Assert.Contains("_text \"Local User gave Anna five\"", Engine.Input("screen"));
+			}
+		}
+
+		[Fact]
+		public void ANewPlayerGoesThroughTheFirstRoomTutorial()
+		{
+			string players = string.Join(",", Enumerable.Range(101, 11).Select(id => "{\"userId\":" + id + ",\"firstName\":\"Bot\",\"sex\":2,\"photo\":{},\"leagueCups\":[]}").Append("{\"userId\":42,\"photo\":{}}"));
+			using (var game = Game.Answering(("api/session", "{\"is_new\":true}"), ("api/me/get", "{\"photo\":{}}"), ("api/tutorial/get", "{\"result\":{\"state\":1,\"coins_count\":100,\"gift_id_female\":7,\"gift_id_male\":7,\"players\":[" + players + "]}}")))
+			{
+				bool Panel(string text) => Engine.RunUntil(() => Engine.Input("screen").Contains(text), 20);
+				game.Start();
+				game.WaitFor<LobbyScreenView>();
+				Engine.Input("press LobbyScreenView.OnPlayButtonPressed");
+				Assert.True(Panel("_stepName \"Your turn\""));
+				Engine.Input("click _tutorial/_nextButton");
+				Assert.True(Panel("_stepName \"Kiss\""));
+				Engine.Input("press AnswerButtons.OnYesPressed");
+				Assert.True(Panel("_stepName \"First kiss\""));
+				Engine.Input("click _tutorial/_nextButton");
+				Assert.True(Panel("_stepName \"Next player turn\""));
+				Engine.Input("press IncreaseChanceButton.OnButtonPressed");
+				Assert.True(Panel("_stepDescription \"Press slot\""));
+				Engine.Input("press PlayerSlot.OnPressed");
+				Engine.RunFor(0.5f);
+				Engine.Input("click _profileButton");
+				Assert.True(Panel("_stepName \"Player profile\""));
+				Engine.Input("click _tutorial/_nextButton");
+				Engine.RunFor(0.5f);
+				Engine.Input("click _tutorial/_nextButton");
+				Assert.True(Panel("_stepDescription \"Press back\""));
+				Engine.Input("press ProfileScreenView.OnBackButtonPressed");
+				Assert.True(Panel("_stepDescription \"Send a gift\""));
+				Engine.Input("press PlayerSlot.OnPressed");
+				Engine.RunFor(0.5f);
+				Engine.Input("click _giftButton");
+				game.WaitFor<Kiss.UI.Shop.GiftsAndCollectionsShopView>();
+				Engine.RunFor(0.5f);
+				Engine.Input("press GiftItemView.OnPressed");
+				Assert.True(Panel("_stepName \"You sended gift!\""));
+				Engine.Input("click _tutorial/_nextButton");
+				Assert.True(Panel("reward \"100\""));
+
+				Assert.All(Enumerable.Range(1, 7), step => Assert.True(game.Sent("api/tutorial/set_state", "{\"state\":" + step + ",")));
+				Assert.True(game.Sent("api/statistics/send", "step_7_next_button_clicked"));
+				Engine.Input("press RoomScreenView.OnTutorialAuthPressed");
+				game.WaitFor<LinkSocnetDialogView>();
+				Engine.Input("press LinkSocnetDialogView.Close");
+				Assert.True(Engine.RunUntil(() => !Game.Shows<LinkSocnetDialogView>(), 5));
+				Engine.Input("click _tutorial/exitButton");
+				game.WaitFor<PersonalDataDialogView>();
 			}
 		}
 
@@ -293,7 +356,7 @@ namespace Kiss.Tests
 				Assert.True(gifts.TrySendGift(receivers, 7, 2, false, out required));
 				Assert.Equal(40u, required);
 				Assert.Equal(1460UL, Stats.PlayerStats.readOnly.money);
-				Assert.True(Engine.RunUntil(() => Sent(game, "api/gift/send"), 5));
+				Assert.True(Engine.RunUntil(() => game.Sent("api/gift/send"), 5));
 				string request = game.server.log.Single(l => l.Contains("api/gift/send"));
 				Assert.Contains("{\"receiverId\":7,\"gifts\":[{\"goods\":null,\"count\":2,\"giftId\":7,", request);
 				Assert.Contains("{\"receiverId\":42,\"gifts\":[{\"goods\":null,\"count\":2,\"giftId\":7,", request);
@@ -311,7 +374,7 @@ namespace Kiss.Tests
 				Assert.Contains("OfflineKissDlg(Clone)", Engine.Input("screen"));
 
 				Engine.Input("press OfflineKissDialogView.OnYesClick");
-				Assert.True(Engine.RunUntil(() => Sent(game, "api/room/novice_offline_answer?&answer=1&userId=7"), 5));
+				Assert.True(Engine.RunUntil(() => game.Sent("api/room/novice_offline_answer", "answer=1&userId=7"), 5));
 				game.server.Push("offline_room_kiss.answered", "{\"answer\":1}");
 				Assert.True(Engine.RunUntil(() => !Game.Shows<OfflineKissDialogView>(), 10));
 			}
@@ -333,7 +396,7 @@ namespace Kiss.Tests
 				Assert.Contains("_text \"Local User became the king of the room. REWARD 100:heart:\"", Engine.Input("screen"));
 
 				Engine.Input("press KingOfTheRoomRoundWinDialogView.OnCollectRewardButtonPressed");
-				Assert.True(Engine.RunUntil(() => Sent(game, "api/offers/king_of_room_reward"), 5));
+				Assert.True(Engine.RunUntil(() => game.Sent("api/offers/king_of_room_reward"), 5));
 				Assert.True(Engine.RunUntil(() => !Game.Shows<KingOfTheRoomRoundWinDialogView>(), 10));
 			}
 		}

@@ -1,15 +1,15 @@
 using System;
-using System.Collections;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using GameServerStandIn;
+using Kiss.Host;
 using Kiss.IAP;
 using Kiss.Network;
 using Kiss.UI;
 using Kiss.UI.CoinsStore;
 using Kiss.UI.Dialogs;
 using Kiss.UI.Dialogs.MagicBoxes;
+using Kiss.UI.Leagues;
+using Kiss.UI.Room;
 using Kiss.UI.Vip;
 using Kiss.UI.WheelOfFortune;
 using Newtonsoft.Json;
@@ -28,80 +28,50 @@ namespace Kiss.Tests
 			return JsonConvert.SerializeObject(new { store = "GooglePlay", transactionID = "order-1", payload });
 		}
 
-		private static int Count(Game game, string request)
-		{
-			return game.server.log.Count(l => l.StartsWith("HTTP") && l.Split(' ')[2].Split('?')[0] == request);
-		}
-
-		private static void NewProcess()
-		{
-			foreach (string field in new[] { "_storeController", "_storeExtensionProvider" })
-			{
-				typeof(MobilePayments).GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-			}
-		}
-
 		private static void WaitForStore(Game game)
 		{
 			game.WaitFor<LobbyScreenView>();
 			Assert.True(Engine.RunUntil(() => MobilePayments.instance.isInitialized, 5f));
 		}
 
-		private static Game StartInLobby()
+		internal static void AssertDeclinedUnpaid(Game game, string press)
 		{
-			var game = new Game();
-			NewProcess();
+			Engine.Input(press);
+			Engine.RunFor(0.5f);
+			Assert.Contains("_buyButton [button]", Engine.Input("screen"));
+			Assert.Equal(0, game.Count("api/payment/googlePlay"));
+		}
+
+		internal static Game InLobby(Game game)
+		{
 			game.Start();
 			WaitForStore(game);
 			return game;
 		}
 
-		private static Game StartInLobbyWithOwnData(out string data, int money = 1500, string options = null, Action beforeStart = null)
+		internal static Game StartInLobby(params (string request, string json)[] answers)
 		{
-			var game = new Game(startServer: false);
-			data = Path.Combine(game.dataPath, "server");
-			World.CopyServerData(data);
-			Edit(data, "status.json", "1500", money.ToString());
-			if (options != null)
-			{
-				string path = Path.Combine(data, "api/SmartOptions/get.json");
-				File.WriteAllText(path, File.ReadAllText(path).Insert(File.ReadAllText(path).IndexOf('{') + 1, options + ","));
-			}
-			game.server = Server.Start(game.url, data);
-			beforeStart?.Invoke();
-			NewProcess();
-			game.Start();
-			WaitForStore(game);
-			return game;
-		}
-
-		private static void Edit(string data, string file, string from, string to)
-		{
-			string path = Path.Combine(data, file);
-			File.WriteAllText(path, File.ReadAllText(path).Replace(from, to));
+			return InLobby(Game.Answering(answers));
 		}
 
 		[Fact]
 		public void BuyCoinsInTheBankIsDeclinedUnpaidAndVerifiedByTheServerWhenPaid()
 		{
-			using (var game = StartInLobbyWithOwnData(out string data))
+			using (var game = StartInLobby())
 			{
 				Engine.Input("press LobbyScreenView.OnCoinsButtonPressed");
 				game.WaitFor<BankDialogView>();
 				Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains("_priceText \"$0.99\""), 5f));
 				Assert.Contains("_countText \"100\"", Engine.Input("screen"));
 
-				Engine.Input("press BankPack.OnBuyButtonPressed");
-				Engine.RunFor(0.5f);
-				Assert.Contains("_buyButton [button]", Engine.Input("screen"));
-				Assert.Equal(0, Count(game, "api/payment/googlePlay"));
+				AssertDeclinedUnpaid(game, "press BankPack.OnBuyButtonPressed");
 
-				Edit(data, "status.json", "1500", "1700");
+				game.Answer("status", "{\"money\":1700}");
 				game.server.paymentsVerified = true;
 				Billing.AllowNextPurchase(Receipt("coins_100"));
 				Engine.Input("press BankPack.OnBuyButtonPressed");
-				Assert.True(Engine.RunUntil(() => Count(game, "api/payment/get_coin_packs") == 1, 5f));
-				Assert.Equal(1, Count(game, "api/payment/googlePlay"));
+				Assert.True(Engine.RunUntil(() => game.Count("api/payment/get_coin_packs") == 1, 5f));
+				Assert.Equal(1, game.Count("api/payment/googlePlay"));
 				Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains("_valueText \"1700\""), 5f));
 			}
 		}
@@ -130,15 +100,14 @@ namespace Kiss.Tests
 				Billing.AllowNextPurchase(Receipt("coins_100"));
 				Engine.Input("press BankPack.OnBuyButtonPressed");
 				game.WaitFor<CantPurchaseDialogView>();
-				Assert.Equal(6, Count(game, "api/payment/googlePlay"));
+				Assert.Equal(6, game.Count("api/payment/googlePlay"));
 				Assert.Single(Directory.GetFiles(Path.Combine(game.dataPath, "unreleasedPayments")));
 
 				game.server.paymentsVerified = true;
-				NewProcess();
 				game.Restart();
 				WaitForStore(game);
-				Assert.True(Engine.RunUntil(() => Count(game, "api/payment/get_coin_packs") == 1, 5f));
-				Assert.Equal(7, Count(game, "api/payment/googlePlay"));
+				Assert.True(Engine.RunUntil(() => game.Count("api/payment/get_coin_packs") == 1, 5f));
+				Assert.Equal(7, game.Count("api/payment/googlePlay"));
 				Assert.Empty(Directory.GetFiles(Path.Combine(game.dataPath, "unreleasedPayments")));
 			}
 		}
@@ -146,16 +115,15 @@ namespace Kiss.Tests
 		[Fact]
 		public void PaymentTheServerAnswersAsADuplicateIsReleasedWithoutRetries()
 		{
-			using (var game = StartInLobbyWithOwnData(out string data))
+			using (var game = StartInLobby(("api/payment/googlePlay", "{\"result\":false,\"duplicate\":true}")))
 			{
-				File.WriteAllText(Path.Combine(data, "api/payment/googlePlay.json"), "{ \"result\": false, \"duplicate\": true }");
 				Engine.Input("press LobbyScreenView.OnCoinsButtonPressed");
 				game.WaitFor<BankPack>();
 				Billing.AllowNextPurchase(Receipt("coins_100"));
 				Engine.Input("press BankPack.OnBuyButtonPressed");
-				Assert.True(Engine.RunUntil(() => Count(game, "api/payment/get_coin_packs") == 1, 5f));
+				Assert.True(Engine.RunUntil(() => game.Count("api/payment/get_coin_packs") == 1, 5f));
 				Engine.RunFor(2f);
-				Assert.Equal(1, Count(game, "api/payment/googlePlay"));
+				Assert.Equal(1, game.Count("api/payment/googlePlay"));
 				Assert.Empty(Directory.GetFiles(Path.Combine(game.dataPath, "unreleasedPayments")));
 				Assert.False(Game.Shows<CantPurchaseDialogView>());
 			}
@@ -177,7 +145,7 @@ namespace Kiss.Tests
 				Assert.Contains("_freeSpinTimer\n    _text \"23h.", Engine.Input("screen"));
 
 				Engine.Input("press WheelOfFortuneScreenView.OnSpinPressed");
-				Assert.True(Engine.RunUntil(() => Count(game, "api/wheel/wheelOfFortune") == 1, 5f));
+				Assert.True(Engine.RunUntil(() => game.Count("api/wheel/wheelOfFortune") == 1, 5f));
 				Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains("_spinsPanel\n    _valueText \"0\""), 5f));
 
 				Engine.Input("press WheelBuyItem.OnPressed");
@@ -189,7 +157,7 @@ namespace Kiss.Tests
 		[Fact]
 		public void WheelSpinsDearerThanTheCoinsShowNotEnoughMoneyWithTheBestPackAndTriggerANiceOffer()
 		{
-			using (var game = StartInLobbyWithOwnData(out string data, 40, "\"nice_offers_enabled\": true"))
+			using (var game = StartInLobby(("status", "{\"money\":40}"), ("api/SmartOptions/get", "{\"nice_offers_enabled\": true}")))
 			{
 				Engine.Input("press LobbyScreenView.OnWheelOfFortuneButtonPressed");
 				game.WaitFor<WheelOfFortuneScreenView>();
@@ -197,29 +165,26 @@ namespace Kiss.Tests
 
 				Engine.Input("press WheelBuyItem.OnPressed");
 				game.WaitFor<NotEnoughMoneyDialogView>();
-				Assert.Equal(0, Count(game, "api/payment/buyProductForCoins"));
-				Assert.True(Engine.RunUntil(() => Count(game, "api/offers/not_enough_money_trigger") == 1, 5f));
+				Assert.Equal(0, game.Count("api/payment/buyProductForCoins"));
+				Assert.True(Engine.RunUntil(() => game.Count("api/offers/not_enough_money_trigger") == 1, 5f));
 				string screen = Engine.Input("screen");
 				Assert.Contains("_description \"You are short of 60 Coins\"", screen);
 				Assert.Contains("_packCoins \"100\"", screen);
 
-				Engine.Input("press NotEnoughMoneyDialogView.OnBuyPressed");
-				Engine.RunFor(0.5f);
-				Assert.Contains("_buyButton [button]", Engine.Input("screen"));
-				Assert.Equal(0, Count(game, "api/payment/googlePlay"));
+				AssertDeclinedUnpaid(game, "press NotEnoughMoneyDialogView.OnBuyPressed");
 			}
 		}
 
 		[Fact]
 		public void CollectTheSuperVipDailyReward()
 		{
-			using (var game = StartInLobbyWithOwnData(out string data, options: "\"super_vip_enabled\": true, \"super_vip_config\": { \"reward\": true, \"rewards\": { \"products\": [{ \"id\": 1, \"count\": 300 }] } }"))
+			using (var game = StartInLobby(("api/SmartOptions/get", "{\"super_vip_enabled\": true, \"super_vip_config\": { \"reward\": true, \"rewards\": { \"products\": [{ \"id\": 1, \"count\": 300 }] } }}")))
 			{
 				game.WaitFor<SuperVipDailyRewardDialogView>();
 				Assert.Contains("_countText \"300\"", Engine.Input("screen"));
 
 				Engine.Input("press SuperVipDailyRewardDialogView.TakeReward");
-				Assert.True(Engine.RunUntil(() => Count(game, "api/svip/give_rewards") == 1, 5f));
+				Assert.True(Engine.RunUntil(() => game.Count("api/svip/give_rewards") == 1, 5f));
 				Assert.True(Engine.RunUntil(() => !Game.Shows<SuperVipDailyRewardDialogView>(), 5f));
 			}
 		}
@@ -227,8 +192,9 @@ namespace Kiss.Tests
 		[Fact]
 		public void PickUpTheFreeNoviceCoins()
 		{
-			using (var game = StartInLobbyWithOwnData(out string data, options: "\"free_novice_products_enabled\": true, \"free_novice_products_config\": { \"need_to_show\": true, \"offer_data\": { \"title_key\": \"free_coins\", \"description_key\": \"\", \"current_day\": 0, \"prizes\": [{ \"view_type\": \"fixed\", \"day\": 0, \"rewards\": [{ \"product_type\": 1, \"quantity\": 200, \"image_url\": \"\", \"additional_image_url\": \"\", \"duration\": -1 }] }] } }",
-				beforeStart: () => PlayerPrefs.SetInt(PlayerPrefsKeys.freeNoviceCoinsDialogShownFirstTime, 1)))
+			var answered = Game.Answering(("api/SmartOptions/get", "{\"free_novice_products_enabled\": true, \"free_novice_products_config\": { \"need_to_show\": true, \"offer_data\": { \"title_key\": \"free_coins\", \"description_key\": \"\", \"current_day\": 0, \"prizes\": [{ \"view_type\": \"fixed\", \"day\": 0, \"rewards\": [{ \"product_type\": 1, \"quantity\": 200, \"image_url\": \"\", \"additional_image_url\": \"\", \"duration\": -1 }] }] } }}"));
+			PlayerPrefs.SetInt(PlayerPrefsKeys.freeNoviceCoinsDialogShownFirstTime, 1);
+			using (var game = InLobby(answered))
 			{
 				game.WaitFor<FreeNoviceCoinsDialogView>();
 				string screen = Engine.Input("screen");
@@ -236,7 +202,7 @@ namespace Kiss.Tests
 				Assert.Contains("quantity \"200\"", screen);
 				Assert.Contains("dayCountText \"Today\"", screen);
 				Engine.Input("press FreeNoviceCoinsDialogView.OnPickUpButtonPressed");
-				Assert.True(Engine.RunUntil(() => Count(game, "api/offers/free_products_novice") == 1, 5f));
+				Assert.True(Engine.RunUntil(() => game.Count("api/offers/free_products_novice") == 1, 5f));
 				Assert.True(Engine.RunUntil(() => !Game.Shows<FreeNoviceCoinsDialogView>(), 5f));
 			}
 		}
@@ -251,7 +217,7 @@ namespace Kiss.Tests
 				Assert.Contains("\"Buy for 300\"", Engine.Input("screen"));
 
 				Engine.Input("press SpecialOfferDialogView.BuyOffer");
-				Assert.True(Engine.RunUntil(() => Count(game, "api/offers/waste_coins") == 1, 5f));
+				Assert.True(Engine.RunUntil(() => game.Count("api/offers/waste_coins") == 1, 5f));
 				Assert.True(Engine.RunUntil(() => !Game.Shows<SpecialOfferDialogView>(), 5f));
 			}
 		}
@@ -270,28 +236,27 @@ namespace Kiss.Tests
 				Engine.Input("click NiceOfferItemView/_buyButton");
 				Engine.RunFor(0.5f);
 				Assert.True(Game.Shows<NiceOffersDialogView>());
-				Assert.Equal(0, Count(game, "api/payment/googlePlay"));
+				Assert.Equal(0, game.Count("api/payment/googlePlay"));
 			}
 		}
 
 		[Fact]
 		public void WatchARewardedVideoForAWheelSpinOnceTheServerOpensTheAdPoint()
 		{
-			using (var game = StartInLobbyWithOwnData(out string data))
+			using (var game = StartInLobby())
 			{
-				Directory.CreateDirectory(Path.Combine(data, "api/advertisement"));
-				File.WriteAllText(Path.Combine(data, "api/advertisement/check_reward.json"), "{ \"result\": { \"product\": 4, \"count\": 1 } }");
+				game.Answer("api/advertisement/check_reward", "{\"result\":{\"product\":4,\"count\":1}}");
 				game.server.Push("ad_points.update", "{\"ad_points_available\":[\"wheel_of_fortune\"]}");
 				Engine.RunFor(0.5f);
 				Engine.Input("press LobbyScreenView.OnWheelOfFortuneButtonPressed");
 				game.WaitFor<WheelOfFortuneScreenView>();
 				Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains("_spinButton [button]\n    Text \"For view\""), 5f));
-				int checks = Count(game, "api/advertisement/check_reward");
+				int checks = game.Count("api/advertisement/check_reward");
 
 				Engine.Input("press WheelOfFortuneScreenView.OnSpinPressed");
-				Assert.True(Engine.RunUntil(() => Count(game, "api/advertisement/check_reward") == checks + 1, 5f));
+				Assert.True(Engine.RunUntil(() => game.Count("api/advertisement/check_reward") == checks + 1, 5f));
 				Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains("_spinButton [button]\n    Text \"Spin wheel\""), 5f));
-				Assert.Equal(0, Count(game, "api/wheel/wheelOfFortune"));
+				Assert.Equal(0, game.Count("api/wheel/wheelOfFortune"));
 			}
 		}
 
@@ -304,15 +269,12 @@ namespace Kiss.Tests
 				game.WaitFor<VipScreenView>();
 				Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains("_cost \"$0.99\""), 5f));
 
-				Engine.Input("press VipPack.OnBuyButtonPressed");
-				Engine.RunFor(0.5f);
-				Assert.Contains("_buyButton [button]", Engine.Input("screen"));
-				Assert.Equal(0, Count(game, "api/payment/googlePlay"));
+				AssertDeclinedUnpaid(game, "press VipPack.OnBuyButtonPressed");
 
 				game.server.paymentsVerified = true;
 				Billing.AllowNextPurchase(Receipt("vip_week"));
 				Engine.Input("press VipPack.OnBuyButtonPressed");
-				Assert.True(Engine.RunUntil(() => Count(game, "api/payment/get_coin_packs") == 1, 5f));
+				Assert.True(Engine.RunUntil(() => game.Count("api/payment/get_coin_packs") == 1, 5f));
 				Assert.Contains(game.server.log, l => l.StartsWith("HTTP POST api/payment/googlePlay") && l.Contains("vip_week"));
 			}
 		}
@@ -320,23 +282,26 @@ namespace Kiss.Tests
 		[Fact]
 		public void BuyTheMagicBoxShownAtStartIsDeclinedUnpaidAndReloadsThePacksOnceBought()
 		{
-			using (var game = StartInLobbyWithOwnData(out string data, options: "\"magicBoxPacks\": [{ \"id\": 1, \"name\": \"Magic chest\", \"description\": \"\", \"sku\": \"box_1\", \"type\": \"p_rs\", \"timeout\": 3600, \"value\": 50, \"image\": \"\", \"products\": [{ \"productId\": 1, \"count\": 1000 }], \"set\": [] }]"))
+			using (var game = StartInLobby(("api/SmartOptions/get", "{\"magicBoxPacks\": [{ \"id\": 1, \"name\": \"Magic chest\", \"description\": \"\", \"sku\": \"box_1\", \"type\": \"p_rs\", \"timeout\": 3600, \"value\": 50, \"image\": \"\", \"products\": [{ \"productId\": 1, \"count\": 1000 }], \"set\": [] }, { \"id\": 2, \"name\": \"Big chest\", \"description\": \"\", \"sku\": \"box_2\", \"type\": \"p_rs\", \"timeout\": 3600, \"value\": 50, \"image\": \"\", \"products\": [{ \"productId\": 1, \"count\": 3000 }], \"set\": [] }]}")))
 			{
 				game.WaitFor<MagicBoxesDialogView>();
+				Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains("_titleText \"Novice chest\""), 5f));
+				Engine.Input("press MagicBoxPack.OnChestPressed");
 				Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains("_buyButtonText \"Buy for $0.99\""), 5f));
-				Assert.Contains("_count \"1000\"", Engine.Input("screen"));
+				Assert.Contains("_titleText \"Big chest\"", Engine.Input("screen"));
+				Assert.Contains("_count \"3000\"", Engine.Input("screen"));
 
 				Engine.Input("press MagicBoxesDialogView.OnBuyButtonPressed");
 				Engine.RunFor(0.5f);
 				Assert.True(Game.Shows<MagicBoxesDialogView>());
-				Assert.Equal(0, Count(game, "api/payment/googlePlay"));
+				Assert.Equal(0, game.Count("api/payment/googlePlay"));
 
 				game.server.paymentsVerified = true;
-				Billing.AllowNextPurchase(Receipt("box_1"));
+				Billing.AllowNextPurchase(Receipt("box_2"));
 				Engine.Input("press MagicBoxesDialogView.OnBuyButtonPressed");
-				Assert.True(Engine.RunUntil(() => Count(game, "api/payment/googlePlay") == 1, 5f));
-				game.server.Push("magicbox.purchased", "{\"id\":1}");
-				Assert.True(Engine.RunUntil(() => Count(game, "api/SmartOptions/getMagicboxPacks") == 1, 10f));
+				Assert.True(Engine.RunUntil(() => game.Count("api/payment/googlePlay") == 1, 5f));
+				game.server.Push("magicbox.purchased", "{\"id\":2}");
+				Assert.True(Engine.RunUntil(() => game.Count("api/SmartOptions/getMagicboxPacks") == 1, 10f));
 				Assert.True(Engine.RunUntil(() => !Game.Shows<MagicBoxesDialogView>(), 5f));
 			}
 		}
@@ -363,7 +328,103 @@ namespace Kiss.Tests
 		}
 
 		[Fact]
-		public void MagicalKissSaleStartedByTheServerShowsItsPackAndItsPurchaseIsDeclinedUnpaid()
+		public void PingTellsTheServerWhichSalesRunAndItsAnswerShowsTheStickersThenTheContestX2Promo()
+		{
+			using (var game = new Game())
+			{
+				game.root = SceneBuilder.Build(game.url + "/");
+				game.root.GetComponent<BackendConnectionSettings>().socketPingDelay = 0.1f;
+				game.root.SetActive(true);
+				WaitForStore(game);
+				Assert.True(Engine.RunUntil(() => game.server.log.Any(l => l.StartsWith("WS in") && l.Contains("\"x2_stickers\":1,\"x2_league\":1,\"x2_clan\":1,\"x2_contest\":1")), 5f));
+
+				game.server.Push("ping.send", "{\"response\":{\"result\":{\"x2_contest\":3600,\"stickers_sale\":{\"finish_time\":" + (DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 3600) + ",\"coefficient\":2,\"image_url\":\"\"}}}}");
+				Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains("_title \"Twice as many stickers\""), 5f));
+				Engine.Input("key Escape");
+				Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains("_title \"Twice as many contest points\""), 5f));
+				Assert.Contains("_text \"59m.", Engine.Input("screen"));
+				Assert.True(Engine.RunUntil(() => game.server.log.Any(l => l.StartsWith("WS in") && l.Contains("\"x2_stickers\":0,\"x2_league\":1,\"x2_clan\":1,\"x2_contest\":0")), 5f));
+			}
+		}
+
+		[Fact]
+		public void LeaguePassFromTheLeaguesScreenIsDeclinedUnpaidAndTheRoomShowsItUnavailableOnceTheLeagueEnds()
+		{
+			using (var game = StartInLobby(("api/SmartOptions/get", "{\"leagueData\": { \"leagueId\": 1, \"status\": 1, \"expire\": 12 }, \"magicBoxPacks\": [{ \"id\": 5, \"name\": \"\", \"description\": \"\", \"sku\": \"league_pass_2\", \"type\": \"p_lp\", \"timeout\": 3600, \"value\": 0, \"image\": \"\", \"products\": [{ \"productId\": 1, \"count\": 500 }], \"set\": [], \"league_pass\": { \"level\": 2, \"description\": \"Straight to {name}\" } }]}")))
+			{
+				Engine.Input("press LeagueStatPanelWithSuperVip.OnPressed");
+				game.WaitFor<LeaguesScreenView>();
+				Engine.Input("press LeagueLeaguepassWidget.OnBuyPressed");
+				game.WaitFor<MagicBoxesDialogView>();
+				string screen = Engine.Input("screen");
+				Assert.Contains("_titleText \"League pass\"", screen);
+				Assert.Contains("_leagueName \"Silver\\nleague\"", screen);
+				Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains("_buyButtonText \"Buy for $0.99\""), 5f));
+				AssertDeclinedUnpaid(game, "press MagicBoxesDialogView.OnBuyButtonPressed");
+
+				Engine.Input("key Escape");
+				Engine.Input("press LeaguesScreenView.OnBackPressed");
+				Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains("\"Calculating\""), 20f));
+				Engine.Input("press LobbyScreenView.OnPlayButtonPressed");
+				Assert.True(Engine.RunUntil(() => game.Sent("api/room/search"), 5f));
+				game.server.Push("room.changed", "{\"roomId\":1}");
+				game.WaitFor<RoomScreenView>();
+				Engine.Input("press RoomScreenView.OnLeaguepassButtonPressed");
+				game.WaitFor<LeaguepassUnavailableDialogView>();
+				Assert.Contains("_description \"Please wait. Rewards are being sent out and new groups are forming.\"", Engine.Input("screen"));
+			}
+		}
+
+		[Theory]
+		[InlineData("{\"popups\": [], \"sales\": { \"coin_sale\": { \"type\": \"\", \"finish_time\": {end}, \"percent\": 30 } }}", "SaleDlg(Clone)", "_text \"59m.", "press SaleDialogContent.OnGoToShopPressed", "BankDlg(Clone)")]
+		[InlineData("{\"sales\": { \"stickers_sale\": { \"finish_time\": {end}, \"coefficient\": 2, \"image_url\": \"\" } }}", "SalesX2StickersDlg(Clone)", "_title \"Twice as many stickers\"", "press X2StickersDialogView.OnAlbumsBtnPressed", "AlbumScreen")]
+		[InlineData("{\"coins_bonus_sale\": { \"promo\": { \"products\": {}, \"close_color\": \"#ffffff\", \"text_color\": \"#ffffff\", \"background\": \"\", \"background_offset\": { \"x\": 0, \"y\": 0 } }, \"bank_bonuses_icons\": \"\", \"discount\": 30, \"coins_amount\": 130, \"price\": 0.99, \"old_price\": 1.49 }, \"products\": { \"coins\": { \"packs\": [{ \"sku\": \"coins_100\", \"count\": 100, \"price\": 0.99, \"value\": 0, \"stickers\": [], \"sale_bonus\": { \"products\": [], \"percent\": 30 } }] }, \"vips\": [] }}", "CoinsBonusSalePromoDlg(Clone)", "_discount \"-30%\"", "press CoinsBonusSalePromoDialogView.OnOpenShopPressed", "BankDlg(Clone)")]
+		public void SalePromoInTheOptionsShowsAtStartAndLeadsToItsShop(string options, string dialog, string shows, string press, string opens)
+		{
+			using (var game = StartInLobby(("api/SmartOptions/get", options.Replace("{end}", (DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 3600).ToString()))))
+			{
+				Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains(dialog) && Engine.Input("screen").Contains(shows), 10f));
+				Engine.Input(press);
+				Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains(opens) && !Engine.Input("screen").Contains(dialog), 10f));
+			}
+		}
+
+		[Fact]
+		public void OneStartupPromoShowsAtATimeAndTheCoinsSaleNotAgainWithinTwoHours()
+		{
+			string end = (DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 3600).ToString();
+			using (var game = StartInLobby(("api/SmartOptions/get", "{\"popups\": [], \"sales\": { \"coin_sale\": { \"type\": \"\", \"finish_time\": " + end + ", \"percent\": 30 }, \"stickers_sale\": { \"finish_time\": " + end + ", \"coefficient\": 2, \"image_url\": \"\" } }}")))
+			{
+				Assert.True(Engine.RunUntil(() => Game.Shows<SaleDialogView>(), 10f));
+				Engine.RunFor(1f);
+				Assert.False(Game.Shows<X2StickersDialogView>());
+
+				game.Restart();
+				WaitForStore(game);
+				Assert.True(Engine.RunUntil(() => Game.Shows<X2StickersDialogView>(), 10f));
+				Assert.False(Game.Shows<SaleDialogView>());
+			}
+		}
+
+		[Fact]
+		public void OffersBlockInTheRoomListsTheRunningCoinsSaleAndOpensItsPromo()
+		{
+			using (var game = StartInLobby(("api/SmartOptions/get", "{\"sales\": { \"coin_sale\": { \"type\": \"\", \"finish_time\": " + (DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 3600) + ", \"percent\": 30 } }}")))
+			{
+				Engine.Input("press LobbyScreenView.OnPlayButtonPressed");
+				Assert.True(Engine.RunUntil(() => game.Sent("api/room/search"), 5f));
+				game.server.Push("room.changed", "{\"roomId\":1}");
+				game.WaitFor<RoomScreenView>();
+				Engine.Input("press RoomScreenView.OnOffersBlockPressed");
+				game.WaitFor<OffersBlockDialogView>();
+				Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains("SaleOfferItem\n            _timer\n              _text \"59m."), 5f));
+				Engine.Input("click SaleOfferItem/button");
+				game.WaitFor<SaleDialogView>();
+			}
+		}
+
+		[Fact]
+		public void MagicalKissSaleStartedByTheServerShowsItsPackDeclinedUnpaidUntilTheServerFinishesIt()
 		{
 			using (var game = StartInLobby())
 			{
@@ -371,10 +432,10 @@ namespace Kiss.Tests
 				game.WaitFor<MagicalKissDialogView>();
 				Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains("_amountCoins \"200\""), 5f));
 
-				Engine.Input("press MagicalKissPack.OnBuyButtonPressed");
-				Engine.RunFor(0.5f);
-				Assert.Contains("_buyButton [button]", Engine.Input("screen"));
-				Assert.Equal(0, Count(game, "api/payment/googlePlay"));
+				AssertDeclinedUnpaid(game, "press MagicalKissPack.OnBuyButtonPressed");
+
+				game.server.Push("magic_kiss_sale.finish", "{}");
+				Assert.True(Engine.RunUntil(() => !Game.Shows<MagicalKissDialogView>(), 5f));
 			}
 		}
 

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Text.Json.Nodes;
 using GameServerStandIn;
 using Kiss.UI;
 using Kiss.UI.Dialogs;
@@ -14,11 +12,9 @@ namespace Kiss.Tests
 {
 	public class TaskJobsTests
 	{
-		private static void Logged(Game game, string start)
+		private static void Logged(Game game, string request, string fragment = "")
 		{
-			string request = string.Join(" ", start.Split(' ').Take(3)).Split('?')[0];
-			Assert.True(Engine.RunUntil(() => game.server.log.Any(l => l.StartsWith(start)), 10f),
-				start + " was not sent; sent: " + string.Join("; ", game.server.log.Where(l => l.StartsWith(request))));
+			Assert.True(Engine.RunUntil(() => game.Sent(request, fragment), 10f), request + " " + fragment + " was not sent");
 		}
 
 		private static void Shown(string text)
@@ -26,39 +22,14 @@ namespace Kiss.Tests
 			Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains(text), 10f), text + " was not shown");
 		}
 
-		private static Game WithOptions(string name, string json)
-		{
-			var game = new Game(startServer: false);
-			string folder = Path.Combine(Path.GetTempPath(), "kiss-task-jobs-" + Guid.NewGuid().ToString("N"));
-			World.CopyServerData(folder);
-			string optionsFile = Path.Combine(folder, "api", "SmartOptions", "get.json");
-			JsonNode options = JsonNode.Parse(File.ReadAllText(optionsFile));
-			JsonNode value = JsonNode.Parse(json);
-			if (options[name] is JsonArray list && value is JsonArray added)
-			{
-				foreach (JsonNode item in added.ToArray())
-				{
-					added.Remove(item);
-					list.Add(item);
-				}
-			}
-			else
-			{
-				options[name] = value;
-			}
-			File.WriteAllText(optionsFile, options.ToJsonString());
-			game.server = Server.Start(game.url, folder);
-			return game;
-		}
-
-		private const string _dailyQuests = "[{\"type\":\"daily_quests\",\"enabled\":true,\"parameters\":{\"finish_time\":4102444800,\"available_daily_tasks\":1,"
+		private const string _dailyQuests = "{\"modules\":[{\"type\":\"daily_quests\",\"enabled\":true,\"parameters\":{\"finish_time\":4102444800,\"available_daily_tasks\":1,"
 			+ "\"super_prize\":{\"products\":[{\"id\":\"Coins\",\"count\":100}]},\"tasks_data\":[{\"id\":1,\"enabled\":true,\"total_stages\":2,\"completed_stages\":1,"
-			+ "\"title\":\"Kiss twice\",\"description\":\"Kiss 2 players\",\"prize\":{\"products\":[{\"id\":\"Coins\",\"count\":30}]}}]}}]";
+			+ "\"title\":\"Kiss twice\",\"description\":\"Kiss 2 players\",\"prize\":{\"products\":[{\"id\":\"Coins\",\"count\":30}]}}]}}]}";
 
 		[Fact]
 		public void DailyTaskIsCompletedItsRewardAndTheSuperPrizeCollected()
 		{
-			using (var game = WithOptions("modules", _dailyQuests))
+			using (var game = Game.Answering(("api/SmartOptions/get", _dailyQuests)))
 			{
 				game.Start();
 				game.WaitFor<LobbyScreenView>();
@@ -69,14 +40,14 @@ namespace Kiss.Tests
 				game.server.Push("dailytasks.progress", "{\"id\":1,\"completed_stages\":2}");
 				Assert.True(Engine.RunUntil(() => Game.Shows<DailyTasksListDialogView>(), 10f));
 				Engine.Input("press DailyTaskWidget.OnTakeRewardClick");
-				Logged(game, "HTTP POST api/dailytasks/accept_reward {\"id\":1");
+				Logged(game, "api/dailytasks/accept_reward", "{\"id\":1");
 				Shown("_valueText \"1530\"");
 
 				game.server.Push("dailytasks.switch", "{\"config_short\":{\"finish_time\":4102444800,\"available_daily_tasks\":1,"
 					+ "\"tasks_data\":[{\"id\":1,\"enabled\":true,\"reward_collected\":true,\"total_stages\":2,\"completed_stages\":2}]}}");
 				Shown("_progressText \"1/1\"");
 				Engine.Input("press DailyTaskPanel.OnTakeSuperRewardPressed");
-				Logged(game, "HTTP POST api/dailytasks/accept_super_reward");
+				Logged(game, "api/dailytasks/accept_super_reward");
 				Shown("_valueText \"1630\"");
 			}
 		}
@@ -92,7 +63,7 @@ namespace Kiss.Tests
 				Shown("_taskTitleText \"«Kiss 3 players»\"");
 
 				Engine.Input("press TaskFinishedDialogView.OnTakeRewardButtonPressed");
-				Logged(game, "HTTP GET api/tasks/finish?&taskId=1");
+				Logged(game, "api/tasks/finish", "taskId=1");
 				Engine.RunFor(2f);
 				Engine.Input("press LobbyScreenView.OnTaskButtonPressed");
 				Shown("_titleText \"Send 2 gifts\"");
@@ -101,7 +72,7 @@ namespace Kiss.Tests
 
 				Engine.Input("press UserTaskWidget.OnCloseButtonPressed");
 				Engine.Input("click _yesButton");
-				Logged(game, "HTTP POST api/tasks/skip_task {\"taskId\":2}");
+				Logged(game, "api/tasks/skip_task", "{\"taskId\":2}");
 				Assert.True(Engine.RunUntil(() => !Engine.Input("screen").Contains("Send 2 gifts"), 5f));
 			}
 		}
@@ -120,13 +91,13 @@ namespace Kiss.Tests
 
 				Engine.Input("press FeedbackScreenView.OnSendButtonPressed");
 				Shown("_errorText \"Please fill in all fields before sending\"");
-				Assert.DoesNotContain(game.server.log, l => l.Contains("api/support/createTicket"));
+				Assert.False(game.Sent("api/support/createTicket"));
 
 				Engine.Input("type _dropdownSubject Payments");
 				Engine.Input("type _fieldEmail local@example.com");
 				Engine.Input("type _fieldComments Coins did not arrive");
 				Engine.Input("press FeedbackScreenView.OnSendButtonPressed");
-				Logged(game, "HTTP POST api/support/createTicket {\"subjectId\":1,\"name\":\"Local User\",\"email\":\"local@example.com\",\"comment\":\"Coins did not arrive\"");
+				Logged(game, "api/support/createTicket", "{\"subjectId\":1,\"name\":\"Local User\",\"email\":\"local@example.com\",\"comment\":\"Coins did not arrive\"");
 				Shown("_errorText \"Thank you! Your message has been sent.\"");
 			}
 		}
@@ -136,13 +107,7 @@ namespace Kiss.Tests
 		{
 			using (var game = new Game())
 			{
-				game.Start();
-				game.WaitFor<LobbyScreenView>();
-				Engine.Input("press LobbyScreenView.OnPlayButtonPressed");
-				Logged(game, "HTTP GET api/room/search");
-				game.server.Push("room.changed", "{\"roomId\":1}");
-				game.WaitFor<Kiss.UI.Room.RoomScreenView>();
-				Assert.True(Engine.RunUntil(() => Kiss.Room.RoomState.readOnly.isRoomReady, 10f));
+				RoomJobsTests.EnterRoom(game);
 				game.server.Push("room.started", "{\"roomId\":1,\"roundId\":\"r1\",\"fromUserId\":42,\"userIds\":[7,42]}");
 				game.server.Push("room.spinned", "{\"roomId\":1,\"roundId\":\"r1\",\"fromUserId\":42,\"toUserId\":7}");
 				game.server.Push("room.answered", "{\"roomId\":1,\"roundId\":\"r1\",\"answer\":2,\"fromUserId\":42,\"toUserId\":7,\"senderId\":7,\"receiverId\":42}");
@@ -153,7 +118,7 @@ namespace Kiss.Tests
 				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<SendReviewDialogView>()?.model.isVisible == true, 5f));
 				Engine.Input("type _inputField Too few players");
 				Engine.Input("press SendReviewDialogView.OnSendPressed");
-				Logged(game, "HTTP POST api/support/sendFeedback {\"rating\":3,\"message\":\"Too few players\"");
+				Logged(game, "api/support/sendFeedback", "{\"rating\":3,\"message\":\"Too few players\"");
 				game.WaitFor<ThanksForReviewDialogView>();
 			}
 		}
@@ -210,7 +175,7 @@ namespace Kiss.Tests
 			{
 				game.Start();
 				game.WaitFor<LobbyScreenView>();
-				Logged(game, "HTTP GET api/user/notificationToken?&token=standin-push-token");
+				Logged(game, "api/user/notificationToken", "token=standin-push-token");
 			}
 		}
 
@@ -242,14 +207,99 @@ namespace Kiss.Tests
 			}
 		}
 
-		[Fact]
-		public void StartupPromoOfTheOptionsIsShownSavedAndLeadsToItsScreen()
+		[Theory]
+		[InlineData(0, "PushNotificationsDlg(Clone)", "press PushNotificationsDialogView.OnYesPressed")]
+		[InlineData(1, "\"Enable notifications?\"", "click MessageDlg(Clone)/_button")]
+		public void AskingForPushesShowsTheRequestOnceThenThePetitionAndRegistersThePushAgainUntilTheCooldown(int requestShown, string shown, string answer)
 		{
-			using (var game = WithOptions("popups", "[\"league\",\"league_stars\"]"))
+			using (var game = new Game())
+			{
+				PlayerPrefs.SetInt(Kiss.PlayerPrefsKeys.pushRequestPopupShown, requestShown);
+				game.Start();
+				game.WaitFor<LobbyScreenView>();
+				Logged(game, "api/user/notificationToken");
+				Engine.Input("press PushNotifications.CheckIosDialogs");
+				Shown(shown);
+				Engine.Input(answer);
+				Assert.True(Engine.RunUntil(() => game.Count("api/user/notificationToken") == 2 && !Engine.Input("screen").Contains(shown), 5f));
+
+				Engine.Input("press PushNotifications.CheckIosDialogs");
+				Engine.RunFor(1f);
+				Assert.DoesNotContain(shown, Engine.Input("screen"));
+			}
+		}
+
+		[Fact]
+		public void GameOpenedFromAPushReportsTheVisitOfItsType()
+		{
+			using (var game = new Game())
+			{
+				var logged = new List<string>();
+				Application.logMessageReceived += (message, stack, type) => logged.Add(message);
+				UTNotifications.Manager.openedFrom = new UTNotifications.ReceivedNotification(new Dictionary<string, string> { { "type", "league_prize" }, { "extra", "7" }, { "is_offline", "true" } });
+				game.Start();
+				game.WaitFor<LobbyScreenView>();
+				Assert.Contains("[Notifications] Clicked league_prize (7) offline", logged);
+			}
+		}
+
+		[Fact]
+		public void PushedSuperVipWidgetMarksTheLeagueWidgetsAndLeadsToTheVipPromo()
+		{
+			using (var game = Game.Answering(("api/SmartOptions/get", "{\"super_vip_enabled\":true,\"super_vip_config\":{\"show_trial\":false}}")))
 			{
 				game.Start();
 				game.WaitFor<LobbyScreenView>();
-				Logged(game, "HTTP POST api/popup/save_shown {\"popup\":\"league\"");
+				Assert.DoesNotContain("_sVipImage", Engine.Input("screen"));
+				game.server.Push("widget.change", "{\"widgetType\":\"supervip\"}");
+				Shown("_sVipImage");
+				Assert.Contains("superVipIcon", Engine.Input("screen"));
+				Engine.Input("press LeagueLobbyWidget.OnPress");
+				game.WaitFor<VipPromoDialogView>();
+			}
+		}
+
+		[Fact]
+		public void PushedVipKissLimitShowsItsMessageInTheRoom()
+		{
+			using (var game = new Game())
+			{
+				RoomJobsTests.EnterRoom(game);
+				game.server.Push("user.premiumKissLimit", "{}");
+				Shown("\"Limit the bonus of kisses for VIP\"");
+			}
+		}
+
+		[Theory]
+		[InlineData("kiss://open/LeaguesScreen", typeof(Kiss.UI.Leagues.LeaguesScreenView))]
+		[InlineData("kiss://open/NoSuchScreen", typeof(LobbyScreenView))]
+		public void DeepLinkOpensTheScreenItNamesInsteadOfTheLobby(string link, Type view)
+		{
+			using (var game = new Game())
+			{
+				try
+				{
+					Application.absoluteURL = link;
+					game.Start();
+					Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType(view) is Component shown && shown.gameObject.activeInHierarchy, 30f));
+					Engine.RunFor(1f);
+					Assert.Equal(view == typeof(LobbyScreenView), Game.Shows<LobbyScreenView>());
+				}
+				finally
+				{
+					Application.absoluteURL = string.Empty;
+				}
+			}
+		}
+
+		[Fact]
+		public void StartupPromoOfTheOptionsIsShownSavedAndLeadsToItsScreen()
+		{
+			using (var game = Game.Answering(("api/SmartOptions/get", "{\"popups\":[\"league\",\"league_stars\"]}")))
+			{
+				game.Start();
+				game.WaitFor<LobbyScreenView>();
+				Logged(game, "api/popup/save_shown", "{\"popup\":\"league\"");
 				Assert.True(Game.Shows<LeaguePromoDialogView>());
 				Assert.False(Game.Shows<LeagueStarsPromoDialogView>());
 				Engine.Input("press LeaguePromoDialogView.OnShowLeaguePressed");

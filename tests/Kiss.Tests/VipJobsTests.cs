@@ -1,13 +1,6 @@
-using System;
-using System.IO;
-using System.Linq;
-using System.Reflection;
-using GameServerStandIn;
-using Kiss.IAP;
 using Kiss.UI;
 using Kiss.UI.Dialogs;
 using Kiss.UI.Vip;
-using UnityEngine;
 using UnityStandIn;
 using Xunit;
 
@@ -15,43 +8,12 @@ namespace Kiss.Tests
 {
 	public class VipJobsTests
 	{
-		private static int Count(Game game, string request)
-		{
-			return game.server.log.Count(l => l.StartsWith("HTTP") && l.Split(' ')[2].Split('?')[0] == request);
-		}
-
 		private const string SuperVip = "\"super_vip_enabled\": true, \"super_vip_config\": { \"show_trial\": true }";
-		private const string SuperVipPacks = "\"super_vips\": [{ \"sku\": \"super_vip_week\", \"price\": 2.99, \"type\": 1, \"count\": 604800, \"discount\": 0 }], \"super_vip_trial\": { \"sku\": \"super_vip_trial\", \"price\": 2.99, \"type\": 1, \"count\": 259200, \"discount\": 0 }, \"vips\": [";
+		private const string SuperVipPacks = "\"products\": { \"coins\": { \"packs\": [{ \"sku\": \"coins_100\", \"count\": 100, \"price\": 0.99, \"value\": 0, \"stickers\": [] }] }, \"vips\": [{ \"sku\": \"vip_week\", \"price\": 0.99, \"type\": 1, \"count\": 604800, \"discount\": 0 }], \"super_vips\": [{ \"sku\": \"super_vip_week\", \"price\": 2.99, \"type\": 1, \"count\": 1209600, \"discount\": 0 }], \"super_vip_trial\": { \"sku\": \"super_vip_trial\", \"price\": 2.99, \"type\": 1, \"count\": 259200, \"discount\": 0 } }";
 
-		private static Game StartInLobbyWithOptions(string options, bool superVipPacks = false)
+		private static Game StartInLobbyWithOptions(string options)
 		{
-			var game = new Game(startServer: false);
-			string data = Path.Combine(game.dataPath, "server");
-			World.CopyServerData(data);
-			string path = Path.Combine(data, "api/SmartOptions/get.json");
-			string text = File.ReadAllText(path);
-			if (superVipPacks)
-			{
-				text = text.Replace("\"vips\": [", SuperVipPacks);
-			}
-			File.WriteAllText(path, text.Insert(text.IndexOf('{') + 1, options + ","));
-			game.server = Server.Start(game.url, data);
-			foreach (string field in new[] { "_storeController", "_storeExtensionProvider" })
-			{
-				typeof(MobilePayments).GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-			}
-			game.Start();
-			game.WaitFor<LobbyScreenView>();
-			Assert.True(Engine.RunUntil(() => MobilePayments.instance.isInitialized, 5f));
-			return game;
-		}
-
-		private static void AssertDeclinedUnpaid(Game game, string press)
-		{
-			Engine.Input(press);
-			Engine.RunFor(0.5f);
-			Assert.Contains("_buyButton [button]", Engine.Input("screen"));
-			Assert.Equal(0, Count(game, "api/payment/googlePlay"));
+			return ShopJobsTests.StartInLobby(("api/SmartOptions/get", "{" + options + "}"));
 		}
 
 		[Fact]
@@ -60,9 +22,9 @@ namespace Kiss.Tests
 			using (var game = StartInLobbyWithOptions("\"popups\": [\"vip\"]"))
 			{
 				game.WaitFor<VipPromoDialogView>();
-				Assert.True(Engine.RunUntil(() => game.server.log.Any(l => l.Contains("api/popup/save_shown") && l.Contains("vip")), 5f));
-				Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains("_cost \"$0.99\""), 5f));
-				AssertDeclinedUnpaid(game, "press VipPack.OnBuyButtonPressed");
+				Assert.True(Engine.RunUntil(() => game.Sent("api/popup/save_shown", "\"vip\""), 5f));
+				Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains("_title \"VIP \\n7 days\""), 5f));
+				ShopJobsTests.AssertDeclinedUnpaid(game, "press VipPack.OnBuyButtonPressed");
 			}
 		}
 
@@ -76,30 +38,56 @@ namespace Kiss.Tests
 				Engine.Input("press VipSalePointGuestDialogContent.OnGetVipPressed");
 				game.WaitFor<VipScreenView>();
 				Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains("_cost \"$0.99\""), 5f));
-				AssertDeclinedUnpaid(game, "press VipPack.OnBuyButtonPressed");
+				ShopJobsTests.AssertDeclinedUnpaid(game, "press VipPack.OnBuyButtonPressed");
 			}
 		}
 
 		[Fact]
-		public void SuperVipTrialShownAtStartOffersTheTrialPackAndItsPurchaseIsDeclinedUnpaid()
+		public void WithSuperVipThePromoOffersTheSuperVipPackAndTheGuestsPointLeadsToTheSuperVipScreen()
 		{
-			using (var game = StartInLobbyWithOptions(SuperVip + ", \"popups\": []", superVipPacks: true))
+			using (var game = StartInLobbyWithOptions(SuperVip.Replace("true }", "false, \"success_percent\": 40 }") + ", \"popups\": [\"super_vip\"], " + SuperVipPacks))
+			{
+				game.WaitFor<VipPromoDialogView>();
+				Assert.True(Engine.RunUntil(() => game.Sent("api/popup/save_shown", "\"super_vip\""), 5f));
+				Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains("_title \"VIP \\n14 days\""), 5f));
+				Assert.Contains("win the league by <b>40% more </b>", Engine.Input("screen"));
+				ShopJobsTests.AssertDeclinedUnpaid(game, "press VipPack.OnBuyButtonPressed");
+
+				Engine.Input("key Escape");
+				Engine.Input("press LobbyScreenView.OnGuestsButtonPressed");
+				game.WaitFor<VipSalePointGuestDialogContent>();
+				Engine.Input("press VipSalePointGuestDialogContent.OnGetVipPressed");
+				game.WaitFor<SuperVipScreenView>();
+			}
+		}
+
+		[Fact]
+		public void SuperVipTrialShownAtStartIsDeclinedUnpaidAndRefusingItAsksOnceMore()
+		{
+			using (var game = StartInLobbyWithOptions(SuperVip + ", \"popups\": [], " + SuperVipPacks))
 			{
 				game.WaitFor<SuperVipTrialDialogView>();
 				Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains("3 days free, further $0.99"), 5f));
-				AssertDeclinedUnpaid(game, "press SuperVipTrialDialogView.OnBuyButtonPressed");
+				ShopJobsTests.AssertDeclinedUnpaid(game, "press SuperVipTrialDialogView.OnBuyButtonPressed");
+
+				Engine.Input("press SuperVipTrialDialogView.OnRefuseOrHidePressed");
+				game.WaitFor<MessageConfirmationDialogView>();
+				Assert.Contains("Ready to lose free VIP status?", Engine.Input("screen"));
+				Engine.Input("click MessageConfirmationDlg(Clone)/_noButton");
+				Assert.True(Engine.RunUntil(() => !Game.Shows<SuperVipTrialDialogView>() && !Game.Shows<MessageConfirmationDialogView>(), 5f));
+				Assert.Equal(0, game.Count("api/payment/googlePlay"));
 			}
 		}
 
 		[Fact]
 		public void BuySuperVipOnTheSuperVipScreenIsDeclinedUnpaid()
 		{
-			using (var game = StartInLobbyWithOptions(SuperVip.Replace("true }", "false }"), superVipPacks: true))
+			using (var game = StartInLobbyWithOptions(SuperVip.Replace("true }", "false }") + ", " + SuperVipPacks))
 			{
 				Engine.Input("press LobbyScreenView.OnVipButtonPressed");
 				game.WaitFor<SuperVipScreenView>();
 				Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains("_cost \"$0.99\""), 5f));
-				AssertDeclinedUnpaid(game, "press VipPack.OnBuyButtonPressed");
+				ShopJobsTests.AssertDeclinedUnpaid(game, "press VipPack.OnBuyButtonPressed");
 			}
 		}
 	}

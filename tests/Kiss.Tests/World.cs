@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.IO;
 using System.Reflection;
+using Kiss.IAP;
 using Kiss.Network;
 using Mellemex.Utils;
 using UnityStandIn;
@@ -15,9 +16,19 @@ namespace Kiss.Tests
 		{
 			string path = Path.Combine(Path.GetTempPath(), "kiss-tests", Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(path);
+			NewProcess(path);
+			return path;
+		}
+
+		// A new process of the game: a new engine world over the same saved data, none of the statics the game keeps.
+		public static void NewProcess(string path)
+		{
 			Engine.Reset(path);
 			((IDictionary)typeof(BackendConnection).GetField("_eventListeners", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
-			return path;
+			foreach (string field in new[] { "_storeController", "_storeExtensionProvider" })
+			{
+				typeof(MobilePayments).GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+			}
 		}
 
 		public static void CopyServerData(string target)

@@ -1,7 +1,8 @@
-// Stands in for UTNotifications: notifications are allowed, registration gives a fixed token, scheduled ones are logged, no push ever arrives.
+// Stands in for UTNotifications: notifications are allowed, registration gives a fixed token, scheduled ones are logged, no push arrives but the one a test opens the game from.
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 namespace UTNotifications
@@ -14,10 +15,31 @@ namespace UTNotifications
 		public event Action<IList<ReceivedNotification>> OnNotificationsReceived;
 		public event Action<ReceivedNotification> OnNotificationClicked;
 
+		// The notification the device opened the game from, handed on at the next Initialize (set by a test).
+		public static ReceivedNotification openedFrom;
+
 		public bool Initialize(bool willHandleReceivedNotifications, int startId = 0, bool incrementalId = false)
 		{
-			OnSendRegistrationId?.Invoke(string.Empty, "standin-push-token");
+			foreach (Action<string, string> send in Live(OnSendRegistrationId))
+			{
+				send(string.Empty, "standin-push-token");
+			}
+			ReceivedNotification clicked = openedFrom;
+			openedFrom = null;
+			if (clicked != null)
+			{
+				foreach (Action<ReceivedNotification> click in Live(OnNotificationClicked))
+				{
+					click(clicked);
+				}
+			}
 			return true;
+		}
+
+		// The handlers of objects that a former world destroyed are gone, as on a device.
+		static IEnumerable<T> Live<T>(T handlers) where T : Delegate
+		{
+			return (handlers?.GetInvocationList() ?? new Delegate[0]).Where(h => !(h.Target is UnityEngine.Object o) || o).Cast<T>();
 		}
 
 		public bool NotificationsAllowed()

@@ -57,6 +57,8 @@ namespace UnityEngine
 
 		public static int targetFrameRate { get; set; } = -1;
 
+		public static string absoluteURL { get; set; } = string.Empty;
+
 		public static string persistentDataPath
 		{
 			get { return _persistentDataPath; }
