@@ -147,6 +147,7 @@ namespace Kiss.Tests
 				Engine.Input("press LobbyScreenView.OnInventoryButtonPressed");
 				game.WaitFor<InventoryScreenView>();
 				Engine.RunFor(0.3f);
+				Assert.Contains("_categoryName \"Room Enter\"", Engine.Input("screen"));
 				Engine.Input("press CategoryView.OnPressed");
 				Engine.RunFor(0.5f);
 				Engine.Input("press EffectView.OnPressed");
@@ -159,6 +160,10 @@ namespace Kiss.Tests
 				Assert.DoesNotContain("_equipButton", Item("EffectView(Clone)", "_titleText"));
 
 				Assert.DoesNotContain("_selectedCheckmark", Item("ActionItemView(Clone)", "_titleText"));
+				Engine.Input("press ActionItemView.ShowPreviewDialog");
+				game.WaitFor<PreviewActionFrameDialogView>(5f);
+				Engine.Input("press PreviewActionFrameDialogView.Hide");
+				Assert.True(Engine.RunUntil(() => !Game.Shows<PreviewActionFrameDialogView>(), 5f));
 				Engine.Input("press ActionItemView.OnPressed");
 				Engine.Input("press ActionItemView.Equip");
 				Assert.True(Engine.RunUntil(() => game.Sent("api/inventory_frames/activate", "\"id\":\"21\""), 5f));
@@ -199,6 +204,10 @@ namespace Kiss.Tests
 				Engine.Input("press LeagueStatPanelWithSuperVip.OnPressed");
 				game.WaitFor<LeagueRewardDialogView>();
 				Assert.Contains("\"You get reward for 2 place in Bronze league\"", Engine.Input("screen"));
+				Engine.Input("press LeagueRewardDialogView.OnShowHelpPressed");
+				game.WaitFor<StarsHelpDialogView>();
+				Engine.Input("press StarsHelpDialogView.Hide");
+				Assert.True(Engine.RunUntil(() => !Game.Shows<StarsHelpDialogView>(), 5f));
 				Engine.Input("press LeagueRewardDialogView.OnGetRewardPressed");
 				Assert.True(Engine.RunUntil(() => game.Sent("api/league/givePrizes", "\"leagueId\":1"), 5f));
 				Assert.True(Engine.RunUntil(() => !Game.Shows<LeagueRewardDialogView>(), 10f));
@@ -238,6 +247,10 @@ namespace Kiss.Tests
 				string screen = Engine.Input("screen");
 				Assert.Contains("1 place", screen);
 				Assert.Contains("_nameCaption \"Anna\"", screen);
+				Engine.Input("press LeagueStarsDialogView.OnHelpPressed");
+				game.WaitFor<StarsHelpDialogView>();
+				Engine.Input("press StarsHelpDialogView.Hide");
+				Assert.True(Engine.RunUntil(() => !Game.Shows<StarsHelpDialogView>(), 5f));
 				Engine.Input("press LeagueStarsDialogView.OnGetStartsPressed");
 				Assert.True(Engine.RunUntil(() => game.Sent("api/league/seen_stars_group"), 5f));
 			}

@@ -44,37 +44,6 @@ namespace Kiss.Tests
 		}
 
 		[Fact]
-		public void StarsHelpOpensFromTheLeagueReward()
-		{
-			using (var game = new Game())
-			{
-				StartToTheLobby(game);
-				game.server.Push("league.reward", "{\"league_data\":{\"leagueId\":1,\"status\":2,\"rewards\":[{\"prevLeagueId\":1,\"lastPlace\":2,\"prizes\":{\"products\":[{\"product\":1,\"count\":300}]}}]}}");
-				Engine.RunFor(0.5f);
-				Engine.Input("press LeagueStatPanelWithSuperVip.OnPressed");
-				game.WaitFor<LeagueRewardDialogView>();
-				Engine.Input("press LeagueRewardDialogView.OnShowHelpPressed");
-				game.WaitFor<StarsHelpDialogView>();
-			}
-		}
-
-		[Fact]
-		public void StarsHelpOpensFromTheNewStarsGroup()
-		{
-			using (var game = Game.Answering(("api/league/get_stars_group", "{\"group\":[{\"profile\":{\"userId\":42,\"firstName\":\"Local User\"},\"stars\":2,\"points\":30},{\"profile\":{\"userId\":43,\"firstName\":\"Anna\"},\"stars\":1,\"points\":20}]}")))
-			{
-				StartToTheLobby(game);
-				Assert.True(Engine.RunUntil(() => game.Sent("api/league/get_stars_group"), 5f));
-				Engine.Input("press LeagueStatPanelWithSuperVip.OnPressed");
-				game.WaitFor<LeaguesScreenView>();
-				Engine.Input("press LeaguesScreenView.OnBackPressed");
-				game.WaitFor<LeagueStarsDialogView>();
-				Engine.Input("press LeagueStarsDialogView.OnHelpPressed");
-				game.WaitFor<StarsHelpDialogView>();
-			}
-		}
-
-		[Fact]
 		public void PushedKissPointsLimitShowsTheLeagueLimitDialog()
 		{
 			using (var game = new Game())
@@ -111,43 +80,6 @@ namespace Kiss.Tests
 				Assert.Contains("_effectTypeHeaderText \"Room Exit\"", screen);
 				Engine.Input("press PromoEffectView.Preview");
 				game.WaitFor<PreviewEffectDialogView>(5f);
-			}
-		}
-
-		[Fact]
-		public void InventoryActionFramePreviewOpensFromTheInventory()
-		{
-			string options = "{\"unique_animation_items_enabled\":true,"
-				+ "\"unique_animation_items\":[{\"name\":\"Action frames\",\"type\":\"frames\",\"actions_images\":\"\",\"items\":[{\"id\":\"21\",\"type\":\"frames\",\"action_id\":1,\"action_cost\":5}]}],"
-				+ "\"inventory\":[{\"type\":\"hats\",\"template\":\"\",\"items\":[{\"id\":\"7\",\"type\":\"hats\",\"rarity\":1}]},{\"type\":\"frames\",\"template\":\"\",\"items\":[{\"id\":\"21\",\"type\":\"frames\",\"rarity\":1}]}]}";
-			using (var game = Game.Answering(("api/SmartOptions/get", options)))
-			{
-				StartToTheLobby(game);
-				Engine.Input("press LobbyScreenView.OnInventoryButtonPressed");
-				game.WaitFor<InventoryScreenView>();
-				Engine.RunFor(0.3f);
-				Engine.Input("press ActionItemView.ShowPreviewDialog");
-				game.WaitFor<PreviewActionFrameDialogView>(5f);
-				Assert.Contains("PreviewActionFrameDlg(Clone)", Engine.Input("screen"));
-			}
-		}
-
-		[Fact]
-		public void InventoryEffectPreviewOpensFromItsCategory()
-		{
-			string options = "{\"effectsEnabled\":true,\"effects\":{\"template\":\"\",\"room_enter_effect\":[{\"effectId\":1,\"effectName\":\"Hearts rain\",\"rarity\":1}]}}";
-			using (var game = Game.Answering(("api/SmartOptions/get", options)))
-			{
-				StartToTheLobby(game);
-				Engine.Input("press LobbyScreenView.OnInventoryButtonPressed");
-				game.WaitFor<InventoryScreenView>();
-				Engine.RunFor(0.3f);
-				Assert.Contains("_categoryName \"Room Enter\"", Engine.Input("screen"));
-				Engine.Input("press CategoryView.OnPressed");
-				Engine.RunFor(0.5f);
-				Engine.Input("press EffectView.ShowPreviewDialog");
-				game.WaitFor<PreviewEffectDialogView>(5f);
-				Assert.Contains("PreviewEffectDlg(Clone)", Engine.Input("screen"));
 			}
 		}
 	}

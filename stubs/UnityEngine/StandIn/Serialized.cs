@@ -129,7 +129,7 @@ namespace UnityStandIn
 					go.transform.SetParent(owner.transform, false);
 				else
 					MakeAsset(go);
-				Component added = t == typeof(GameObject) ? null : go.AddComponent(t);
+				Component added = t == typeof(GameObject) ? null : World.AddComponent(go, t, true, deeper);
 				foreach (Component c in go._components.ToArray())
 					if (!(c is Transform))
 						Fill(c, go, deeper);

@@ -85,7 +85,7 @@ namespace UnityStandIn
 			return roots.IndexOf(go);
 		}
 
-		internal static Component AddComponent(GameObject go, Type type, bool fill = false)
+		internal static Component AddComponent(GameObject go, Type type, bool fill = false, HashSet<Type> path = null)
 		{
 			if (typeof(Transform).IsAssignableFrom(type))
 				return go.transform;
@@ -102,7 +102,7 @@ namespace UnityStandIn
 			c._gameObject = go;
 			go._components.Add(c);
 			if (fill)
-				Serialized.Fill(c, go, new HashSet<Type> { type });
+				Serialized.Fill(c, go, path ?? new HashSet<Type> { type });
 			if (c is MonoBehaviour mb)
 			{
 				behaviours.Add(mb);
