@@ -10,7 +10,7 @@ namespace Kiss.Host
 		public static void Main(string[] args)
 		{
 			string serverUrl = args.Length > 0 ? args[0] : SceneBuilder.defaultServerUrl;
-			string dataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "kiss");
+			string dataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "kiss");
 			Directory.CreateDirectory(dataPath);
 			Engine.Reset(dataPath);
 			Application.absoluteURL = args.Length > 1 ? args[1] : string.Empty;

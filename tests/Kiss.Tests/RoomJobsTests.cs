@@ -6,6 +6,7 @@ using Kiss.Room;
 using Kiss.UI;
 using Kiss.UI.Dialogs;
 using Kiss.UI.Room;
+using Mellemex.Utils;
 using UnityStandIn;
 using Xunit;
 
@@ -239,12 +240,13 @@ namespace Kiss.Tests
 		[Fact]
 		public void ANewPlayerGoesThroughTheFirstRoomTutorial()
 		{
-			string players = string.Join(",", Enumerable.Range(101, 11).Select(id => "{\"userId\":" + id + ",\"firstName\":\"Bot\",\"sex\":2,\"photo\":{},\"leagueCups\":[]}").Append("{\"userId\":42,\"photo\":{}}"));
+			string players = string.Join(",", Enumerable.Range(101, 11).Select(id => "{\"userId\":" + id + ",\"firstName\":\"Bot\",\"sex\":2,\"photo\":{},\"leagueCups\":[]}").Append("{\"userId\":42,\"sex\":1,\"photo\":{}}"));
 			using (var game = Game.Answering(("api/session", "{\"is_new\":true}"), ("api/me/get", "{\"photo\":{}}"), ("api/tutorial/get", "{\"result\":{\"state\":1,\"coins_count\":100,\"gift_id_female\":7,\"gift_id_male\":7,\"players\":[" + players + "]}}")))
 			{
 				bool Panel(string text) => Engine.RunUntil(() => Engine.Input("screen").Contains(text), 20);
 				game.Start();
 				game.WaitFor<LobbyScreenView>();
+				Assert.True(Engine.RunUntil(() => Stats.PlayerStats.readOnly.profile.gender == Gender.Male, 10));
 				Engine.Input("press LobbyScreenView.OnPlayButtonPressed");
 				Assert.True(Panel("_stepName \"Your turn\""));
 				Engine.Input("click _tutorial/_nextButton");

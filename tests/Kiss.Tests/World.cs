@@ -4,6 +4,7 @@ using System.IO;
 using System.Reflection;
 using Kiss.IAP;
 using Kiss.Network;
+using Kiss.Room;
 using Mellemex.Utils;
 using UnityStandIn;
 using Xunit;
@@ -20,9 +21,19 @@ namespace Kiss.Tests
 			return path;
 		}
 
-		// A new process of the game: a new engine world over the same saved data, none of the statics the game keeps.
+		// A new process of the game: a new engine world over the same saved data, none of the statics the game keeps;
+		// the room's delegates of the world that ends are finalized with it, not in the next one, which has no room yet.
 		public static void NewProcess(string path)
 		{
+			GC.Collect();
+			GC.WaitForPendingFinalizers();
+			foreach (RoomState room in UnityEngine.Object.FindObjectsOfType<RoomState>())
+			{
+				foreach (object roomDelegate in (IEnumerable)typeof(RoomState).GetField("_eventsDelegates", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(room))
+				{
+					GC.SuppressFinalize(roomDelegate);
+				}
+			}
 			Engine.Reset(path);
 			((IDictionary)typeof(BackendConnection).GetField("_eventListeners", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
 			foreach (string field in new[] { "_storeController", "_storeExtensionProvider" })
