@@ -26,8 +26,7 @@ namespace Kiss.Tests
 
 		private static void OpenSettings(Game game)
 		{
-			game.Start();
-			game.WaitFor<LobbyScreenView>();
+			game.StartInLobby();
 			Engine.Input("press ProfilePanel.OnSettingsButtonPressed");
 			game.WaitFor<ProfileSettingsScreenView>();
 		}
@@ -262,8 +261,7 @@ namespace Kiss.Tests
 		{
 			using (var game = new Game())
 			{
-				game.Start();
-				game.WaitFor<LobbyScreenView>();
+				game.StartInLobby();
 
 				Engine.Input("key Escape");
 				game.WaitFor<QuitDialogView>();
@@ -277,8 +275,7 @@ namespace Kiss.Tests
 		{
 			using (var game = Game.Answering(("api/tutorial/get", TutorialAtItsLastStep())))
 			{
-				game.Start();
-				game.WaitFor<LobbyScreenView>();
+				game.StartInLobby();
 				Engine.Input("press LobbyScreenView.OnPlayButtonPressed");
 				game.WaitFor<RoomScreenView>();
 				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<RoomTutorialPanel>().reward.text == "100", 10f));

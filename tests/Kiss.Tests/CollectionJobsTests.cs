@@ -20,12 +20,6 @@ namespace Kiss.Tests
 {
 	public class CollectionJobsTests
 	{
-		private static void StartToTheLobby(Game game)
-		{
-			game.Start();
-			game.WaitFor<LobbyScreenView>();
-		}
-
 		private static string Line(string screen)
 		{
 			int at = screen.IndexOf("_linePlaceholder");
@@ -45,7 +39,7 @@ namespace Kiss.Tests
 		{
 			using (var game = new Game())
 			{
-				StartToTheLobby(game);
+				game.StartInLobby();
 				Engine.Input("press LobbyScreenView.OnAlbumsButtonPressed");
 				game.WaitFor<AlbumScreenView>();
 				Engine.RunFor(0.5f);
@@ -69,7 +63,7 @@ namespace Kiss.Tests
 				+ "\"products\":{\"coins\":{\"packs\":[{\"sku\":\"coins_100\",\"count\":100,\"price\":0.99,\"stickers\":[],\"sale_bonus\":{\"products\":[{\"productId\":13,\"count\":3}]}}]},\"vips\":[]}}";
 			using (var game = Game.Answering(("api/SmartOptions/get", options), ("api/sticker/get", "{\"offer_pack\":\"coins_100\"}")))
 			{
-				StartToTheLobby(game);
+				game.StartInLobby();
 				game.WaitFor<AlbumsPromoDialogView>();
 				Assert.Contains("_title \"Summer stickers\"", Engine.Input("screen"));
 				Engine.Input("press AlbumsPromoDialogView.OnToAlbumsBtnPressed");
@@ -98,7 +92,7 @@ namespace Kiss.Tests
 		{
 			using (var game = new Game())
 			{
-				StartToTheLobby(game);
+				game.StartInLobby();
 				Engine.Input("click _salePrefab(Clone)/_button");
 				game.WaitFor<StickersBoostersDialogView>();
 				Assert.Contains("\"Buy for 50\"", Engine.Input("screen"));
@@ -114,7 +108,7 @@ namespace Kiss.Tests
 		{
 			using (var game = new Game())
 			{
-				StartToTheLobby(game);
+				game.StartInLobby();
 				Engine.Input("press LobbyScreenView.OnInventoryButtonPressed");
 				game.WaitFor<InventoryScreenView>();
 				Engine.RunFor(0.3f);
@@ -143,7 +137,7 @@ namespace Kiss.Tests
 			using (var game = Game.Answering(("api/SmartOptions/get", options), ("api/inventory/effects", "{\"result\":{\"room_enter_effect\":[{\"effectId\":1}]}}"),
 				("api/inventory/bags", "{\"result\":[{\"type\":\"frames\",\"states\":[{\"id\":\"21\",\"type\":\"frames\",\"finish_time\":1893456000},{\"id\":\"22\",\"type\":\"frames\"}]}]}")))
 			{
-				StartToTheLobby(game);
+				game.StartInLobby();
 				Engine.Input("press LobbyScreenView.OnInventoryButtonPressed");
 				game.WaitFor<InventoryScreenView>();
 				Engine.RunFor(0.3f);
@@ -178,7 +172,7 @@ namespace Kiss.Tests
 		{
 			using (var game = new Game())
 			{
-				StartToTheLobby(game);
+				game.StartInLobby();
 				Engine.Input("press LeagueStatPanelWithSuperVip.OnPressed");
 				game.WaitFor<LeaguesScreenView>();
 				Assert.True(Engine.RunUntil(() => game.Sent("api/league/getAll"), 5f));
@@ -198,7 +192,7 @@ namespace Kiss.Tests
 		{
 			using (var game = new Game())
 			{
-				StartToTheLobby(game);
+				game.StartInLobby();
 				game.server.Push("league.reward", "{\"league_data\":{\"leagueId\":1,\"status\":2,\"rewards\":[{\"prevLeagueId\":1,\"lastPlace\":2,\"prizes\":{\"products\":[{\"product\":1,\"count\":300}]}}]}}");
 				Engine.RunFor(0.5f);
 				Engine.Input("press LeagueStatPanelWithSuperVip.OnPressed");
@@ -219,7 +213,7 @@ namespace Kiss.Tests
 		{
 			using (var game = new Game())
 			{
-				StartToTheLobby(game);
+				game.StartInLobby();
 				game.server.Push("league.reward", "{\"league_data\":{\"leagueId\":1,\"status\":2,\"rewards\":[{\"prevLeagueId\":1,\"lastPlace\":1,\"prizes\":{\"loot_box\":1},\"users\":[{\"score\":40,\"profile\":{\"userId\":42,\"firstName\":\"Local User\"}}]}]}}");
 				Engine.RunFor(0.5f);
 				Engine.Input("press LeagueStatPanelWithSuperVip.OnPressed");
@@ -237,7 +231,7 @@ namespace Kiss.Tests
 		{
 			using (var game = Game.Answering(("api/league/get_stars_group", "{\"group\":[{\"profile\":{\"userId\":42,\"firstName\":\"Local User\"},\"stars\":2,\"points\":30},{\"profile\":{\"userId\":43,\"firstName\":\"Anna\"},\"stars\":1,\"points\":20}]}")))
 			{
-				StartToTheLobby(game);
+				game.StartInLobby();
 				Assert.True(Engine.RunUntil(() => game.Sent("api/league/get_stars_group"), 5f));
 				Engine.Input("press LeagueStatPanelWithSuperVip.OnPressed");
 				game.WaitFor<LeaguesScreenView>();
@@ -261,7 +255,7 @@ namespace Kiss.Tests
 		{
 			using (var game = new Game())
 			{
-				StartToTheLobby(game);
+				game.StartInLobby();
 				Engine.Input("press ClubLeagueStatPanel.OnPressed");
 				game.WaitFor<ClanLeagueScreenView>();
 				Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains("_nameCaption \"Early Birds\""), 5f));
@@ -284,7 +278,7 @@ namespace Kiss.Tests
 		{
 			using (var game = new Game())
 			{
-				StartToTheLobby(game);
+				game.StartInLobby();
 				Engine.Input("press ContestStatPanel.OnPressed");
 				game.WaitFor<ContestScreenView>();
 				Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains("_nameText \"Anna\""), 5f));
@@ -301,7 +295,7 @@ namespace Kiss.Tests
 				+ "\"rewards\":[{\"contest_id\":\"c1\",\"contest_code\":\"c1\",\"rewards\":{\"place\":1,\"products\":[{\"product\":1,\"count\":500}]}}]}";
 			using (var game = Game.Answering(("api/contest/get_state", state)))
 			{
-				StartToTheLobby(game);
+				game.StartInLobby();
 				Engine.Input("press ContestStatPanel.OnPressed");
 				game.WaitFor<ContestRewardsDialogView>();
 				Assert.Contains("1 place in the event \"Kiss marathon\"", Engine.Input("screen"));
@@ -316,7 +310,7 @@ namespace Kiss.Tests
 			string me = "{\"actions_state\":{\"role\":0,\"is_prepare\":true,\"timeout\":1893456000}}";
 			using (var game = Game.Answering(("api/me/get", me)))
 			{
-				StartToTheLobby(game);
+				game.StartInLobby();
 				Engine.RunFor(0.3f);
 				game.server.Push("actions.got_role", "{\"role\":1,\"user_id\":42}");
 				Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains("_roleText \"You have a new role: <b>Kisser</b>\""), 5f));
@@ -345,7 +339,7 @@ namespace Kiss.Tests
 		{
 			using (var game = new Game())
 			{
-				StartToTheLobby(game);
+				game.StartInLobby();
 				Assert.True(Engine.RunUntil(() => PlayerStats.readOnly.albums.collections != null, 5f));
 				game.server.Push("sticker_received", "{\"user_id\":42,\"sticker_id\":12}");
 				game.server.Push("sticker_received", "{\"user_id\":42,\"sticker_id\":99}");
@@ -364,7 +358,7 @@ namespace Kiss.Tests
 		{
 			using (var game = Game.Answering(("api/sticker/exchange.error", "{\"error\":\"busy\"}")))
 			{
-				StartToTheLobby(game);
+				game.StartInLobby();
 				Engine.Input("press LobbyScreenView.OnAlbumsButtonPressed");
 				game.WaitFor<AlbumScreenView>();
 				Assert.True(Engine.RunUntil(() => game.Count("api/sticker/get") == 2, 5f));
@@ -392,7 +386,7 @@ namespace Kiss.Tests
 				+ "{\"place\":1,\"products\":[{\"product\":1,\"count\":500}]},{\"place\":2,\"products\":[{\"product\":1,\"count\":300}]}]}}";
 			using (var game = Game.Answering(("api/contest/get_state", state)))
 			{
-				StartToTheLobby(game);
+				game.StartInLobby();
 				Engine.Input("press ContestStatPanel.OnPressed");
 				game.WaitFor<ContestScreenView>();
 				Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains("_nameText \"Vera\""), 5f));
@@ -414,7 +408,7 @@ namespace Kiss.Tests
 		{
 			using (var game = new Game())
 			{
-				StartToTheLobby(game);
+				game.StartInLobby();
 				string[] rewards =
 				{
 					"{\"prevLeagueId\":1,\"lastPlace\":1,\"prizes\":{\"products\":[{\"product\":1,\"count\":300}]}}",
@@ -440,7 +434,7 @@ namespace Kiss.Tests
 		{
 			using (var game = Game.Answering(("api/me/get", "{\"actions_state\":{\"role\":1,\"is_prepare\":false,\"event\":\"a1\",\"timeout\":1893456000}}")))
 			{
-				StartToTheLobby(game);
+				game.StartInLobby();
 				long finish = DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 3;
 				game.Answer("api/contest/get_action_state", "{\"contest\":{\"id\":\"a1\",\"limit\":5,\"finish_time\":" + finish + ",\"rewards\":[]}}");
 				Engine.Input("click actionLeagueButton/_button");

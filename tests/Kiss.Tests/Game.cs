@@ -72,6 +72,11 @@ namespace Kiss.Tests
 			return Count(request, fragment) > 0;
 		}
 
+		public void WaitSent(string request, string fragment = "")
+		{
+			Assert.True(Engine.RunUntil(() => Sent(request, fragment), 10f), request + " " + fragment + " was not sent");
+		}
+
 		public void StartServer()
 		{
 			server = Server.Start(url, Path.Combine(AppContext.BaseDirectory, "data"));
@@ -85,6 +90,21 @@ namespace Kiss.Tests
 				root.GetComponent<GameInitializer>().connectRetryDelay = connectRetryDelay;
 			}
 			root.SetActive(true);
+		}
+
+		public Game StartInLobby()
+		{
+			try
+			{
+				Start();
+				WaitFor<Kiss.UI.LobbyScreenView>();
+				return this;
+			}
+			catch
+			{
+				Dispose();
+				throw;
+			}
 		}
 
 		public void Restart()

@@ -9,18 +9,12 @@ namespace Kiss.Tests
 {
 	public class LeagueDialogsJobsTests
 	{
-		private static void StartToTheLobby(Game game)
-		{
-			game.Start();
-			game.WaitFor<LobbyScreenView>();
-		}
-
 		[Fact]
 		public void LeaguePromoAtTheStartIsMarkedShownAndOpensTheLeagues()
 		{
 			using (var game = Game.Answering(("api/SmartOptions/get", "{\"popups\":[\"league\"]}")))
 			{
-				StartToTheLobby(game);
+				game.StartInLobby();
 				game.WaitFor<LeaguePromoDialogView>();
 				Assert.True(Engine.RunUntil(() => game.Sent("api/popup/save_shown", "league"), 5f));
 				Engine.Input("press LeaguePromoDialogView.OnShowLeaguePressed");
@@ -34,7 +28,7 @@ namespace Kiss.Tests
 		{
 			using (var game = Game.Answering(("api/SmartOptions/get", "{\"popups\":[\"league_stars\"],\"league_stars_enabled\":true}"), ("api/league/get_stars_state", "{\"state\":{}}")))
 			{
-				StartToTheLobby(game);
+				game.StartInLobby();
 				game.WaitFor<LeagueStarsPromoDialogView>();
 				Assert.True(Engine.RunUntil(() => game.Sent("api/popup/save_shown", "league_stars"), 5f));
 				Engine.Input("press LeagueStarsPromoDialogView.OnShowLeaguePressed");
@@ -48,7 +42,7 @@ namespace Kiss.Tests
 		{
 			using (var game = new Game())
 			{
-				StartToTheLobby(game);
+				game.StartInLobby();
 				game.server.Push("user.kissPointsLimit", "{}");
 				game.WaitFor<KissesLimitForLeagueDialogView>(5f);
 				Assert.Contains("KissesLimitForLeagueDlg(Clone)", Engine.Input("screen"));
@@ -60,7 +54,7 @@ namespace Kiss.Tests
 		{
 			using (var game = Game.Answering(("api/SmartOptions/get", "{\"popups\":[],\"unique_animation_items_enabled\":true}")))
 			{
-				StartToTheLobby(game);
+				game.StartInLobby();
 				game.WaitFor<PromoActionFramesDialogView>(5f);
 			}
 		}
@@ -72,7 +66,7 @@ namespace Kiss.Tests
 				+ "{\"leagueId\":15,\"name\":\"Ruby league\",\"prizes\":{}},{\"leagueId\":16,\"name\":\"Emerald league\",\"prizes\":{}},{\"leagueId\":17,\"name\":\"Diamond league\",\"prizes\":{}}]";
 			using (var game = Game.Answering(("api/SmartOptions/get", "{\"popups\":[],\"effectsEnabled\":true,\"effects\":{\"template\":\"\",\"room_enter_effect\":[{\"effectId\":1,\"rarity\":1}],\"room_exit_effect\":[{\"effectId\":1,\"rarity\":1}],\"move_to_center_effect\":[{\"effectId\":1,\"rarity\":1}]},\"leagueConfig\":" + leagues + "}")))
 			{
-				StartToTheLobby(game);
+				game.StartInLobby();
 				game.WaitFor<PromoEffectsDialogView>(5f);
 				Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains("_leagueText \"Diamond league\""), 5f));
 				string screen = Engine.Input("screen");

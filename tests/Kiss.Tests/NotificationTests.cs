@@ -13,7 +13,7 @@ namespace Kiss.Tests
 	{
 		private static Game StartWithGiftSender()
 		{
-			return ServerData.StartInLobby(ServerData.Copy(("api/profile/get", "{\"userId\":77,\"firstName\":\"Anna\",\"sex\":2}")));
+			return Game.Answering(("api/profile/get", "{\"userId\":77,\"firstName\":\"Anna\",\"sex\":2}")).StartInLobby();
 		}
 
 		private static void PushGifts(Game game, params (int id, int count)[] gifts)
@@ -69,7 +69,7 @@ namespace Kiss.Tests
 		public void AlbumStickersArrivingOneAfterAnotherFlyInOneSequence()
 		{
 			string albums = "{\"albums\":{\"name\":\"Summer album\",\"remain_time\":86400,\"actions\":[],\"collections\":[{\"collection_id\":1,\"name\":\"Hearts\",\"stickers\":[{\"id\":11},{\"id\":12},{\"id\":13},{\"id\":14}],\"prizes\":{\"products\":[]}}]}}";
-			using (Game game = ServerData.StartInLobby(ServerData.Copy(("api/SmartOptions/get", albums))))
+			using (Game game = Game.Answering(("api/SmartOptions/get", albums)).StartInLobby())
 			{
 				Assert.True(Engine.RunUntil(() => PlayerStats.instance.albums.collections != null, 10f), "the albums were not loaded");
 				new GameObject("albumsSticker", typeof(RectTransform)).AddComponent<FlyingItemsTarget>().itemsType = "albumsSticker";

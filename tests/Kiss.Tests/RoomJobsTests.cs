@@ -19,8 +19,7 @@ namespace Kiss.Tests
 
 		internal static void EnterRoom(Game game)
 		{
-			game.Start();
-			game.WaitFor<LobbyScreenView>();
+			game.StartInLobby();
 			Engine.Input("press LobbyScreenView.OnPlayButtonPressed");
 			Assert.True(Engine.RunUntil(() => game.Sent("api/room/search"), 10));
 			game.server.Push("room.changed", "{\"roomId\":1}");
@@ -34,8 +33,7 @@ namespace Kiss.Tests
 		{
 			using (var game = new Game())
 			{
-				game.Start();
-				game.WaitFor<LobbyScreenView>();
+				game.StartInLobby();
 				Engine.RunFor(1f);
 
 				string screen = Engine.Input("screen");
@@ -244,8 +242,7 @@ namespace Kiss.Tests
 			using (var game = Game.Answering(("api/session", "{\"is_new\":true}"), ("api/me/get", "{\"photo\":{}}"), ("api/tutorial/get", "{\"result\":{\"state\":1,\"coins_count\":100,\"gift_id_female\":7,\"gift_id_male\":7,\"players\":[" + players + "]}}")))
 			{
 				bool Panel(string text) => Engine.RunUntil(() => Engine.Input("screen").Contains(text), 20);
-				game.Start();
-				game.WaitFor<LobbyScreenView>();
+				game.StartInLobby();
 				Assert.True(Engine.RunUntil(() => Stats.PlayerStats.readOnly.profile.gender == Gender.Male, 10));
 				Engine.Input("press LobbyScreenView.OnPlayButtonPressed");
 				Assert.True(Panel("_stepName \"Your turn\""));

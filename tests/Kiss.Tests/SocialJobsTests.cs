@@ -1,8 +1,6 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Reflection;
-using GameServerStandIn;
 using Kiss.UI;
 using Kiss.UI.Clans;
 using Kiss.UI.Dialogs;
@@ -27,11 +25,6 @@ namespace Kiss.Tests
 			Engine.RunUntil(condition ?? (() => false), 0.5f);
 		}
 
-		private void WaitSent(Game game, string request)
-		{
-			Assert.True(Engine.RunUntil(() => game.Sent(request), 10f), request + " was not sent");
-		}
-
 		private static bool Shows(string text)
 		{
 			return UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>().Any(t => t.gameObject.activeInHierarchy && t.text != null && t.text.Contains(text));
@@ -47,17 +40,9 @@ namespace Kiss.Tests
 		private const string _myClan = "{\"id\":7,\"name\":\"Night Owls\",\"description\":\"We spin at night\",\"icon\":1,\"users_count\":2,\"points\":120,\"is_closed\":false,\"owner_id\":42,"
 			+ "\"users\":[{\"userId\":42,\"firstName\":\"Local User\",\"sex\":1},{\"userId\":43,\"firstName\":\"Anna\",\"age\":24,\"sex\":2,\"leagueCups\":[]}]}";
 
-		private static Game StartWith(params (string request, string json)[] answers)
-		{
-			var game = Game.Answering(answers);
-			game.Start();
-			game.WaitFor<LobbyScreenView>();
-			return game;
-		}
-
 		private static Game StartInMyClan(params (string request, string json)[] answers)
 		{
-			var game = StartWith(new[] { ("api/me/get", "{\"userId\":42,\"firstName\":\"Local User\",\"sex\":1,\"age\":25,\"clan_id\":7}"), ("api/clan/get", _myClan) }.Concat(answers).ToArray());
+			var game = Game.Answering(new[] { ("api/me/get", "{\"userId\":42,\"firstName\":\"Local User\",\"sex\":1,\"age\":25,\"clan_id\":7}"), ("api/clan/get", _myClan) }.Concat(answers).ToArray()).StartInLobby();
 			Engine.Input("click _clanButton/_button");
 			game.WaitFor<ClanScreenView>();
 			Settle();
@@ -73,8 +58,8 @@ namespace Kiss.Tests
 
 		private static Game StartInMySettings()
 		{
-			var game = StartWith(("api/me/get", "{\"userId\":42,\"firstName\":\"Local User\",\"sex\":1,\"age\":25,\"leagueCups\":[],"
-				+ "\"pushSettings\":[{\"name\":\"Guests\",\"type\":\"guest\",\"value\":true},{\"name\":\"Leagues\",\"type\":\"league\",\"value\":true}]}"));
+			var game = Game.Answering(("api/me/get", "{\"userId\":42,\"firstName\":\"Local User\",\"sex\":1,\"age\":25,\"leagueCups\":[],"
+				+ "\"pushSettings\":[{\"name\":\"Guests\",\"type\":\"guest\",\"value\":true},{\"name\":\"Leagues\",\"type\":\"league\",\"value\":true}]}")).StartInLobby();
 			Engine.Input("press LobbyScreenView.OnPlayerIconPressed");
 			game.WaitFor<Kiss.UI.PlayerProfile.ProfileScreenView>();
 			Engine.Input("press ProfileScreenView.OnSettingsButtonPressed");
@@ -99,11 +84,10 @@ namespace Kiss.Tests
 		{
 			using (var game = new Game())
 			{
-				game.Start();
-				game.WaitFor<LobbyScreenView>();
+				game.StartInLobby();
 				Engine.Input("click _clanButton/_button");
 				game.WaitFor<ClanSearchScreenView>();
-				WaitSent(game, "api/clan/search");
+				game.WaitSent("api/clan/search");
 				Settle();
 				Assert.Contains("_clanTitle \"Night Owls\"", Screen());
 
@@ -113,7 +97,7 @@ namespace Kiss.Tests
 				Assert.Contains("_joinButton [button]", Screen());
 
 				Engine.Input("click _joinButton");
-				WaitSent(game, "api/clan/join");
+				game.WaitSent("api/clan/join");
 				Settle();
 				string screen = Screen();
 				Assert.DoesNotContain("_joinSection", screen);
@@ -127,8 +111,7 @@ namespace Kiss.Tests
 		{
 			using (var game = new Game())
 			{
-				game.Start();
-				game.WaitFor<LobbyScreenView>();
+				game.StartInLobby();
 				Engine.Input("click _clanButton/_button");
 				game.WaitFor<ClanSearchScreenView>();
 				Engine.Input("press ClanSearchScreenView.OnClanCreateButtonPressed");
@@ -146,7 +129,7 @@ namespace Kiss.Tests
 				Engine.Input("click ClanEmblemChoosingDlg(Clone)/_button");
 				Settle();
 				Engine.Input("press ClanCreatingSettingsDialogView.OnClanCreateButtonPressed");
-				WaitSent(game, "api/clan/create");
+				game.WaitSent("api/clan/create");
 				game.WaitFor<ClanScreenView>();
 				Settle();
 				Assert.Contains(game.server.log, l => l.StartsWith("HTTP POST api/clan/check_name") && l.Contains("\"name\":\"Sunrise\""));
@@ -167,14 +150,14 @@ namespace Kiss.Tests
 				Assert.Contains("_title \"Club setting\"", Screen());
 				Engine.Input("type _descriptionField Late owls");
 				Engine.Input("click _saveSettingBtn");
-				WaitSent(game, "api/clan/update");
+				game.WaitSent("api/clan/update");
 				Assert.Contains(game.server.log, l => l.StartsWith("HTTP POST api/clan/update") && l.Contains("\"description\":\"Late owls\""));
 
 				Engine.Input("click _playerPrefab(Clone)/_deleteButton");
 				game.WaitFor<ClanRemoveParticipaterMessageDialogView>();
 				Assert.Contains("Are you sure you want to remove Anna from the club?", Screen());
 				Engine.Input("click _buttonYes");
-				WaitSent(game, "api/clan/remove_user");
+				game.WaitSent("api/clan/remove_user");
 				Assert.Contains(game.server.log, l => l.StartsWith("HTTP POST api/clan/remove_user") && l.Contains("\"user_id\":43"));
 				Settle();
 
@@ -197,7 +180,7 @@ namespace Kiss.Tests
 				Assert.Contains("Who spins tonight?", Screen());
 
 				Engine.Input("type _chatView/_textInput Me, at ten");
-				WaitSent(game, "api/clan/send_message");
+				game.WaitSent("api/clan/send_message");
 				Assert.Contains(game.server.log, l => l.StartsWith("HTTP POST api/clan/send_message") && l.Contains("\"message\":\"Me, at ten\""));
 				game.server.Push("clan_chat.new", "{\"text\":\"See you there\",\"time\":1796947300,\"lang\":\"en\",\"user\":{\"userId\":43,\"firstName\":\"Anna\",\"sex\":2}}");
 				Assert.True(Engine.RunUntil(() => Shows("See you there"), 5f));
@@ -228,7 +211,7 @@ namespace Kiss.Tests
 		[Fact]
 		public void ClanRequestsAreRefusedOutsideAClanAndFailOnTheServersError()
 		{
-			using (var game = StartWith())
+			using (var game = Game.Answering().StartInLobby())
 			{
 				var invite = new ProgressState();
 				var leave = new ProgressState();
@@ -277,11 +260,11 @@ namespace Kiss.Tests
 		[Fact]
 		public void LookAtAPlayersProfileAddToContactsAndWriteToThem()
 		{
-			using (var game = StartWith())
+			using (var game = Game.Answering().StartInLobby())
 			{
 				Engine.Input("click _clanButton/_button");
 				game.WaitFor<ClanSearchScreenView>();
-				WaitSent(game, "api/clan/search");
+				game.WaitSent("api/clan/search");
 				Settle();
 				Engine.Input("press ClanSearchElementWidget.OnClanButtonPressed");
 				game.WaitFor<ClanScreenView>();
@@ -295,10 +278,10 @@ namespace Kiss.Tests
 				Assert.Contains("_contactsButtonTitleText \"Delete from contacts\"", profile);
 
 				Engine.Input("press ProfileScreenView.OnContactsButtonPressed");
-				WaitSent(game, "api/contacts/delete_user");
+				game.WaitSent("api/contacts/delete_user");
 				Assert.Contains("_contactsButtonTitleText \"Add to contacts\"", Screen());
 				Engine.Input("press ProfileScreenView.OnContactsButtonPressed");
-				WaitSent(game, "api/contacts/add_user");
+				game.WaitSent("api/contacts/add_user");
 				Assert.Contains("_contactsButtonTitleText \"Delete from contacts\"", Screen());
 				Assert.Contains(game.server.log, l => l.StartsWith("HTTP POST api/contacts/add_user") && l.Contains("\"userId\":43"));
 
@@ -313,8 +296,7 @@ namespace Kiss.Tests
 			using (var game = new Game())
 			{
 				UnityEngine.PlayerPrefs.SetString(PlayerPrefsKeys.lastUsedSocnetPrefsKey, "VkontakteSocialNetwork");
-				game.Start();
-				game.WaitFor<LobbyScreenView>();
+				game.StartInLobby();
 				Engine.Input("press LobbyScreenView.OnPlayerIconPressed");
 				game.WaitFor<Kiss.UI.PlayerProfile.ProfileScreenView>();
 				Settle();
@@ -332,8 +314,7 @@ namespace Kiss.Tests
 		{
 			using (var game = new Game())
 			{
-				game.Start();
-				game.WaitFor<LobbyScreenView>();
+				game.StartInLobby();
 				Engine.Input("press LobbyScreenView.OnPlayerIconPressed");
 				game.WaitFor<Kiss.UI.PlayerProfile.ProfileScreenView>();
 				Engine.Input("press ProfileScreenView.OnChangePhotoButtonPressed");
@@ -403,11 +384,10 @@ namespace Kiss.Tests
 		{
 			using (var game = new Game())
 			{
-				game.Start();
-				game.WaitFor<LobbyScreenView>();
+				game.StartInLobby();
 				Engine.Input("press LobbyScreenView.OnDialogsListButtonPressed");
 				game.WaitFor<Kiss.UI.UserDialogs.DialogsScreenView>();
-				WaitSent(game, "api/messenger/get_chats");
+				game.WaitSent("api/messenger/get_chats");
 				Settle();
 				string list = Screen();
 				Assert.Contains("_userName \"Anna, 24\"", list);
@@ -415,13 +395,13 @@ namespace Kiss.Tests
 
 				Engine.Input("press DialogElementWidget.OnDialogButtonPressed");
 				game.WaitFor<Kiss.UI.UserDialogs.PersonalDialogScreenView>();
-				WaitSent(game, "api/messenger/read_messages");
+				game.WaitSent("api/messenger/read_messages");
 				Settle();
 				Assert.Contains(game.server.log, l => l.StartsWith("HTTP POST api/messenger/read_messages") && l.Contains("\"interlocutor_id\":43"));
 				Assert.Contains("Hi there", Screen());
 
 				Engine.Input("type _inputFieldMessage Hello Anna");
-				WaitSent(game, "api/messenger/send_message");
+				game.WaitSent("api/messenger/send_message");
 				Assert.Contains(game.server.log, l => l.StartsWith("HTTP POST api/messenger/send_message") && l.Contains("\"receiver_id\":43,\"text\":\"Hello Anna\""));
 				game.server.Push("messenger.receive_message", "{\"message\":{\"message\":{\"time\":1796947300,\"text\":\"Are you in?\",\"direction\":true,\"lang\":\"en\"},"
 					+ "\"sender\":{\"userId\":43,\"firstName\":\"Anna\",\"sex\":2},\"unreaded_count\":1}}");
@@ -429,13 +409,13 @@ namespace Kiss.Tests
 				Assert.True(Shows("Hello Anna"));
 
 				Engine.Input("press PersonalDialogScreenView.OnBlacklistAddButtonPressed");
-				WaitSent(game, "api/blackList/add");
+				game.WaitSent("api/blackList/add");
 				Assert.Contains("_unblockUserBtnObj", Screen());
 				Engine.Input("press PersonalDialogScreenView.OnBlacklistRemoveButtonPressed");
-				WaitSent(game, "api/blackList/remove");
+				game.WaitSent("api/blackList/remove");
 
 				Engine.Input("press PersonalDialogScreenView.OnClearStoryButtonPressed");
-				WaitSent(game, "api/messenger/clear_chat");
+				game.WaitSent("api/messenger/clear_chat");
 				game.WaitFor<Kiss.UI.UserDialogs.DialogsScreenView>();
 			}
 		}
@@ -445,8 +425,7 @@ namespace Kiss.Tests
 		{
 			using (var game = new Game())
 			{
-				game.Start();
-				game.WaitFor<LobbyScreenView>();
+				game.StartInLobby();
 				Engine.Input("press LobbyScreenView.OnContactsButtonPressed");
 				game.WaitFor<Kiss.UI.Contacts.ContactsScreenView>();
 				Settle();
@@ -463,7 +442,7 @@ namespace Kiss.Tests
 
 				Engine.Input("press ContactsElementWidget.OnContactButtonPressed");
 				game.WaitFor<Kiss.UI.PlayerProfile.ProfileScreenView>();
-				WaitSent(game, "api/profile/get");
+				game.WaitSent("api/profile/get");
 				Assert.Contains(game.server.log, l => l.StartsWith("HTTP GET api/profile/get") && l.Contains("userId=43"));
 				Settle();
 				Assert.Contains("_nameText \"Anna, \"", Screen());
@@ -474,12 +453,11 @@ namespace Kiss.Tests
 		[Fact]
 		public void AVipPlayerSeesWhoVisitedTheProfile()
 		{
-			string status = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", "status.json")).Replace("\"vip\": false", "\"vip\": true").Replace("\"vip_finish_time\": 0", "\"vip_finish_time\": 4102444800");
-			using (var game = StartWith(("status", status)))
+			using (var game = Game.Answering(("status", "{\"vip\":true,\"vip_finish_time\":4102444800}")).StartInLobby())
 			{
 				Engine.Input("press LobbyScreenView.OnGuestsButtonPressed");
 				game.WaitFor<Kiss.UI.Guests.GuestsScreenView>();
-				WaitSent(game, "api/guest/list");
+				game.WaitSent("api/guest/list");
 				Settle();
 				string screen = Screen();
 				Assert.Contains("_userName \"Anna", screen);
@@ -487,7 +465,7 @@ namespace Kiss.Tests
 
 				Engine.Input("press GuestsElementWidget.OnGuestButtonPressed");
 				game.WaitFor<Kiss.UI.PlayerProfile.ProfileScreenView>();
-				WaitSent(game, "api/profile/get");
+				game.WaitSent("api/profile/get");
 			}
 		}
 
@@ -496,8 +474,7 @@ namespace Kiss.Tests
 		{
 			using (var game = new Game())
 			{
-				game.Start();
-				game.WaitFor<LobbyScreenView>();
+				game.StartInLobby();
 				Engine.Input("press LobbyScreenView.OnGuestsButtonPressed");
 				game.WaitFor<VipSalePointGuestDialogContent>();
 				Engine.Input("press VipSalePointGuestDialogContent.OnGetVipPressed");
@@ -512,14 +489,13 @@ namespace Kiss.Tests
 		{
 			using (var game = new Game())
 			{
-				game.Start();
-				game.WaitFor<LobbyScreenView>();
+				game.StartInLobby();
 				Engine.Input("press LobbyScreenView.OnContactsButtonPressed");
 				game.WaitFor<Kiss.UI.Contacts.ContactsScreenView>();
 				Settle();
 				Engine.Input("press ContactsElementWidget.OnContactButtonPressed");
 				game.WaitFor<Kiss.UI.PlayerProfile.ProfileScreenView>();
-				WaitSent(game, "api/profile/get");
+				game.WaitSent("api/profile/get");
 				Settle();
 				Engine.Input("press ProfileScreenView.OnComplainButtonPressed");
 				game.WaitFor<Kiss.UI.Support.ComplainScreenView>();
@@ -532,7 +508,7 @@ namespace Kiss.Tests
 				UnityEngine.Object.FindObjectOfType<Kiss.UI.Support.ComplainScreenView>().GetComponentInChildren<UnityEngine.UI.Dropdown>().value = 3;
 				Engine.Input("type _fieldReason Rude in chat");
 				Engine.Input("press ComplainScreenView.OnSendButtonPressed");
-				WaitSent(game, "api/user/complain");
+				game.WaitSent("api/user/complain");
 				Assert.Contains(game.server.log, l => l.StartsWith("HTTP POST api/user/complain") && l.Contains("\"userId\":43,\"reason\":3,\"comment\":\"Rude in chat\""));
 				Assert.True(Engine.RunUntil(() => Shows("Thank you! Your message has been sent."), 5f));
 				game.WaitFor<Kiss.UI.PlayerProfile.ProfileScreenView>();
@@ -542,12 +518,11 @@ namespace Kiss.Tests
 		[Fact]
 		public void UnreadCountsStartFromTheStatusAndGrowWithEachNewDialogOnly()
 		{
-			string status = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", "status.json")).Replace("\"total_unreaded_message_count\": 0", "\"total_unreaded_message_count\": 2");
-			using (var game = StartWith(("status", status)))
+			using (var game = Game.Answering(("status", "{\"total_unreaded_message_count\":2}")).StartInLobby())
 			{
 				Engine.Input("press LobbyScreenView.OnDialogsListButtonPressed");
 				game.WaitFor<Kiss.UI.UserDialogs.DialogsScreenView>();
-				WaitSent(game, "api/messenger/get_chats");
+				game.WaitSent("api/messenger/get_chats");
 				Settle();
 				Assert.Equal("2", Unread());
 
@@ -565,15 +540,15 @@ namespace Kiss.Tests
 		[Fact]
 		public void ReopeningADialogAppendsOnlyTheMessagesAfterTheLastCachedOne()
 		{
-			using (var game = StartWith())
+			using (var game = Game.Answering().StartInLobby())
 			{
 				Engine.Input("press LobbyScreenView.OnDialogsListButtonPressed");
 				game.WaitFor<Kiss.UI.UserDialogs.DialogsScreenView>();
-				WaitSent(game, "api/messenger/get_chats");
+				game.WaitSent("api/messenger/get_chats");
 				Settle();
 				Engine.Input("press DialogElementWidget.OnDialogButtonPressed");
 				game.WaitFor<Kiss.UI.UserDialogs.PersonalDialogScreenView>();
-				WaitSent(game, "api/messenger/read_messages");
+				game.WaitSent("api/messenger/read_messages");
 				Settle();
 				Engine.Input("press PersonalDialogScreenView.OnBackButtonPressed");
 				game.WaitFor<Kiss.UI.UserDialogs.DialogsScreenView>();
@@ -594,22 +569,19 @@ namespace Kiss.Tests
 		[Fact]
 		public void TranslateAForeignPrivateMessage()
 		{
-			var options = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", "api", "SmartOptions", "get.json")));
-			options["translator_enabled"] = true;
-			options["translator_lang"] = "en";
-			using (var game = StartWith(("api/SmartOptions/get", options.ToJsonString()), ("api/messenger/read_messages", "{\"result\":[{\"time\":1796947100,\"text\":\"Privet\",\"direction\":true,\"lang\":\"ru\"}]}")))
+			using (var game = Game.Answering(("api/SmartOptions/get", "{\"translator_enabled\":true,\"translator_lang\":\"en\"}"), ("api/messenger/read_messages", "{\"result\":[{\"time\":1796947100,\"text\":\"Privet\",\"direction\":true,\"lang\":\"ru\"}]}")).StartInLobby())
 			{
 				Engine.Input("press LobbyScreenView.OnDialogsListButtonPressed");
 				game.WaitFor<Kiss.UI.UserDialogs.DialogsScreenView>();
-				WaitSent(game, "api/messenger/get_chats");
+				game.WaitSent("api/messenger/get_chats");
 				Settle();
 				Engine.Input("press DialogElementWidget.OnDialogButtonPressed");
 				game.WaitFor<Kiss.UI.UserDialogs.PersonalDialogScreenView>();
-				WaitSent(game, "api/messenger/read_messages");
+				game.WaitSent("api/messenger/read_messages");
 				Settle();
 
 				Engine.Input("press PersonalDialogScreenView.OnTranslateButtonPressed");
-				WaitSent(game, "api/translator/translate");
+				game.WaitSent("api/translator/translate");
 				Assert.Contains(game.server.log, l => l.StartsWith("HTTP POST api/translator/translate") && l.Contains("\"text\":\"Privet\",\"from\":\"ru\",\"to\":\"en\""));
 				Assert.True(Engine.RunUntil(() => Shows("Hello"), 5f));
 			}

@@ -16,8 +16,7 @@ namespace Kiss.Tests
 		{
 			using (var game = new Game())
 			{
-				game.Start();
-				game.WaitFor<LobbyScreenView>();
+				game.StartInLobby();
 				var connection = game.root.GetComponent<BackendConnection>();
 				var received = new List<AdPointsReward>();
 				var errors = new List<string>();

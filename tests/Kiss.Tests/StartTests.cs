@@ -15,8 +15,7 @@ namespace Kiss.Tests
 		{
 			using (var game = new Game())
 			{
-				game.Start();
-				game.WaitFor<LobbyScreenView>();
+				game.StartInLobby();
 
 				string screen = Engine.Input("screen");
 				Assert.Contains("\"Local User\"", screen);
@@ -35,8 +34,7 @@ namespace Kiss.Tests
 		{
 			using (var game = new Game())
 			{
-				game.Start();
-				game.WaitFor<LobbyScreenView>();
+				game.StartInLobby();
 				Assert.Equal("MobileDeviceNetwork", PlayerPrefs.GetString(PlayerPrefsKeys.lastUsedSocnetPrefsKey));
 
 				game.Restart();

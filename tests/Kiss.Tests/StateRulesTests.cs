@@ -99,14 +99,13 @@ namespace Kiss.Tests
 		[Fact]
 		public void EnvelopeStatusSetsMoneyRoomAndVipUntilTheVipEnds()
 		{
-			string data = ServerData.Copy();
-			using (Game game = ServerData.StartInLobby(data))
+			using (Game game = Game.Answering().StartInLobby())
 			{
 				Settle(game);
 				PlayerStatsReadOnly stats = PlayerStats.readOnly;
 				Assert.Equal(RoomStatus.Meta, stats.state);
 				ulong vipEnd = Kiss.Utils.Extensions.GetUnixTime() + 2;
-				ServerData.Patch(data, "status", "{\"money\":2750,\"roomId\":7,\"state\":\"ROOM_STATUS_NONE\",\"vip\":true,\"vip_finish_time\":" + vipEnd + "}");
+				game.Answer("status", "{\"money\":2750,\"roomId\":7,\"state\":\"ROOM_STATUS_NONE\",\"vip\":true,\"vip_finish_time\":" + vipEnd + "}");
 
 				var state = new ProgressWithResultState<Profile>();
 				World.Run(game.root.GetComponent<BackendConnection>().SendServerRequestAsync<ProfileGetRequest, Profile>(state, new ProfileGetRequest { userId = 2 }));
@@ -127,7 +126,7 @@ namespace Kiss.Tests
 			string options = "{\"wheelConfig\":{\"2\":{\"id\":20,\"count\":5},\"1\":{\"id\":10,\"count\":1}},"
 				+ "\"modules\":[{\"type\":\"ads\",\"enabled\":true,\"parameters\":{\"novice_timeout\":600}},{\"type\":\"mentors\",\"enabled\":false,\"parameters\":{}}],"
 				+ "\"newbieGifts\":[[[1],[2]],[[3],[4]]]}";
-			using (Game game = ServerData.StartInLobby(ServerData.Copy(("api/SmartOptions/get", options))))
+			using (Game game = Game.Answering(("api/SmartOptions/get", options)).StartInLobby())
 			{
 				GameConfig config = GameConfig.instance;
 				Assert.Equal(new[] { 10, 20 }, config.wheelConfig.Select(s => s.id));

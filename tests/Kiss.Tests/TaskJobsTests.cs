@@ -12,11 +12,6 @@ namespace Kiss.Tests
 {
 	public class TaskJobsTests
 	{
-		private static void Logged(Game game, string request, string fragment = "")
-		{
-			Assert.True(Engine.RunUntil(() => game.Sent(request, fragment), 10f), request + " " + fragment + " was not sent");
-		}
-
 		private static void Shown(string text)
 		{
 			Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains(text), 10f), text + " was not shown");
@@ -31,8 +26,7 @@ namespace Kiss.Tests
 		{
 			using (var game = Game.Answering(("api/SmartOptions/get", _dailyQuests)))
 			{
-				game.Start();
-				game.WaitFor<LobbyScreenView>();
+				game.StartInLobby();
 				Engine.Input("press LobbyScreenView.OnTaskButtonPressed");
 				Shown("_progressText \"1/2\"");
 				Engine.Input("press DailyTasksListDialogView.Hide");
@@ -40,14 +34,14 @@ namespace Kiss.Tests
 				game.server.Push("dailytasks.progress", "{\"id\":1,\"completed_stages\":2}");
 				Assert.True(Engine.RunUntil(() => Game.Shows<DailyTasksListDialogView>(), 10f));
 				Engine.Input("press DailyTaskWidget.OnTakeRewardClick");
-				Logged(game, "api/dailytasks/accept_reward", "{\"id\":1");
+				game.WaitSent("api/dailytasks/accept_reward", "{\"id\":1");
 				Shown("_valueText \"1530\"");
 
 				game.server.Push("dailytasks.switch", "{\"config_short\":{\"finish_time\":4102444800,\"available_daily_tasks\":1,"
 					+ "\"tasks_data\":[{\"id\":1,\"enabled\":true,\"reward_collected\":true,\"total_stages\":2,\"completed_stages\":2}]}}");
 				Shown("_progressText \"1/1\"");
 				Engine.Input("press DailyTaskPanel.OnTakeSuperRewardPressed");
-				Logged(game, "api/dailytasks/accept_super_reward");
+				game.WaitSent("api/dailytasks/accept_super_reward");
 				Shown("_valueText \"1630\"");
 			}
 		}
@@ -57,13 +51,12 @@ namespace Kiss.Tests
 		{
 			using (var game = new Game())
 			{
-				game.Start();
-				game.WaitFor<LobbyScreenView>();
+				game.StartInLobby();
 				game.server.Push("tasks.progress", "{\"taskId\":1,\"isFinished\":true,\"subtasks\":[{\"paramId\":\"kiss\",\"count\":3,\"total\":3}]}");
 				Shown("_taskTitleText \"«Kiss 3 players»\"");
 
 				Engine.Input("press TaskFinishedDialogView.OnTakeRewardButtonPressed");
-				Logged(game, "api/tasks/finish", "taskId=1");
+				game.WaitSent("api/tasks/finish", "taskId=1");
 				Engine.RunFor(2f);
 				Engine.Input("press LobbyScreenView.OnTaskButtonPressed");
 				Shown("_titleText \"Send 2 gifts\"");
@@ -72,7 +65,7 @@ namespace Kiss.Tests
 
 				Engine.Input("press UserTaskWidget.OnCloseButtonPressed");
 				Engine.Input("click _yesButton");
-				Logged(game, "api/tasks/skip_task", "{\"taskId\":2}");
+				game.WaitSent("api/tasks/skip_task", "{\"taskId\":2}");
 				Assert.True(Engine.RunUntil(() => !Engine.Input("screen").Contains("Send 2 gifts"), 5f));
 			}
 		}
@@ -82,8 +75,7 @@ namespace Kiss.Tests
 		{
 			using (var game = new Game())
 			{
-				game.Start();
-				game.WaitFor<LobbyScreenView>();
+				game.StartInLobby();
 				Engine.Input("press ProfilePanel.OnSettingsButtonPressed");
 				game.WaitFor<Kiss.UI.PlayerProfileSettings.ProfileSettingsScreenView>();
 				Engine.Input("press ProfileSettingsScreenView.OnFeedbackButtonPressed");
@@ -97,7 +89,7 @@ namespace Kiss.Tests
 				Engine.Input("type _fieldEmail local@example.com");
 				Engine.Input("type _fieldComments Coins did not arrive");
 				Engine.Input("press FeedbackScreenView.OnSendButtonPressed");
-				Logged(game, "api/support/createTicket", "{\"subjectId\":1,\"name\":\"Local User\",\"email\":\"local@example.com\",\"comment\":\"Coins did not arrive\"");
+				game.WaitSent("api/support/createTicket", "{\"subjectId\":1,\"name\":\"Local User\",\"email\":\"local@example.com\",\"comment\":\"Coins did not arrive\"");
 				Shown("_errorText \"Thank you! Your message has been sent.\"");
 			}
 		}
@@ -118,7 +110,7 @@ namespace Kiss.Tests
 				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<SendReviewDialogView>()?.model.isVisible == true, 5f));
 				Engine.Input("type _inputField Too few players");
 				Engine.Input("press SendReviewDialogView.OnSendPressed");
-				Logged(game, "api/support/sendFeedback", "{\"rating\":3,\"message\":\"Too few players\"");
+				game.WaitSent("api/support/sendFeedback", "{\"rating\":3,\"message\":\"Too few players\"");
 				game.WaitFor<ThanksForReviewDialogView>();
 			}
 		}
@@ -130,8 +122,7 @@ namespace Kiss.Tests
 			{
 				var opened = new List<string>();
 				Application.logMessageReceived += (message, stack, type) => opened.Add(message);
-				game.Start();
-				game.WaitFor<LobbyScreenView>();
+				game.StartInLobby();
 				Engine.Input("press LobbyScreenView.OnVipButtonPressed");
 				game.WaitFor<Kiss.UI.Vip.VipScreenView>();
 				Engine.Input("press VipScreenView.OnTermsButtonPressed");
@@ -154,8 +145,7 @@ namespace Kiss.Tests
 		{
 			using (var game = new Game())
 			{
-				game.Start();
-				game.WaitFor<LobbyScreenView>();
+				game.StartInLobby();
 				game.server.Push("messenger.receive_message", "{\"message\":{\"message\":{\"text\":\"Hi there\",\"time\":1},\"sender\":{\"userId\":7,\"firstName\":\"Mary\",\"sex\":2}}}");
 				game.server.Push("mentors.online_mentor", "{\"mentor\":{\"userId\":8,\"firstName\":\"Mentor Ann\",\"sex\":2}}");
 				Shown("\"Hi there\"");
@@ -173,9 +163,8 @@ namespace Kiss.Tests
 		{
 			using (var game = new Game())
 			{
-				game.Start();
-				game.WaitFor<LobbyScreenView>();
-				Logged(game, "api/user/notificationToken", "token=standin-push-token");
+				game.StartInLobby();
+				game.WaitSent("api/user/notificationToken", "token=standin-push-token");
 			}
 		}
 
@@ -186,8 +175,7 @@ namespace Kiss.Tests
 			{
 				var opened = new List<string>();
 				Application.logMessageReceived += (message, stack, type) => opened.Add(message);
-				game.Start();
-				game.WaitFor<LobbyScreenView>();
+				game.StartInLobby();
 				game.server.Push("popup.simple-show", "{\"header_text\":\"New version\",\"body_text\":\"Update the game\",\"button_text\":\"Update\","
 					+ "\"header_image_template\":\"\",\"body_image_template\":\"\",\"type\":2,\"action\":1}");
 				Shown("descriptionText \"Update the game\"");
@@ -215,9 +203,8 @@ namespace Kiss.Tests
 			using (var game = new Game())
 			{
 				PlayerPrefs.SetInt(Kiss.PlayerPrefsKeys.pushRequestPopupShown, requestShown);
-				game.Start();
-				game.WaitFor<LobbyScreenView>();
-				Logged(game, "api/user/notificationToken");
+				game.StartInLobby();
+				game.WaitSent("api/user/notificationToken");
 				Engine.Input("press PushNotifications.CheckIosDialogs");
 				Shown(shown);
 				Engine.Input(answer);
@@ -237,8 +224,7 @@ namespace Kiss.Tests
 				var logged = new List<string>();
 				Application.logMessageReceived += (message, stack, type) => logged.Add(message);
 				UTNotifications.Manager.openedFrom = new UTNotifications.ReceivedNotification(new Dictionary<string, string> { { "type", "league_prize" }, { "extra", "7" }, { "is_offline", "true" } });
-				game.Start();
-				game.WaitFor<LobbyScreenView>();
+				game.StartInLobby();
 				Assert.Contains("[Notifications] Clicked league_prize (7) offline", logged);
 			}
 		}
@@ -248,8 +234,7 @@ namespace Kiss.Tests
 		{
 			using (var game = Game.Answering(("api/SmartOptions/get", "{\"super_vip_enabled\":true,\"super_vip_config\":{\"show_trial\":false}}")))
 			{
-				game.Start();
-				game.WaitFor<LobbyScreenView>();
+				game.StartInLobby();
 				Assert.DoesNotContain("_sVipImage", Engine.Input("screen"));
 				game.server.Push("widget.change", "{\"widgetType\":\"supervip\"}");
 				Shown("_sVipImage");
@@ -297,9 +282,8 @@ namespace Kiss.Tests
 		{
 			using (var game = Game.Answering(("api/SmartOptions/get", "{\"popups\":[\"league\",\"league_stars\"]}")))
 			{
-				game.Start();
-				game.WaitFor<LobbyScreenView>();
-				Logged(game, "api/popup/save_shown", "{\"popup\":\"league\"");
+				game.StartInLobby();
+				game.WaitSent("api/popup/save_shown", "{\"popup\":\"league\"");
 				Assert.True(Game.Shows<LeaguePromoDialogView>());
 				Assert.False(Game.Shows<LeagueStarsPromoDialogView>());
 				Engine.Input("press LeaguePromoDialogView.OnShowLeaguePressed");
