@@ -144,7 +144,12 @@ namespace UnityEngine
 		{
 			foreach (Component c in World.InChildren(this, type, includeInactive))
 				return c;
-			return null;
+			if (!_synthesized || _destroyed || type.IsAbstract || type.IsInterface || !typeof(Component).IsAssignableFrom(type))
+				return null;
+			GameObject child = Serialized.Build(type);
+			child.transform.SetParent(transform, false);
+			child.SetActive(true);
+			return child.GetComponent(type);
 		}
 
 		public T[] GetComponentsInChildren<T>()

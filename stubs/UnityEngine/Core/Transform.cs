@@ -1,4 +1,4 @@
-// Stands in for UnityEngine.Transform: the hierarchy and plain position, rotation and scale values.
+// Stands in for UnityEngine.Transform: the hierarchy and plain position, rotation and scale values; the rotation's angles read from 0 to 360, as Unity gives them.
 using System.Collections;
 using System.Collections.Generic;
 using UnityStandIn;
@@ -12,7 +12,13 @@ namespace UnityEngine
 
 		public Vector3 localPosition { get; set; }
 
-		public Vector3 localEulerAngles { get; set; }
+		Vector3 _localEulerAngles;
+
+		public Vector3 localEulerAngles
+		{
+			get { return _localEulerAngles; }
+			set { _localEulerAngles = new Vector3(Quaternion.Wrap(value.x), Quaternion.Wrap(value.y), Quaternion.Wrap(value.z)); }
+		}
 
 		public Vector3 localScale { get; set; } = new Vector3(1f, 1f, 1f);
 

@@ -1,4 +1,4 @@
-// Stands in for Unity's UnityEngine.UI controls: Selectable, Button, Toggle, Slider, Dropdown, InputField. State and events only; a Slider runs from 0 to 1.
+// Stands in for Unity's UnityEngine.UI controls: Selectable, Button, Toggle and its ToggleGroup, Slider, Dropdown, InputField. State and events only; a Slider runs from 0 to 1.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -119,6 +119,8 @@ namespace UnityEngine.UI
 
 		public ToggleEvent onValueChanged = new ToggleEvent();
 
+		ToggleGroup _group;
+
 		public bool isOn
 		{
 			get { return _isOn; }
@@ -127,8 +129,26 @@ namespace UnityEngine.UI
 				if (_isOn == value)
 					return;
 				_isOn = value;
+				if (value && _group != null)
+					_group.NotifyToggleOn(this);
 				onValueChanged.Invoke(value);
 			}
+		}
+
+		public ToggleGroup group
+		{
+			get { return _group; }
+			set { _group = value; }
+		}
+	}
+
+	public class ToggleGroup : MonoBehaviour
+	{
+		internal void NotifyToggleOn(Toggle toggle)
+		{
+			foreach (Toggle other in FindObjectsOfType<Toggle>())
+				if (other != toggle && other.group == this)
+					other.isOn = false;
 		}
 	}
 

@@ -33,7 +33,7 @@ namespace UnityEngine
 			}
 		}
 
-		static float Wrap(float angle)
+		internal static float Wrap(float angle)
 		{
 			angle %= 360f;
 			return angle < 0f ? angle + 360f : angle;
