@@ -181,6 +181,7 @@ namespace Kiss.Tests
 				Assert.Contains("_nameCaption \"Anna\"", screen);
 				Assert.Contains("_pointsCaption \"40\"", screen);
 				Assert.Contains("_placeCaption \"5\"", screen);
+				Assert.Contains("_coinsAmount \"300\"", screen);
 
 				Engine.Input("press LeaguesScreenView.OnStarsHelpPressed");
 				game.WaitFor<StarsHelpDialogView>();
@@ -193,7 +194,7 @@ namespace Kiss.Tests
 			using (var game = new Game())
 			{
 				game.StartInLobby();
-				game.server.Push("league.reward", "{\"league_data\":{\"leagueId\":1,\"status\":2,\"rewards\":[{\"prevLeagueId\":1,\"lastPlace\":2,\"prizes\":{\"products\":[{\"product\":1,\"count\":300}]}}]}}");
+				game.server.Push("league.reward", "{\"league_data\":{\"leagueId\":1,\"status\":2,\"rewards\":[{\"prevLeagueId\":1,\"lastPlace\":2,\"prizes\":{\"products\":[{\"productId\":1,\"count\":300}]}}]}}");
 				Engine.RunFor(0.5f);
 				Engine.Input("press LeagueStatPanelWithSuperVip.OnPressed");
 				game.WaitFor<LeagueRewardDialogView>();
@@ -263,7 +264,7 @@ namespace Kiss.Tests
 				Engine.Input("press ClanLeagueScreenView.OnBackPressed");
 				game.WaitFor<LobbyScreenView>();
 
-				game.server.Push("clanLeague.reward", "{\"clan_league_rewards\":{\"level\":{\"place\":1,\"leagueId\":1,\"leagueLevel\":1},\"prizes\":{\"products\":[{\"product\":1,\"count\":1000}]}}}");
+				game.server.Push("clanLeague.reward", "{\"clan_league_rewards\":{\"level\":{\"place\":1,\"leagueId\":1,\"leagueLevel\":1},\"prizes\":{\"products\":[{\"productId\":1,\"count\":1000}]}}}");
 				Engine.RunFor(0.5f);
 				Engine.Input("press ClubLeagueStatPanel.OnPressed");
 				game.WaitFor<ClanLeagueRewardsDialogView>();
@@ -292,7 +293,7 @@ namespace Kiss.Tests
 		public void FinishedContestRewardIsAcceptedFromTheContestPanel()
 		{
 			string state = "{\"contest\":{\"id\":\"c2\",\"name\":\"Kiss marathon\",\"finish_time\":1893456000,\"rewards\":[]},\"users\":[],"
-				+ "\"rewards\":[{\"contest_id\":\"c1\",\"contest_code\":\"c1\",\"rewards\":{\"place\":1,\"products\":[{\"product\":1,\"count\":500}]}}]}";
+				+ "\"rewards\":[{\"contest_id\":\"c1\",\"contest_code\":\"c1\",\"rewards\":{\"place\":1,\"products\":[{\"productId\":1,\"count\":500}]}}]}";
 			using (var game = Game.Answering(("api/contest/get_state", state)))
 			{
 				game.StartInLobby();
@@ -300,6 +301,7 @@ namespace Kiss.Tests
 				game.WaitFor<ContestRewardsDialogView>();
 				Assert.Contains("1 place in the event \"Kiss marathon\"", Engine.Input("screen"));
 				Engine.Input("press ContestRewardsDialogView.OnGetRewardPressed");
+				Assert.Equal(2000ul, PlayerStats.readOnly.money);
 				Assert.True(Engine.RunUntil(() => game.Sent("api/contest/accept_prize", "\"id\":\"c1\""), 5f));
 			}
 		}
@@ -383,7 +385,7 @@ namespace Kiss.Tests
 				+ "{\"place\":3,\"user\":{\"userId\":42,\"firstName\":\"Local User\",\"contest_points\":5}},"
 				+ "{\"place\":4,\"user\":{\"userId\":45,\"firstName\":\"Vera\",\"contest_points\":30}}],"
 				+ "\"contest\":{\"id\":\"c1\",\"name\":\"Kiss marathon\",\"limit\":10,\"finish_time\":1893456000,\"rewards\":["
-				+ "{\"place\":1,\"products\":[{\"product\":1,\"count\":500}]},{\"place\":2,\"products\":[{\"product\":1,\"count\":300}]}]}}";
+				+ "{\"place\":1,\"products\":[{\"productId\":1,\"count\":500}]},{\"place\":2,\"products\":[{\"productId\":1,\"count\":300}]}]}}";
 			using (var game = Game.Answering(("api/contest/get_state", state)))
 			{
 				game.StartInLobby();
@@ -411,7 +413,7 @@ namespace Kiss.Tests
 				game.StartInLobby();
 				string[] rewards =
 				{
-					"{\"prevLeagueId\":1,\"lastPlace\":1,\"prizes\":{\"products\":[{\"product\":1,\"count\":300}]}}",
+					"{\"prevLeagueId\":1,\"lastPlace\":1,\"prizes\":{\"products\":[{\"productId\":1,\"count\":300}]}}",
 					"{\"prevLeagueId\":2,\"lastPlace\":7,\"prizes\":{},\"users\":[{\"score\":20,\"profile\":{\"userId\":42}}]}",
 					"{\"prevLeagueId\":2,\"lastPlace\":9,\"prizes\":{},\"users\":[{\"score\":4,\"profile\":{\"userId\":42}}]}"
 				};

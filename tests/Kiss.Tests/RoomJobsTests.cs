@@ -58,6 +58,10 @@ namespace Kiss.Tests
 				Assert.True(game.Sent("api/tutorial/get"));
 				Assert.True(game.Sent("api/room/get"));
 				Assert.True(game.Sent("api/chat/list", "roomId=1"));
+
+				Engine.Input("click _profileButton");
+				game.WaitFor<Kiss.UI.PlayerProfile.ProfileScreenView>();
+				Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains("_contactsButtonTitleText \"Add to contacts\""), 5f));
 			}
 		}
 
@@ -169,6 +173,8 @@ namespace Kiss.Tests
 				string screen = Engine.Input("screen");
 				Assert.Contains("\"Anna kicked you\"", screen);
 				Assert.Contains("_saveCostText \"100\"", screen);
+				Engine.RunFor(1f);
+				Assert.Matches("_timer \"\\d+\"", Engine.Input("screen"));
 				Engine.Input("press YouKickedDialogView.OnSavePressed");
 				Assert.True(Engine.RunUntil(() => game.Sent("api/kick/save", "receiverId=42"), 5));
 			}

@@ -147,6 +147,8 @@ namespace Kiss.Tests
 				Engine.Input("press WheelOfFortuneScreenView.OnSpinPressed");
 				Assert.True(Engine.RunUntil(() => game.Count("api/wheel/wheelOfFortune") == 1, 5f));
 				Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains("_spinsPanel\n    _valueText \"0\""), 5f));
+				Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains("_coinsPanel\n    _valueText \"1550\""), 15f));
+				Assert.InRange((UnityEngine.Object.FindObjectOfType<WheelOfFortune>().transform.localEulerAngles.z + 45f) % 360f, 0f, 90f);
 
 				Engine.Input("press WheelBuyItem.OnPressed");
 				Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains("_spinsPanel\n    _valueText \"1\""), 5f));
@@ -359,6 +361,7 @@ namespace Kiss.Tests
 				string screen = Engine.Input("screen");
 				Assert.Contains("_titleText \"League pass\"", screen);
 				Assert.Contains("_leagueName \"Silver\\nleague\"", screen);
+				Assert.Contains("\"Straight to Silver\"", screen);
 				Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains("_buyButtonText \"Buy for $0.99\""), 5f));
 				AssertDeclinedUnpaid(game, "press MagicBoxesDialogView.OnBuyButtonPressed");
 

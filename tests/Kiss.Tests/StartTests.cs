@@ -20,6 +20,7 @@ namespace Kiss.Tests
 				string screen = Engine.Input("screen");
 				Assert.Contains("\"Local User\"", screen);
 				Assert.Contains("\"1500\"", screen);
+				Assert.DoesNotContain("serversDropdown", screen);
 				var requests = game.server.log.Where(l => l.StartsWith("HTTP")).Select(l => l.Split(' ')[2].Split('?')[0]).ToList();
 				Assert.Equal("pre_login/get", requests[0]);
 				Assert.Contains("api/session", requests);

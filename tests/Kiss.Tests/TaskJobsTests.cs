@@ -19,7 +19,7 @@ namespace Kiss.Tests
 
 		private const string _dailyQuests = "{\"modules\":[{\"type\":\"daily_quests\",\"enabled\":true,\"parameters\":{\"finish_time\":4102444800,\"available_daily_tasks\":1,"
 			+ "\"super_prize\":{\"products\":[{\"id\":\"Coins\",\"count\":100}]},\"tasks_data\":[{\"id\":1,\"enabled\":true,\"total_stages\":2,\"completed_stages\":1,"
-			+ "\"title\":\"Kiss twice\",\"description\":\"Kiss 2 players\",\"prize\":{\"products\":[{\"id\":\"Coins\",\"count\":30}]}}]}}]}";
+			+ "\"title\":\"Kiss twice\",\"description\":\"Kiss 2 players\",\"target_ui\":\"shop.gift.self.popular\",\"options\":{\"gifts_id\":[7]},\"prize\":{\"products\":[{\"id\":\"Coins\",\"count\":30}]}}]}}]}";
 
 		[Fact]
 		public void DailyTaskIsCompletedItsRewardAndTheSuperPrizeCollected()
@@ -28,6 +28,13 @@ namespace Kiss.Tests
 			{
 				game.StartInLobby();
 				Engine.Input("press LobbyScreenView.OnTaskButtonPressed");
+				Shown("_progressText \"1/2\"");
+				Engine.Input("click NoviceTasks");
+				Assert.True(Engine.RunUntil(() => !Engine.Input("screen").Contains("_dailyTaskPanel"), 5f));
+				Engine.Input("press NoviceTaskWidget.OnSkipButtonPressed");
+				Engine.Input("click _yesButton");
+				game.WaitSent("api/tasks/skip_task", "{\"taskId\":1}");
+				Engine.Input("press NoviceTaskPanel.OnSwitchToDailyPressed");
 				Shown("_progressText \"1/2\"");
 				Engine.Input("press DailyTasksListDialogView.Hide");
 
@@ -43,6 +50,12 @@ namespace Kiss.Tests
 				Engine.Input("press DailyTaskPanel.OnTakeSuperRewardPressed");
 				game.WaitSent("api/dailytasks/accept_super_reward");
 				Shown("_valueText \"1630\"");
+
+				Engine.Input("click DailyTaskWidget1/_infoBtn");
+				Engine.Input("press DailyTaskInfoPanel.OnGoToShopButtonPressed");
+				game.WaitSent("api/room/search");
+				game.server.Push("room.changed", "{\"roomId\":1}");
+				game.WaitFor<Kiss.UI.Shop.GiftsAndCollectionsShopView>();
 			}
 		}
 
@@ -102,8 +115,11 @@ namespace Kiss.Tests
 				RoomJobsTests.EnterRoom(game);
 				game.server.Push("room.started", "{\"roomId\":1,\"roundId\":\"r1\",\"fromUserId\":42,\"userIds\":[7,42]}");
 				game.server.Push("room.spinned", "{\"roomId\":1,\"roundId\":\"r1\",\"fromUserId\":42,\"toUserId\":7}");
+				string exception = null;
+				Application.logMessageReceived += (message, stack, type) => exception = message.Contains("Exception") ? message : exception;
 				game.server.Push("room.answered", "{\"roomId\":1,\"roundId\":\"r1\",\"answer\":2,\"fromUserId\":42,\"toUserId\":7,\"senderId\":7,\"receiverId\":42}");
 				game.WaitFor<RateUsDialogView>(10f);
+				Assert.Null(exception);
 
 				Engine.Input("press RateUsDialogView.OnRatePressed 3");
 				Engine.Input("press RateUsDialogView.OnGiveReviewPressed");
@@ -135,7 +151,7 @@ namespace Kiss.Tests
 				Engine.Input("press LobbyScreenView.OnTaskButtonPressed");
 				game.WaitFor<TasksListDialogView>();
 				Engine.Input("press UserTaskWidget.OnLeagueRulesButtonPressed");
-				Assert.Contains("UniWebView: load http://content.example/leagues/rules?user=42", opened);
+				Assert.Contains("UniWebView: load http://127.0.0.1:5080/leagues/rules?user=42", opened);
 				Assert.True(Game.Shows<WebPage>());
 			}
 		}
