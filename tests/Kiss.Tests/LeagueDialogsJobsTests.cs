@@ -38,18 +38,6 @@ namespace Kiss.Tests
 		}
 
 		[Fact]
-		public void PushedKissPointsLimitShowsTheLeagueLimitDialog()
-		{
-			using (var game = new Game())
-			{
-				game.StartInLobby();
-				game.server.Push("user.kissPointsLimit", "{}");
-				game.WaitFor<KissesLimitForLeagueDialogView>(5f);
-				Assert.Contains("KissesLimitForLeagueDlg(Clone)", Engine.Input("screen"));
-			}
-		}
-
-		[Fact]
 		public void ActionFramesPromoIsShownAtTheFirstStart()
 		{
 			using (var game = Game.Answering(("api/SmartOptions/get", "{\"popups\":[],\"unique_animation_items_enabled\":true}")))

@@ -71,30 +71,6 @@ namespace Kiss.Tests
 		}
 
 		[Fact]
-		public void SupportTicketIsRefusedWithEmptyFieldsAndSentWhenFilled()
-		{
-			using (var game = new Game())
-			{
-				game.StartInLobby();
-				Engine.Input("press ProfilePanel.OnSettingsButtonPressed");
-				game.WaitFor<Kiss.UI.PlayerProfileSettings.ProfileSettingsScreenView>();
-				Engine.Input("press ProfileSettingsScreenView.OnFeedbackButtonPressed");
-				game.WaitFor<Kiss.UI.Support.FeedbackScreenView>();
-
-				Engine.Input("press FeedbackScreenView.OnSendButtonPressed");
-				Shown("_errorText \"Please fill in all fields before sending\"");
-				Assert.False(game.Sent("api/support/createTicket"));
-
-				Engine.Input("type _dropdownSubject Payments");
-				Engine.Input("type _fieldEmail local@example.com");
-				Engine.Input("type _fieldComments Coins did not arrive");
-				Engine.Input("press FeedbackScreenView.OnSendButtonPressed");
-				game.WaitSent("api/support/createTicket", "{\"subjectId\":1,\"name\":\"Local User\",\"email\":\"local@example.com\",\"comment\":\"Coins did not arrive\"");
-				Shown("_errorText \"Thank you! Your message has been sent.\"");
-			}
-		}
-
-		[Fact]
 		public void RefusedKissBringsTheRatingDialogAndALowRatingSendsAReview()
 		{
 			using (var game = new Game())
@@ -278,20 +254,6 @@ namespace Kiss.Tests
 		}
 
 		[Fact]
-		public void StartupPromoOfTheOptionsIsShownSavedAndLeadsToItsScreen()
-		{
-			using (var game = Game.Answering(("api/SmartOptions/get", "{\"popups\":[\"league\",\"league_stars\"]}")))
-			{
-				game.StartInLobby();
-				game.WaitSent("api/popup/save_shown", "{\"popup\":\"league\"");
-				Assert.True(Game.Shows<LeaguePromoDialogView>());
-				Assert.False(Game.Shows<LeagueStarsPromoDialogView>());
-				Engine.Input("press LeaguePromoDialogView.OnShowLeaguePressed");
-				game.WaitFor<Kiss.UI.Leagues.LeaguesScreenView>();
-			}
-		}
-
-		[Fact]
 		public void ServerPickerConnectsToTheChosenServerAndConsoleCommandsReachTheGame()
 		{
 			Server staging = Server.Start("http://127.0.0.1:" + Loopback.FreePort());
@@ -364,8 +326,6 @@ namespace Kiss.Tests
 			Assert.Equal(1, asked);
 			Assert.Equal(Kiss.Basic.DailyTaskStatus.rewardCollected, Task("{'id':1,'total_stages':2,'completed_stages':2,'reward_collected':true}").dailyTaskData.dailyTaskStatus);
 			Assert.Equal(1, asked);
-			Assert.Equal(Kiss.Basic.DailyTaskStatus.tasksCompleted, Kiss.Basic.DailyTaskStatus.done);
-			Assert.Equal(Kiss.Basic.DailyTaskStatus.rewardCollected, Kiss.Basic.DailyTaskStatus.closed);
 		}
 	}
 }

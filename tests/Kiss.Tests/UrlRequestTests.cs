@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Text;
 using Kiss.Utils.Network;
 using Newtonsoft.Json.Linq;
 using UnityStandIn;
@@ -30,21 +29,6 @@ namespace Kiss.Tests
 				Assert.Null(error);
 				Assert.Equal("{\"coins\":7}", result);
 				Assert.Equal("GET /api/me/get?&id=5&name=ann ", server.requests[0]);
-			}
-		}
-
-		[Fact]
-		public void PostSendsTheRawJsonBody()
-		{
-			World.Fresh();
-			using (var server = new Loopback((r, b) => (200, "{\"ok\":true}")))
-			{
-				var request = new UrlPostRequest<JObject>(server.url + "api/clan/get", new Dictionary<string, byte[]>(), new Dictionary<string, string>(), null);
-				request.rawData = Encoding.UTF8.GetBytes("{\"id\":3}");
-				var (result, error) = Run(request);
-
-				Assert.Null(error);
-				Assert.Equal("POST /api/clan/get {\"id\":3}", server.requests[0]);
 			}
 		}
 

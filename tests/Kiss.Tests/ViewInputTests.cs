@@ -20,7 +20,9 @@ namespace Kiss.Tests
 		{
 			using (Game game = Game.Answering(("api/SmartOptions/get", "{\"ticketSubjects\":[{\"subject_id\":4,\"title\":\"Payments\"}]}")).StartInLobby())
 			{
-				Engine.Input("press DebugUtils.ShowFeedbackScreen");
+				Engine.Input("press ProfilePanel.OnSettingsButtonPressed");
+				game.WaitFor<Kiss.UI.PlayerProfileSettings.ProfileSettingsScreenView>();
+				Engine.Input("press ProfileSettingsScreenView.OnFeedbackButtonPressed");
 				game.WaitFor<FeedbackScreenView>();
 
 				Engine.Input("press FeedbackScreenView.OnSendButtonPressed");

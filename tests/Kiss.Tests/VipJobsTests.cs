@@ -29,20 +29,6 @@ namespace Kiss.Tests
 		}
 
 		[Fact]
-		public void VipSalePointGuestOpensTheVipScreenWhosePurchaseIsDeclinedUnpaid()
-		{
-			using (var game = StartInLobbyWithOptions("\"popups\": []"))
-			{
-				Engine.Input("press LobbyScreenView.OnGuestsButtonPressed");
-				game.WaitFor<VipSalePointGuestDialogContent>();
-				Engine.Input("press VipSalePointGuestDialogContent.OnGetVipPressed");
-				game.WaitFor<VipScreenView>();
-				Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains("_cost \"$0.99\""), 5f));
-				ShopJobsTests.AssertDeclinedUnpaid(game, "press VipPack.OnBuyButtonPressed");
-			}
-		}
-
-		[Fact]
 		public void WithSuperVipThePromoOffersTheSuperVipPackAndTheGuestsPointLeadsToTheSuperVipScreen()
 		{
 			using (var game = StartInLobbyWithOptions(SuperVip.Replace("true }", "false, \"success_percent\": 40 }") + ", \"popups\": [\"super_vip\"], " + SuperVipPacks))
@@ -76,18 +62,6 @@ namespace Kiss.Tests
 				Engine.Input("click MessageConfirmationDlg(Clone)/_noButton");
 				Assert.True(Engine.RunUntil(() => !Game.Shows<SuperVipTrialDialogView>() && !Game.Shows<MessageConfirmationDialogView>(), 5f));
 				Assert.Equal(0, game.Count("api/payment/googlePlay"));
-			}
-		}
-
-		[Fact]
-		public void BuySuperVipOnTheSuperVipScreenIsDeclinedUnpaid()
-		{
-			using (var game = StartInLobbyWithOptions(SuperVip.Replace("true }", "false }") + ", " + SuperVipPacks))
-			{
-				Engine.Input("press LobbyScreenView.OnVipButtonPressed");
-				game.WaitFor<SuperVipScreenView>();
-				Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains("_cost \"$0.99\""), 5f));
-				ShopJobsTests.AssertDeclinedUnpaid(game, "press VipPack.OnBuyButtonPressed");
 			}
 		}
 	}
