@@ -4,7 +4,6 @@ namespace Kiss
 
 	using Kiss.ActionItems;
 	using UnityEngine;
-	using Consumable = Kiss.Items.Consumable;
 
 	#endregion
 

@@ -1,3 +1,4 @@
+// Stand-in for the game's server: its command line, the url it listens on, and the events typed on standard input pushed to the game.
 using System;
 
 namespace GameServerStandIn

@@ -1,5 +1,3 @@
-using TeamLeague = Kiss.Utils.CheckVersion.TeamLeague;
-
 using UnityEngine;
 using UnityEngine.UI;
 using Kiss.Leagues;

@@ -1,3 +1,4 @@
+// Stands in for the image decoding behind Unity's Texture2D.LoadImage: reads a PNG's or a JPEG's width and height from its bytes.
 using System;
 
 namespace UnityStandIn

@@ -1,6 +1,0 @@
-namespace Kiss.Items
-{
-	public class Consumable
-	{
-	}
-}

@@ -1,9 +1,0 @@
-namespace Kiss.Utils
-{
-	public static class CheckVersion
-	{
-		public static class TeamLeague
-		{
-		}
-	}
-}
