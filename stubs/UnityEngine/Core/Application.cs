@@ -1,6 +1,8 @@
-// Stands in for UnityEngine.Application: answers as a plain Android device.
+// Stands in for UnityEngine.Application: answers as a plain Android device, reachable over its local network while the machine has an interface up other than loopback.
 using System;
 using System.IO;
+using System.Linq;
+using System.Net.NetworkInformation;
 using UnityStandIn;
 
 namespace UnityEngine
@@ -52,7 +54,11 @@ namespace UnityEngine
 
 		public static NetworkReachability internetReachability
 		{
-			get { return NetworkReachability.ReachableViaLocalAreaNetwork; }
+			get
+			{
+				bool up = NetworkInterface.GetAllNetworkInterfaces().Any(n => n.OperationalStatus == OperationalStatus.Up && n.NetworkInterfaceType != NetworkInterfaceType.Loopback);
+				return up ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
+			}
 		}
 
 		public static int targetFrameRate { get; set; } = -1;
