@@ -1,4 +1,4 @@
-// Stands in for UTNotifications: notifications are allowed, registration gives a fixed token, scheduled ones are logged, no push arrives but the one a test opens the game from.
+// Stands in for UTNotifications: notifications are allowed, registration gives a fixed token, scheduled ones are logged, no push arrives but the one the game is opened from.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -15,7 +15,7 @@ namespace UTNotifications
 		public event Action<IList<ReceivedNotification>> OnNotificationsReceived;
 		public event Action<ReceivedNotification> OnNotificationClicked;
 
-		// The notification the device opened the game from, handed on at the next Initialize (set by a test).
+		// The notification the device opened the game from, handed on at the next Initialize (set by the host from KISS_PUSH, or by a test).
 		public static ReceivedNotification openedFrom;
 
 		public bool Initialize(bool willHandleReceivedNotifications, int startId = 0, bool incrementalId = false)
