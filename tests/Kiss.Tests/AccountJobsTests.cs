@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using GameServerStandIn;
 using Kiss.Network;
@@ -292,14 +291,12 @@ namespace Kiss.Tests
 				Engine.RunFor(0.1f);
 				Assert.Contains("_startBtn [button, off]", Engine.Input("screen"));
 
-				string photo = Path.Combine(game.dataPath, "photo.png");
-				File.WriteAllBytes(photo, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkYPhfDwAChwGA60e6kgAAAABJRU5ErkJggg=="));
-				NativeGallery.PickNextImage(photo);
+				game.Setting("KISS_GALLERY_IMAGE", game.Photo("photo.png"));
 				Engine.Input("press PersonalDataDialogView.OnUpdatePhotoButtonPressed");
 				Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains("\"Photo successfully updated\""), 10f));
 				Assert.True(game.Sent("api/me/update_photo"));
 
-				NativePicker.PickNextDate(new DateTime(1990, 1, 1));
+				game.Setting("KISS_PICKED_DATE", "1990-01-01");
 				Engine.Input("press PersonalDataDialogView.OnAgeButtonPressed");
 				Engine.RunFor(0.1f);
 				Assert.Contains("_startBtn [button]", Engine.Input("screen"));

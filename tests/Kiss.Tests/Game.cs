@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -17,6 +18,7 @@ namespace Kiss.Tests
 		public readonly string url;
 		public Server server;
 		public GameObject root;
+		private readonly Dictionary<string, string> _formerSettings = new Dictionary<string, string>();
 
 		public Game(bool startServer = true)
 		{
@@ -60,6 +62,22 @@ namespace Kiss.Tests
 				given = merged;
 			}
 			File.WriteAllText(answer, given.ToJsonString());
+		}
+
+		// Sets an environment setting (README, Settings) until the game is disposed.
+		public void Setting(string name, string value)
+		{
+			_formerSettings.TryAdd(name, Environment.GetEnvironmentVariable(name));
+			Environment.SetEnvironmentVariable(name, value);
+		}
+
+		// A 1x1 PNG image file under the game's data folder.
+		public string Photo(string name)
+		{
+			string path = Path.Combine(dataPath, name);
+			Directory.CreateDirectory(Path.GetDirectoryName(path));
+			File.WriteAllBytes(path, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkYPhfDwAChwGA60e6kgAAAABJRU5ErkJggg=="));
+			return path;
 		}
 
 		public int Count(string request, string fragment = "")
@@ -127,6 +145,10 @@ namespace Kiss.Tests
 		public void Dispose()
 		{
 			server?.Stop();
+			foreach (var setting in _formerSettings)
+			{
+				Environment.SetEnvironmentVariable(setting.Key, setting.Value);
+			}
 		}
 	}
 }

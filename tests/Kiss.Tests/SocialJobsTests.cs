@@ -310,7 +310,7 @@ namespace Kiss.Tests
 		}
 
 		[Fact]
-		public void ADevicePlayerChangesThePhotoFromTheGalleryWhichPicksNothing()
+		public void ADevicePlayerChangesThePhotoFromTheGallery()
 		{
 			using (var game = new Game())
 			{
@@ -321,6 +321,10 @@ namespace Kiss.Tests
 				Settle();
 				Assert.False(Game.Shows<Kiss.UI.PlayerProfile.ChangePhoto.PhotoAlbumsScreenView>());
 				Assert.False(game.Sent("api/me/update_photo"));
+
+				game.Setting("KISS_GALLERY_IMAGE", game.Photo("photo.png"));
+				Engine.Input("press ProfileScreenView.OnChangePhotoButtonPressed");
+				game.WaitSent("api/me/update_photo");
 			}
 		}
 

@@ -1,5 +1,6 @@
-// Stands in for the device's photo gallery and date picker (NativeGallery, NativePicker): permission is granted; the gallery and the date picker cancel unless a test's own call (PickNextImage, PickNextDate) chose the image or the date.
+// Stands in for the device's photo gallery and date picker (NativeGallery, NativePicker): permission is granted; the gallery hands back the image file KISS_GALLERY_IMAGE names and the picker the date KISS_PICKED_DATE names (a test's own call, PickNextImage or PickNextDate, chooses the next one); unset, they cancel.
 using System;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 
@@ -31,7 +32,7 @@ public static class NativeGallery
 
 	public static Permission GetImageFromGallery(Action<string> callback, string title = "", string mime = "image/*")
 	{
-		string path = _nextImage;
+		string path = _nextImage ?? Environment.GetEnvironmentVariable("KISS_GALLERY_IMAGE");
 		_nextImage = null;
 		callback(path);
 		return Permission.Granted;
@@ -52,17 +53,30 @@ public class NativePicker
 
 	public static void PickNextDate(DateTime date)
 	{
-		_nextDate = new DateTimeOffset(date, TimeSpan.Zero).ToUnixTimeSeconds();
+		_nextDate = Seconds(date);
 	}
 
 	public void ShowDatePicker(Rect screenRect, Action<long> onDateSelected, Action onCancel)
 	{
-		long? date = _nextDate;
+		long? date = _nextDate ?? SettingDate();
 		_nextDate = null;
 		if (date.HasValue)
 			onDateSelected(date.Value);
 		else
 			onCancel();
+	}
+
+	private static long? SettingDate()
+	{
+		DateTime date;
+		if (DateTime.TryParse(Environment.GetEnvironmentVariable("KISS_PICKED_DATE"), CultureInfo.InvariantCulture, DateTimeStyles.None, out date))
+			return Seconds(date);
+		return null;
+	}
+
+	private static long Seconds(DateTime date)
+	{
+		return new DateTimeOffset(date, TimeSpan.Zero).ToUnixTimeSeconds();
 	}
 
 	public static DateTime ConvertToDateTime(long timestamp)
