@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using Kiss.UI;
@@ -291,10 +292,12 @@ namespace Kiss.Tests
 		}
 
 		[Fact]
-		public void ChangeMyPhotoOpensTheSocialNetworksAlbums()
+		public void ChangeMyPhotoFromTheSocialNetworksAlbum()
 		{
 			using (var game = new Game())
 			{
+				string photo = game.Photo("Holidays/sea.png");
+				game.Setting("KISS_PHOTO_ALBUM", Path.GetDirectoryName(photo));
 				UnityEngine.PlayerPrefs.SetString(PlayerPrefsKeys.lastUsedSocnetPrefsKey, "VkontakteSocialNetwork");
 				game.StartInLobby();
 				Engine.Input("press LobbyScreenView.OnPlayerIconPressed");
@@ -305,7 +308,13 @@ namespace Kiss.Tests
 				Engine.Input("press ProfileScreenView.OnChangePhotoButtonPressed");
 				game.WaitFor<Kiss.UI.PlayerProfile.ChangePhoto.PhotoAlbumsScreenView>();
 				Settle();
-				Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<Kiss.UI.PlayerProfile.ChangePhoto.PhotoAlbumItem>(), i => i.name.EndsWith("(Clone)"));
+				Assert.Contains("_titleText \"Holidays\"", Screen());
+				Engine.Input("press PhotoAlbumItem.OnClick");
+				game.WaitFor<Kiss.UI.PlayerProfile.ChangePhoto.PhotosScreenView>();
+				Settle();
+				Engine.Input("press PhotoItem.OnClick");
+				Engine.Input("press PhotosScreenView.OnSaveButtonPressed");
+				game.WaitSent("api/me/editPhoto", new Uri(photo).AbsoluteUri);
 			}
 		}
 

@@ -1,7 +1,8 @@
-// Stands in for BestHTTP's HTTPRequest: sent with HttpClient, its result arrives in the frame loop; yielded, it waits until done.
+// Stands in for BestHTTP's HTTPRequest: sent with HttpClient (a file:// URI reads the file), its result arrives in the frame loop; yielded, it waits until done.
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -111,13 +112,20 @@ namespace BestHTTP
 			var state = HTTPRequestStates.Finished;
 			try
 			{
-				using (message)
-				using (var answer = await client.SendAsync(message))
+				if (_uri.IsFile)
 				{
-					var headers = answer.Headers.Concat(answer.Content.Headers)
-						.GroupBy(h => h.Key.ToLowerInvariant())
-						.ToDictionary(g => g.Key, g => g.SelectMany(h => h.Value).ToList());
-					response = new HTTPResponse((int)answer.StatusCode, await answer.Content.ReadAsByteArrayAsync(), headers);
+					response = new HTTPResponse(200, await File.ReadAllBytesAsync(_uri.LocalPath), new Dictionary<string, List<string>>());
+				}
+				else
+				{
+					using (message)
+					using (var answer = await client.SendAsync(message))
+					{
+						var headers = answer.Headers.Concat(answer.Content.Headers)
+							.GroupBy(h => h.Key.ToLowerInvariant())
+							.ToDictionary(g => g.Key, g => g.SelectMany(h => h.Value).ToList());
+						response = new HTTPResponse((int)answer.StatusCode, await answer.Content.ReadAsByteArrayAsync(), headers);
+					}
 				}
 			}
 			catch (TaskCanceledException e)

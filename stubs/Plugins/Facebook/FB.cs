@@ -1,6 +1,7 @@
-// Stands in for the Facebook SDK for Unity: logs in the local user, answers "/me" with that user's profile and other queries with no data; purchases are logged.
+// Stands in for the Facebook SDK for Unity: logs in the local user, answers "/me" with that user's profile, "/me/albums" and an album's photos with the user's one photo album and other queries with no data; purchases are logged.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Plugins;
 using UnityEngine;
 using UnityStandIn;
@@ -74,10 +75,23 @@ namespace Facebook.Unity
 		public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null)
 		{
 			var result = new Result();
-			if (query.Split('?')[0].Trim('/') == "me")
+			string path = query.Split('?')[0].Trim('/');
+			string albumId = LocalUser.albumId.ToString();
+			string[] photos = LocalUser.albumPhotos;
+			var data = new List<object>();
+			if (path == "me/albums" && LocalUser.hasAlbum)
+			{
+				var album = new Dictionary<string, object> { { "id", albumId }, { "name", LocalUser.albumTitle }, { "count", photos.Length } };
+				if (photos.Length > 0)
+					album["cover_photo"] = new Dictionary<string, object> { { "id", "1" } };
+				data.Add(album);
+			}
+			else if (path == albumId + "/photos")
+				data.AddRange(photos.Select((url, i) => new Dictionary<string, object> { { "id", (i + 1).ToString() }, { "images", new List<object> { new Dictionary<string, object> { { "height", 480 }, { "width", 480 }, { "source", url } } } } }));
+			if (path == "me")
 				result.ResultDictionary = new Dictionary<string, object> { { "id", LocalUser.id }, { "first_name", LocalUser.firstName }, { "last_name", LocalUser.lastName } };
 			else
-				result.ResultDictionary = new Dictionary<string, object> { { "data", new List<object>() } };
+				result.ResultDictionary = new Dictionary<string, object> { { "data", data } };
 			if (callback != null)
 				Engine.Post(() => callback(result));
 		}

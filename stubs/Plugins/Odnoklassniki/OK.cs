@@ -1,8 +1,9 @@
-// Stands in for the Odnoklassniki Unity SDK: logs in the local user and answers with that user's profile, no friends, no photos.
+// Stands in for the Odnoklassniki Unity SDK: logs in the local user and answers with that user's profile, no friends and the user's one photo album.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using Newtonsoft.Json.Linq;
 using Plugins;
 using UnityStandIn;
 
@@ -10,13 +11,6 @@ namespace Odnoklassniki
 {
 	public static class OK
 	{
-		private static readonly Dictionary<string, string> _answers = new Dictionary<string, string>
-		{
-			{ "friends.get", "[]" },
-			{ "photos.getAlbums", "{\"albums\":[]}" },
-			{ "photos.getPhotos", "{\"photos\":[]}" }
-		};
-
 		public static string AccessToken { get; private set; }
 
 		public static bool IsLoggedIn
@@ -47,11 +41,35 @@ namespace Odnoklassniki
 
 		public static void API(string query, Dictionary<string, string> args, Action<OKResponse> callback, bool useSession)
 		{
-			string text;
-			if (!_answers.TryGetValue(query, out text))
-				text = "{}";
+			string text = Answer(query, args);
 			var response = new OKResponse { Text = text, Array = text.StartsWith("[") ? new ArrayList() : null };
 			Engine.Post(() => callback(response));
+		}
+
+		private static string Answer(string query, Dictionary<string, string> args)
+		{
+			JObject[] photos = LocalUser.albumPhotos.Select((url, i) => new JObject { ["id"] = (i + 1).ToString(), ["pic640x480"] = url }).ToArray();
+			string albumId = LocalUser.albumId.ToString();
+			switch (query)
+			{
+				case "friends.get":
+					return "[]";
+				case "photos.getAlbums":
+					var albums = new JArray();
+					if (LocalUser.hasAlbum)
+					{
+						var album = new JObject { ["aid"] = albumId, ["title"] = LocalUser.albumTitle, ["photos_count"] = photos.Length };
+						if (photos.Length > 0)
+							album["main_photo"] = photos[0];
+						albums.Add(album);
+					}
+					return new JObject { ["albums"] = albums }.ToString();
+				case "photos.getPhotos":
+					string aid;
+					return new JObject { ["photos"] = new JArray(args.TryGetValue("aid", out aid) && aid == albumId ? photos : new JObject[0]) }.ToString();
+				default:
+					return "{}";
+			}
 		}
 
 		public static void GetCurrentUser(Action<OKUserInfo> callback, string[] fields)
