@@ -1,10 +1,12 @@
 using System.Collections;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Kiss.Network;
 using Kiss.Room;
 using Kiss.UI;
 using Kiss.UI.Dialogs;
+using Kiss.UI.PlayerProfileSettings;
 using Kiss.UI.Room;
 using Mellemex.Utils;
 using UnityStandIn;
@@ -20,12 +22,31 @@ namespace Kiss.Tests
 		internal static void EnterRoom(Game game)
 		{
 			game.StartInLobby();
+			Play(game);
+		}
+
+		private static void Play(Game game)
+		{
+			int searches = game.Count("api/room/search");
 			Engine.Input("press LobbyScreenView.OnPlayButtonPressed");
-			Assert.True(Engine.RunUntil(() => game.Sent("api/room/search"), 10));
+			Assert.True(Engine.RunUntil(() => game.Count("api/room/search") > searches, 10));
 			game.server.Push("room.changed", "{\"roomId\":1}");
 			game.WaitFor<RoomScreenView>();
 			Assert.True(Engine.RunUntil(() => RoomState.readOnly.isRoomReady, 10));
 			Engine.RunFor(1.5f);
+		}
+
+		private static List<string> Sounds()
+		{
+			var sounds = new List<string>();
+			UnityEngine.Application.logMessageReceived += (message, stack, type) =>
+			{
+				if (message.StartsWith("AudioSource: play "))
+				{
+					sounds.Add(message.Substring("AudioSource: play ".Length));
+				}
+			};
+			return sounds;
 		}
 
 		[Fact]
@@ -66,11 +87,13 @@ namespace Kiss.Tests
 		{
 			using (var game = new Game())
 			{
+				List<string> sounds = Sounds();
 				EnterRoom(game);
 				game.server.Push("room.started", _roundStarted);
 				game.server.Push("room.spinned", _spinnedToMe);
 				Engine.RunFor(1.5f);
 				Assert.Contains("\"Wanna kiss?\"", Engine.Input("screen"));
+				Assert.Equal(new[] { "bottle", "deadline" }, sounds);
 
 				Engine.Input("press AnswerButtons.OnYesPressed");
 				Assert.True(Engine.RunUntil(() => game.Sent("api/room/answer", "answer=1"), 5));
@@ -164,13 +187,46 @@ namespace Kiss.Tests
 				Engine.Input("click _kickButton");
 				Assert.True(Engine.RunUntil(() => game.Sent("api/kick/kick", "receiverId=7"), 5));
 
+				List<string> sounds = Sounds();
 				game.server.Push("kick.kicked", "{\"roomId\":1,\"senderId\":7,\"receiverId\":42}");
 				game.WaitFor<YouKickedDialogView>();
+				Assert.Equal(new[] { "beat", "beat" }, sounds);
 				string screen = Engine.Input("screen");
 				Assert.Contains("\"Anna kicked you\"", screen);
 				Assert.Contains("_saveCostText \"100\"", screen);
 				Engine.Input("press YouKickedDialogView.OnSavePressed");
 				Assert.True(Engine.RunUntil(() => game.Sent("api/kick/save", "receiverId=42"), 5));
+			}
+		}
+
+		[Fact]
+		public void NoSoundPlaysAfterTheSettingsSwitchTurnsItOffNorAfterARestart()
+		{
+			using (var game = new Game())
+			{
+				List<string> sounds = Sounds();
+				game.StartInLobby();
+				Engine.Input("press ProfilePanel.OnSettingsButtonPressed");
+				game.WaitFor<ProfileSettingsScreenView>();
+				Engine.Input("click _soundSwitch");
+				Assert.True(Engine.RunUntil(() => game.Sent("api/me/save"), 5));
+				Engine.Input("press ProfileSettingsScreenView.OnBackButtonPressed");
+				game.WaitFor<LobbyScreenView>();
+
+				Play(game);
+				game.server.Push("kick.kicked", "{\"roomId\":1,\"senderId\":7,\"receiverId\":42}");
+				game.WaitFor<YouKickedDialogView>();
+				Assert.Empty(sounds);
+
+				game.Restart();
+				sounds = Sounds();
+				game.WaitFor<LobbyScreenView>();
+				Play(game);
+				game.server.Push("room.started", _roundStarted);
+				game.server.Push("room.spinned", _spinnedToMe);
+				Engine.RunFor(1.5f);
+				Assert.Contains("\"Wanna kiss?\"", Engine.Input("screen"));
+				Assert.Empty(sounds);
 			}
 		}
 
