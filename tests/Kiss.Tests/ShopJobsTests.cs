@@ -172,6 +172,8 @@ namespace Kiss.Tests
 				Assert.Contains("_packCoins \"100\"", screen);
 
 				AssertDeclinedUnpaid(game, "press NotEnoughMoneyDialogView.OnBuyPressed");
+				game.server.Push("prizes.received", "{\"products\":[{\"type\":1,\"count\":100}]}");
+				Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains("_coinsPanel\n    _valueText \"140\""), 5f));
 			}
 		}
 

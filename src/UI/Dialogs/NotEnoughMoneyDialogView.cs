@@ -124,6 +124,11 @@ namespace Kiss.UI.Dialogs
         void OnFailed(string error)
         {
             _buyButton.interactable = true;
+
+            if (CoinsPanel.currentVisible != null)
+            {
+                CoinsPanel.currentVisible.CancelManualChanging();
+            }
         }
 
         void OnAnimationCompleted()
