@@ -5,6 +5,6 @@ namespace Kiss.Room
 		Nothing = 0,
 		Yes = 1,
 		No = 2,
-		Like = 3
+		Like = No
 	}
 }

@@ -432,6 +432,11 @@ namespace Kiss.Tests
 				Assert.True(Engine.RunUntil(() => game.Sent("api/room/novice_offline_answer", "answer=1&userId=7"), 5));
 				game.server.Push("offline_room_kiss.answered", "{\"answer\":1}");
 				Assert.True(Engine.RunUntil(() => !Game.Shows<OfflineKissDialogView>(), 10));
+
+				game.server.Push("offline_room_kiss.received", "{\"timeout\":10,\"profile\":{\"userId\":7,\"firstName\":\"Anna\",\"sex\":2,\"age\":24}}");
+				game.WaitFor<OfflineKissDialogView>();
+				Engine.Input("press OfflineKissDialogView.OnNoClick");
+				Assert.True(Engine.RunUntil(() => game.Sent("api/room/novice_offline_answer", "answer=2&userId=7"), 5));
 			}
 		}
 
