@@ -1,3 +1,4 @@
+using System.Linq;
 using Kiss.Room;
 using Kiss.UI;
 using Kiss.UI.Room;
@@ -30,9 +31,13 @@ namespace Kiss.Tests
 		}
 
 		[Fact]
-		public void SendAGiftInTheRoomThroughTheShop()
+		public void SendAGiftInTheRoomThroughTheShopAndPreviewAnActionFrameCollection()
 		{
-			using (var game = new Game())
+			string collections = "[{\"group_id\":1,\"name\":\"Frames\",\"collections\":[{\"collection_id\":21,\"name\":\"Sparks\",\"reward\":{\"id\":\"21\",\"type\":\"frames\",\"rarity\":1},\"gifts\":[{\"gift_id\":7,\"count\":3}]}]}]";
+			using (var game = Game.Answering(("api/SmartOptions/get", "{\"giftCollections\":[" + collections + "," + collections + "],\"unique_animation_items_enabled\":true,"
+				+ "\"unique_animation_items\":[{\"name\":\"Action frames\",\"type\":\"frames\",\"actions_images\":\"\",\"items\":[{\"id\":\"21\",\"type\":\"frames\",\"action_id\":1,\"action_cost\":5}]}]}"),
+				("api/room/get", "{\"players\":[{\"userId\":7,\"firstName\":\"Anna\",\"sex\":2,\"age\":24,\"collections\":[]},{\"userId\":42,\"firstName\":\"Local User\",\"sex\":1,\"age\":25,\"collections\":[]}"
+				+ string.Concat(Enumerable.Repeat(",null", 10)) + "]}")))
 			{
 				EnterRoomAndSelectAPlayer(game);
 				Engine.Input("click _giftButton");
@@ -44,6 +49,11 @@ namespace Kiss.Tests
 				Assert.Contains(game.server.log, l => l.Contains("api/gift/send") && l.Contains("\"giftId\":7"));
 				Assert.Equal(1490UL, Stats.PlayerStats.readOnly.money);
 				Assert.Contains("\"1490\"", Screen());
+
+				Engine.Input("click _collectionsTab");
+				Engine.RunFor(0.5f);
+				Engine.Input("press CollectionActionItemView.PlayPreview");
+				game.WaitFor<Kiss.UI.Dialogs.PreviewActionFrameDialogView>(5f);
 			}
 		}
 	

@@ -1,11 +1,14 @@
 using System;
 using System.Collections.Generic;
+using Kiss.ActionItems;
+using Kiss.Artifacts;
 using Kiss.Basic;
 using Kiss.Config;
 using Kiss.Player;
 using Kiss.Sales;
 using Kiss.Stats;
 using Kiss.UI.Common;
+using Kiss.UI.Dialogs;
 using Kiss.UI.Effects;
 using Kiss.Utils;
 using Mellemex.Utils;
@@ -99,6 +102,7 @@ namespace Kiss.UI.Shop
 			_buyNGiftsMenu.onNGiftsPressed += (itemView, amount) => _shop.BuySimpleGift(itemView, amount, false);
 			_collectionsWidget.onCollectionBuyPressed += itemView => _shop.BuyRemainingCollectionGifts(itemView);
 			_collectionsWidget.onCollectionBuyOnePressed += itemView => _shop.BuyCollectionGift(itemView, 1);
+			_collectionsWidget.onPreviewActionItem += OnPreviewActionItem;
 			_giftsTab.onValueChanged.AddListener(isOn => { if (isOn) SetGiftsTabVisible(); });
 			_collectionsTab.onValueChanged.AddListener(isOn => { if (isOn) SetCollectionsTabVisible(); });
 			gameObject.SetActive(false);
@@ -412,6 +416,18 @@ namespace Kiss.UI.Shop
 			{
 				OnGiftLongPressed(itemView);
 			}
+		}
+
+		private void OnPreviewActionItem(CollectionItemView itemView)
+		{
+			EstimatedGood reward = itemView.collection.reward;
+			ActionInventoryItem activeAction = PlayerStats.readOnly.profile.GetActiveActionFrame();
+			UIManager.instance.ShowDialog<PreviewActionFrameDialog>(new PreviewActionFrameDialog.ShowParameters
+			{
+				previewActionItem = GameConfig.instance.actionItemsConfig.GetActionItem(reward).readOnly,
+				actionItemExpiredGood = new ExpiredGood(reward),
+				equippedActionItem = activeAction == null ? null : activeAction.readOnly
+			});
 		}
 
 		private bool IsVipAllowed(GiftItemView itemView)
