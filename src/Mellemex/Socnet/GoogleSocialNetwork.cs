@@ -1,5 +1,6 @@
-using System;
 using System.Collections;
+using System.Threading.Tasks;
+using Google;
 using Mellemex.Utils;
 
 namespace Mellemex.Socnet
@@ -13,17 +14,19 @@ namespace Mellemex.Socnet
 
 		public override IEnumerator LoginAsync(ProgressState state)
 		{
-			string id = Setting("KISS_SOCIAL_ID", "local-user");
-			string[] name = Setting("KISS_SOCIAL_NAME", "Local User").Split(' ', 2);
-			meUser = new MeUser(id, "token-" + id, name[0], name.Length > 1 ? name[1] : string.Empty, Gender.Unknown, 0, string.Empty);
+			Task<GoogleSignInUser> signIn = GoogleSignIn.DefaultInstance.SignIn();
+			while (!signIn.IsCompleted)
+			{
+				yield return null;
+			}
+			if (signIn.IsFaulted || signIn.IsCanceled)
+			{
+				state.OnFailed("Google sign-in failed");
+				yield break;
+			}
+			GoogleSignInUser user = signIn.Result;
+			meUser = new MeUser(user.UserId, user.IdToken, user.GivenName, user.FamilyName, Gender.Unknown, 0, string.Empty);
 			state.Complete();
-			yield break;
-		}
-
-		static string Setting(string name, string defaultValue)
-		{
-			string value = Environment.GetEnvironmentVariable(name);
-			return string.IsNullOrWhiteSpace(value) ? defaultValue : value.Trim();
 		}
 	}
 }
