@@ -31,9 +31,10 @@ namespace Kiss.Tests
 		}
 
 		[Fact]
-		public void SendAGiftInTheRoomThroughTheShopAndPreviewAnActionFrameCollection()
+		public void SendAGiftInTheRoomThroughTheShopAndPreviewTheCollections()
 		{
-			string collections = "[{\"group_id\":1,\"name\":\"Frames\",\"collections\":[{\"collection_id\":21,\"name\":\"Sparks\",\"reward\":{\"id\":\"21\",\"type\":\"frames\",\"rarity\":1},\"gifts\":[{\"gift_id\":7,\"count\":3}]}]}]";
+			string collections = "[{\"group_id\":1,\"name\":\"Frames\",\"collections\":[{\"collection_id\":21,\"name\":\"Sparks\",\"reward\":{\"id\":\"21\",\"type\":\"frames\",\"rarity\":1},\"gifts\":[{\"gift_id\":7,\"count\":3}]},"
+				+ "{\"collection_id\":22,\"name\":\"Crowns\",\"reward\":{\"id\":\"22\",\"type\":\"hats\",\"rarity\":2},\"gifts\":[{\"gift_id\":7,\"count\":3}]}]}]";
 			using (var game = Game.Answering(("api/SmartOptions/get", "{\"giftCollections\":[" + collections + "," + collections + "],\"unique_animation_items_enabled\":true,"
 				+ "\"unique_animation_items\":[{\"name\":\"Action frames\",\"type\":\"frames\",\"actions_images\":\"\",\"items\":[{\"id\":\"21\",\"type\":\"frames\",\"action_id\":1,\"action_cost\":5}]}]}"),
 				("api/room/get", "{\"players\":[{\"userId\":7,\"firstName\":\"Anna\",\"sex\":2,\"age\":24,\"collections\":[]},{\"userId\":42,\"firstName\":\"Local User\",\"sex\":1,\"age\":25,\"collections\":[]}"
@@ -54,6 +55,11 @@ namespace Kiss.Tests
 				Engine.RunFor(0.5f);
 				Engine.Input("press CollectionActionItemView.PlayPreview");
 				game.WaitFor<Kiss.UI.Dialogs.PreviewActionFrameDialogView>(5f);
+
+				Engine.Input("key Escape");
+				Assert.StartsWith("pressed", Engine.Input("press CollectionItemView.OnPreviewPressed"));
+				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<Kiss.UI.Shop.CollectionItemPreview>().isVisible, 5f));
+				Assert.Contains("\"Anna\"", Screen());
 			}
 		}
 	

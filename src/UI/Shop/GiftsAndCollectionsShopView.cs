@@ -12,6 +12,7 @@ using Kiss.UI.Dialogs;
 using Kiss.UI.Effects;
 using Kiss.Utils;
 using Mellemex.Utils;
+using Mellemex.Utils.UI;
 using UnityEngine;
 using UnityEngine.UI;
 using Collection = Kiss.Config.Collection;
@@ -42,6 +43,9 @@ namespace Kiss.UI.Shop
 
 		[SerializeField]
 		private PopupWithText _hint;
+
+		[SerializeField]
+		private CollectionItemPreview _collectionItemPreview;
 
 		[SerializeField]
 		private Toggle _giftsTab;
@@ -102,6 +106,7 @@ namespace Kiss.UI.Shop
 			_buyNGiftsMenu.onNGiftsPressed += (itemView, amount) => _shop.BuySimpleGift(itemView, amount, false);
 			_collectionsWidget.onCollectionBuyPressed += itemView => _shop.BuyRemainingCollectionGifts(itemView);
 			_collectionsWidget.onCollectionBuyOnePressed += itemView => _shop.BuyCollectionGift(itemView, 1);
+			_collectionsWidget.onCollectionPreviewPressed += OnCollectionPreviewPressed;
 			_collectionsWidget.onPreviewActionItem += OnPreviewActionItem;
 			_giftsTab.onValueChanged.AddListener(isOn => { if (isOn) SetGiftsTabVisible(); });
 			_collectionsTab.onValueChanged.AddListener(isOn => { if (isOn) SetCollectionsTabVisible(); });
@@ -416,6 +421,14 @@ namespace Kiss.UI.Shop
 			{
 				OnGiftLongPressed(itemView);
 			}
+		}
+
+		private void OnCollectionPreviewPressed(CollectionItemView itemView)
+		{
+			EstimatedGood reward = itemView.collection.reward;
+			var good = new ExpiredGood(reward, 1u);
+			good.level = 1;
+			_collectionItemPreview.Show(itemView.GetComponent<RectTransform>().GetRelativeRect(ScreenRect.instance.rectTransform), itemView.playerProfile, new List<ExpiredGood> { good }, reward.rarity, itemView);
 		}
 
 		private void OnPreviewActionItem(CollectionItemView itemView)
