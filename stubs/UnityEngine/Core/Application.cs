@@ -56,7 +56,7 @@ namespace UnityEngine
 		{
 			get
 			{
-				bool up = NetworkInterface.GetAllNetworkInterfaces().Any(n => n.OperationalStatus == OperationalStatus.Up && n.NetworkInterfaceType != NetworkInterfaceType.Loopback);
+				bool up = NetworkInterface.GetAllNetworkInterfaces().Any(n => (n.OperationalStatus == OperationalStatus.Up || n.OperationalStatus == OperationalStatus.Unknown) && n.NetworkInterfaceType != NetworkInterfaceType.Loopback);
 				return up ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
 			}
 		}
