@@ -170,9 +170,9 @@ namespace Kiss.Tests
 		[Fact]
 		public void LeaguePanelOpensTheLeagueTableWithMyPlaceAndPoints()
 		{
-			using (var game = new Game())
+			string group = "{\"group\":[{\"levelPlaceId\":1,\"visible\":true,\"prizes\":{\"products\":[{\"productId\":4,\"count\":2},{\"productId\":2,\"count\":3}]},\"list\":[{\"placeId\":1,\"points\":40,\"extra_points\":40,\"user\":{\"userId\":43,\"firstName\":\"Anna\"}},{\"placeId\":2,\"points\":30,\"user\":{\"userId\":42,\"firstName\":\"Local User\"}}]}]}";
+			using (var game = Game.Answering(("api/league/getAll", group)).StartInLobby())
 			{
-				game.StartInLobby();
 				Engine.Input("press LeagueStatPanelWithSuperVip.OnPressed");
 				game.WaitFor<LeaguesScreenView>();
 				Assert.True(Engine.RunUntil(() => game.Sent("api/league/getAll"), 5f));
@@ -181,6 +181,14 @@ namespace Kiss.Tests
 				Assert.Contains("_nameCaption \"Anna\"", screen);
 				Assert.Contains("_pointsCaption \"40\"", screen);
 				Assert.Contains("_placeCaption \"5\"", screen);
+
+				Engine.Input("press LeaguesScreenView.OnBackPressed");
+				game.WaitFor<LobbyScreenView>();
+				Engine.Input("press LeagueStatPanelWithSuperVip.OnPressed");
+				game.WaitFor<LeaguesScreenView>();
+				Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains("_nameCaption \"Anna\""), 5f));
+				Engine.Input("press LeaguePlacesGroup.OnPrizesPressed");
+				Assert.Contains("_products\n      Product\n        RemoteRawImage\n        Text \"2\"\n      Product(Clone)\n        RemoteRawImage\n        Text \"3\"", Engine.Input("screen"));
 
 				Engine.Input("press LeaguesScreenView.OnStarsHelpPressed");
 				game.WaitFor<StarsHelpDialogView>();
@@ -253,13 +261,14 @@ namespace Kiss.Tests
 		[Fact]
 		public void ClubLeagueShowsTheClubsTableAndItsRewardIsCollected()
 		{
-			using (var game = new Game())
+			string leagues = "{\"clan_league\":{\"leagues\":[{\"league_id\":1,\"name\":\"Wood clubs\",\"limit\":150,\"prizes\":[]}]}}";
+			using (var game = Game.Answering(("api/SmartOptions/get", leagues)).StartInLobby())
 			{
-				game.StartInLobby();
 				Engine.Input("press ClubLeagueStatPanel.OnPressed");
 				game.WaitFor<ClanLeagueScreenView>();
 				Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains("_nameCaption \"Early Birds\""), 5f));
 				Assert.Contains("_currentLeagueCaption \"Wood clubs\"", Engine.Input("screen"));
+				Assert.Contains("_nameCaption \"Night Owls\"\n          _userAmountCaption \"1/20\"\n          _pointsCaption \"120\"", Engine.Input("screen"));
 				Engine.Input("press ClanLeagueScreenView.OnBackPressed");
 				game.WaitFor<LobbyScreenView>();
 
@@ -308,7 +317,8 @@ namespace Kiss.Tests
 		public void ActionLeagueGivesARoleAndCountsThePoints()
 		{
 			string me = "{\"actions_state\":{\"role\":0,\"is_prepare\":true,\"timeout\":1893456000}}";
-			using (var game = Game.Answering(("api/me/get", me)))
+			string users = "{\"contest\":{\"id\":\"a1\",\"limit\":5,\"finish_time\":1893456000,\"is_prepare\":true,\"rewards\":[{\"place\":1,\"products\":[]}]},\"users\":[{\"place\":1,\"user\":{\"userId\":43,\"firstName\":\"Anna\",\"contest_points\":10}},{\"place\":2,\"user\":{\"userId\":42,\"firstName\":\"Local User\",\"contest_points\":6}}]}";
+			using (var game = Game.Answering(("api/me/get", me), ("api/contest/get_action_state", users)))
 			{
 				game.StartInLobby();
 				Engine.RunFor(0.3f);
@@ -317,6 +327,8 @@ namespace Kiss.Tests
 				Engine.Input("click actionLeagueButton/_button");
 				game.WaitFor<ActionLeaguesScreenView>();
 				Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains("_contestNameText \"You're in the action league\""), 5f));
+				Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains("_name \"Anna\""), 5f));
+				Assert.Contains("_placeIcon\n    _place \"2.\"", Engine.Input("screen"));
 
 				game.server.Push("action_contest.points", "{\"contest_points\":7,\"userId\":42}");
 				Engine.RunFor(0.3f);

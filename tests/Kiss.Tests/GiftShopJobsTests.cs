@@ -38,9 +38,11 @@ namespace Kiss.Tests
 			using (var game = Game.Answering(("api/SmartOptions/get", "{\"giftCollections\":[" + collections + "," + collections + "],\"unique_animation_items_enabled\":true,"
 				+ "\"unique_animation_items\":[{\"name\":\"Action frames\",\"type\":\"frames\",\"actions_images\":\"\",\"items\":[{\"id\":\"21\",\"type\":\"frames\",\"action_id\":1,\"action_cost\":5}]}]}"),
 				("api/room/get", "{\"players\":[{\"userId\":7,\"firstName\":\"Anna\",\"sex\":2,\"age\":24,\"collections\":[]},{\"userId\":42,\"firstName\":\"Local User\",\"sex\":1,\"age\":25,\"collections\":[]}"
-				+ string.Concat(Enumerable.Repeat(",null", 10)) + "]}")))
+				+ string.Concat(Enumerable.Repeat(",null", 10)) + "]}"), ("api/me/get", "{\"collections\":[]}")))
 			{
 				EnterRoomAndSelectAPlayer(game);
+				game.server.Push("room.newMultipleGifts", "{\"senderId\":7,\"receivers\":[{\"receiverId\":42,\"gifts\":[{\"giftId\":7,\"count\":1}]}],\"additional\":{\"adminMessages\":[{\"count\":1,\"giftId\":7,\"text\":\"Anna gave you a rose\"}]}}");
+				Assert.True(Engine.RunUntil(() => Screen().Contains("_text \"Anna gave you a rose\""), 5));
 				Engine.Input("click _giftButton");
 				game.WaitFor<Kiss.UI.Shop.GiftsAndCollectionsShopView>();
 				Engine.RunFor(0.5f);
@@ -50,6 +52,11 @@ namespace Kiss.Tests
 				Assert.Contains(game.server.log, l => l.Contains("api/gift/send") && l.Contains("\"giftId\":7"));
 				Assert.Equal(1490UL, Stats.PlayerStats.readOnly.money);
 				Assert.Contains("\"1490\"", Screen());
+
+				Engine.Input("press GiftItemView.OnLongPressed");
+				Assert.Contains("_buyButtonTxt \"25 gifts\"", Screen());
+				Engine.Input("click NGiftsSlot2/_buyButton");
+				Assert.True(Engine.RunUntil(() => game.Sent("api/gift/send", "\"count\":10"), 10));
 
 				Engine.Input("click _collectionsTab");
 				Engine.RunFor(0.5f);

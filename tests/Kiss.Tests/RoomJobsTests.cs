@@ -52,9 +52,8 @@ namespace Kiss.Tests
 		[Fact]
 		public void TheLobbyShowsMyStatus()
 		{
-			using (var game = new Game())
+			using (var game = Game.Answering(("api/SmartOptions/get", "{\"clan_league_state\":{\"league_id\":1,\"time_left\":7200,\"status\":\"active\",\"score\":120}}")).StartInLobby())
 			{
-				game.StartInLobby();
 				Engine.RunFor(1f);
 
 				string screen = Engine.Input("screen");
@@ -62,6 +61,8 @@ namespace Kiss.Tests
 				Assert.Contains("_coinsPanel\n      _valueText \"1500\"", screen);
 				Assert.Contains("_kissesStatsPanel [button]\n      _icon\n      _countText \"10\"", screen);
 				Assert.Contains("ContestLobbyWidget(Clone)", screen);
+				Assert.Contains("ClubLeagueLobbyWidget(Clone)\n      _icon\n      _back\n      _titleText \"Wood clubs\"\n      _timer\n        _text \"1h. 59m.", screen);
+				Assert.Contains("_additionalInfoText \"\"\n      _valueText \"120\"", screen);
 				Assert.Contains("_titleText \"Kiss marathon\"", screen);
 				Assert.Contains("_title \"Stickers booster\"", screen);
 			}
@@ -117,6 +118,8 @@ namespace Kiss.Tests
 				Assert.True(Engine.RunUntil(() => game.Sent("api/room/incrementChance"), 5));
 				Engine.RunFor(0.3f);
 				Assert.Contains("_amountCaption \"2000\"", Engine.Input("screen"));
+				game.server.Push("room.incrementedChance", "{\"roomId\":1,\"roundId\":\"r1\",\"senderId\":7,\"fromUserId\":7,\"percent\":20}");
+				Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains("_text \"Anna increased chance\""), 5));
 
 				Engine.Input("press IncreaseChanceButton.OnButtonPressed");
 				game.WaitFor<NotEnoughMoneyDialogView>();

@@ -259,17 +259,26 @@ namespace Kiss.Tests
 				Assert.True(Engine.RunUntil(() => game.Count("api/advertisement/check_reward") == checks + 1, 5f));
 				Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains("_spinButton [button]\n    Text \"Spin wheel\""), 5f));
 				Assert.Equal(0, game.Count("api/wheel/wheelOfFortune"));
+
+				game.server.Push("ad_points.update", "{\"ad_points_available\":[\"coins_store\"]}");
+				Engine.Input("key Escape");
+				game.WaitFor<LobbyScreenView>();
+				Engine.Input("press LobbyScreenView.OnCoinsButtonPressed");
+				game.WaitFor<AdsPack>();
+				Engine.Input("press AdsPack.OnAdsButtonPressed");
+				Assert.True(Engine.RunUntil(() => game.Count("api/advertisement/check_reward") == checks + 2, 5f));
 			}
 		}
 
 		[Fact]
 		public void BuyVipOnTheVipScreenIsDeclinedUnpaidAndVerifiedWhenPaid()
 		{
-			using (var game = StartInLobby())
+			using (var game = StartInLobby(("api/SmartOptions/get", "{" + VipJobsTests.SuperVipPacks + "}")))
 			{
 				Engine.Input("press LobbyScreenView.OnVipButtonPressed");
 				game.WaitFor<VipScreenView>();
 				Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains("_cost \"$0.99\""), 5f));
+				Assert.Contains("_title \"VIP \\n30 days\"", Engine.Input("screen"));
 
 				AssertDeclinedUnpaid(game, "press VipPack.OnBuyButtonPressed");
 
@@ -278,6 +287,10 @@ namespace Kiss.Tests
 				Engine.Input("press VipPack.OnBuyButtonPressed");
 				Assert.True(Engine.RunUntil(() => game.Count("api/payment/get_coin_packs") == 1, 5f));
 				Assert.Contains(game.server.log, l => l.StartsWith("HTTP POST api/payment/googlePlay") && l.Contains("vip_week"));
+
+				Billing.AllowNextPurchase(Receipt("vip_month"));
+				UnityEngine.Object.FindObjectsOfType<VipPack>()[1].OnBuyButtonPressed();
+				Assert.True(Engine.RunUntil(() => game.Sent("api/payment/googlePlay", "vip_month"), 5f));
 			}
 		}
 
@@ -430,11 +443,15 @@ namespace Kiss.Tests
 		{
 			using (var game = StartInLobby())
 			{
-				game.server.Push("magic_kiss_sale.start", "{\"time_disable\":" + (DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 3600) + ",\"title\":\"Magical kiss\",\"body_text\":\"\",\"image\":\"\",\"packs\":[{\"sku\":\"coins_100\",\"count\":100,\"packId\":1,\"freeCoins\":100}]}");
+				game.server.Push("magic_kiss_sale.start", "{\"time_disable\":" + (DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 3600) + ",\"title\":\"Magical kiss\",\"body_text\":\"\",\"image\":\"\",\"packs\":[{\"sku\":\"coins_100\",\"count\":100,\"packId\":1,\"freeCoins\":100},{\"sku\":\"coins_100\",\"count\":300,\"packId\":2,\"freeCoins\":300}]}");
 				game.WaitFor<MagicalKissDialogView>();
 				Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains("_amountCoins \"200\""), 5f));
+				Assert.Contains("_amountCoins \"600\"", Engine.Input("screen"));
 
 				AssertDeclinedUnpaid(game, "press MagicalKissPack.OnBuyButtonPressed");
+				UnityEngine.Object.FindObjectsOfType<MagicalKissPack>()[1].OnBuyButtonPressed();
+				Engine.RunFor(0.5f);
+				Assert.Equal(0, game.Count("api/payment/googlePlay"));
 
 				game.server.Push("magic_kiss_sale.finish", "{}");
 				Assert.True(Engine.RunUntil(() => !Game.Shows<MagicalKissDialogView>(), 5f));

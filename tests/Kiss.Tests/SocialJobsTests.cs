@@ -261,7 +261,7 @@ namespace Kiss.Tests
 		[Fact]
 		public void LookAtAPlayersProfileAddToContactsAndWriteToThem()
 		{
-			using (var game = Game.Answering().StartInLobby())
+			using (var game = Game.Answering(("api/clan/get", "{\"users\":[{\"userId\":43,\"firstName\":\"Anna\",\"age\":24,\"sex\":2,\"leagueCups\":[],\"actions_state\":{}}]}")).StartInLobby())
 			{
 				Engine.Input("click _clanButton/_button");
 				game.WaitFor<ClanSearchScreenView>();
@@ -285,6 +285,12 @@ namespace Kiss.Tests
 				game.WaitSent("api/contacts/add_user");
 				Assert.Contains("_contactsButtonTitleText \"Delete from contacts\"", Screen());
 				Assert.Contains(game.server.log, l => l.StartsWith("HTTP POST api/contacts/add_user") && l.Contains("\"userId\":43"));
+
+				Engine.Input("click _actionsMenueButton");
+				game.WaitFor<ActionsMenueDialogView>();
+				Assert.Contains("_buttonCaption \"Give five 1 times\"", Screen());
+				Engine.Input("press ActionsMenueActionSlot.OnPressed");
+				game.WaitSent("api/actions/execute", "\"action_id\":1,\"receiver_id\":43");
 
 				Engine.Input("press ProfileScreenView.OnSendMessageButtonPressed");
 				game.WaitFor<Kiss.UI.UserDialogs.PersonalDialogScreenView>();

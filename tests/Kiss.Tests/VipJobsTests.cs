@@ -9,7 +9,7 @@ namespace Kiss.Tests
 	public class VipJobsTests
 	{
 		private const string SuperVip = "\"super_vip_enabled\": true, \"super_vip_config\": { \"show_trial\": true }";
-		private const string SuperVipPacks = "\"products\": { \"coins\": { \"packs\": [{ \"sku\": \"coins_100\", \"count\": 100, \"price\": 0.99, \"value\": 0, \"stickers\": [] }] }, \"vips\": [{ \"sku\": \"vip_week\", \"price\": 0.99, \"type\": 1, \"count\": 604800, \"discount\": 0 }], \"super_vips\": [{ \"sku\": \"super_vip_week\", \"price\": 2.99, \"type\": 1, \"count\": 1209600, \"discount\": 0 }], \"super_vip_trial\": { \"sku\": \"super_vip_trial\", \"price\": 2.99, \"type\": 1, \"count\": 259200, \"discount\": 0 } }";
+		internal const string SuperVipPacks = "\"products\": { \"coins\": { \"packs\": [{ \"sku\": \"coins_100\", \"count\": 100, \"price\": 0.99, \"value\": 0, \"stickers\": [] }] }, \"vips\": [{ \"sku\": \"vip_week\", \"price\": 0.99, \"type\": 1, \"count\": 604800, \"discount\": 0 }, { \"sku\": \"vip_month\", \"price\": 2.99, \"type\": 1, \"count\": 2592000, \"discount\": 0 }], \"super_vips\": [{ \"sku\": \"super_vip_week\", \"price\": 2.99, \"type\": 1, \"count\": 1209600, \"discount\": 0 }, { \"sku\": \"super_vip_month\", \"price\": 5.99, \"type\": 1, \"count\": 2592000, \"discount\": 0 }], \"super_vip_trial\": { \"sku\": \"super_vip_trial\", \"price\": 2.99, \"type\": 1, \"count\": 259200, \"discount\": 0 } }";
 
 		private static Game StartInLobbyWithOptions(string options)
 		{
@@ -19,11 +19,12 @@ namespace Kiss.Tests
 		[Fact]
 		public void VipPromoShownAtStartMarksItShownAndItsPurchaseIsDeclinedUnpaid()
 		{
-			using (var game = StartInLobbyWithOptions("\"popups\": [\"vip\"]"))
+			using (var game = StartInLobbyWithOptions("\"popups\": [\"vip\"], " + SuperVipPacks))
 			{
 				game.WaitFor<VipPromoDialogView>();
 				Assert.True(Engine.RunUntil(() => game.Sent("api/popup/save_shown", "\"vip\""), 5f));
 				Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains("_title \"VIP \\n7 days\""), 5f));
+				Assert.Contains("_title \"VIP \\n30 days\"", Engine.Input("screen"));
 				ShopJobsTests.AssertDeclinedUnpaid(game, "press VipPack.OnBuyButtonPressed");
 			}
 		}
@@ -44,6 +45,7 @@ namespace Kiss.Tests
 				game.WaitFor<VipSalePointGuestDialogContent>();
 				Engine.Input("press VipSalePointGuestDialogContent.OnGetVipPressed");
 				game.WaitFor<SuperVipScreenView>();
+				Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains("_title \"VIP \\n30 days\""), 5f));
 			}
 		}
 
