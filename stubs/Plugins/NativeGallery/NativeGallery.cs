@@ -1,4 +1,4 @@
-// Stands in for the device's photo gallery and date picker (NativeGallery, NativePicker): permission is granted; the gallery hands back the image file KISS_GALLERY_IMAGE names and the picker the date KISS_PICKED_DATE names (a test's own call, PickNextImage or PickNextDate, chooses the next one); unset, they cancel.
+// Stands in for the device's photo gallery and date picker (NativeGallery, NativePicker): permission is granted; the gallery hands back the image file KISS_GALLERY_IMAGE names and the picker the date KISS_PICKED_DATE names (a test's own call, PickNextDate, chooses the next date); unset, they cancel.
 using System;
 using System.Globalization;
 using System.IO;
@@ -23,18 +23,9 @@ public static class NativeGallery
 		return Permission.Granted;
 	}
 
-	private static string _nextImage;
-
-	public static void PickNextImage(string path)
-	{
-		_nextImage = path;
-	}
-
 	public static Permission GetImageFromGallery(Action<string> callback, string title = "", string mime = "image/*")
 	{
-		string path = _nextImage ?? Environment.GetEnvironmentVariable("KISS_GALLERY_IMAGE");
-		_nextImage = null;
-		callback(path);
+		callback(Environment.GetEnvironmentVariable("KISS_GALLERY_IMAGE"));
 		return Permission.Granted;
 	}
 

@@ -46,21 +46,6 @@ namespace UnityEngine
 			return _gameObject.GetComponent<T>();
 		}
 
-		public Component GetComponent(Type type)
-		{
-			return _gameObject.GetComponent(type);
-		}
-
-		public T[] GetComponents<T>()
-		{
-			return _gameObject.GetComponents<T>();
-		}
-
-		public void GetComponents<T>(List<T> results)
-		{
-			_gameObject.GetComponents(results);
-		}
-
 		public T GetComponentInChildren<T>()
 		{
 			return _gameObject.GetComponentInChildren<T>();
@@ -69,11 +54,6 @@ namespace UnityEngine
 		public T GetComponentInChildren<T>(bool includeInactive)
 		{
 			return _gameObject.GetComponentInChildren<T>(includeInactive);
-		}
-
-		public Component GetComponentInChildren(Type type)
-		{
-			return _gameObject.GetComponentInChildren(type);
 		}
 
 		public T[] GetComponentsInChildren<T>()
@@ -86,29 +66,14 @@ namespace UnityEngine
 			return _gameObject.GetComponentsInChildren<T>(includeInactive);
 		}
 
-		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
-		{
-			_gameObject.GetComponentsInChildren(includeInactive, results);
-		}
-
 		public T GetComponentInParent<T>()
 		{
 			return _gameObject.GetComponentInParent<T>();
 		}
 
-		public T[] GetComponentsInParent<T>(bool includeInactive = false)
-		{
-			return _gameObject.GetComponentsInParent<T>(includeInactive);
-		}
-
 		public void SendMessage(string methodName)
 		{
 			_gameObject.SendMessage(methodName);
-		}
-
-		public void SendMessage(string methodName, object value)
-		{
-			_gameObject.SendMessage(methodName, value);
 		}
 	}
 }

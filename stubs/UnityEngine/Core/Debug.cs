@@ -54,16 +54,6 @@ namespace UnityEngine
 			Write(LogType.Log, Text(message), "");
 		}
 
-		public static void Log(object message, Object context)
-		{
-			Log(message);
-		}
-
-		public static void LogFormat(string format, params object[] args)
-		{
-			Log(string.Format(format, args));
-		}
-
 		public static void LogWarning(object message)
 		{
 			Write(LogType.Warning, Text(message), "");
@@ -72,11 +62,6 @@ namespace UnityEngine
 		public static void LogWarning(object message, Object context)
 		{
 			LogWarning(message);
-		}
-
-		public static void LogWarningFormat(string format, params object[] args)
-		{
-			LogWarning(string.Format(format, args));
 		}
 
 		public static void LogError(object message)
@@ -89,19 +74,9 @@ namespace UnityEngine
 			LogError(message);
 		}
 
-		public static void LogErrorFormat(string format, params object[] args)
-		{
-			LogError(string.Format(format, args));
-		}
-
 		public static void LogException(Exception exception)
 		{
 			Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message + "\n" + exception.StackTrace, exception.StackTrace ?? "");
-		}
-
-		public static void LogException(Exception exception, Object context)
-		{
-			LogException(exception);
 		}
 	}
 }

@@ -59,36 +59,9 @@ namespace UnityEngine
 			return !IsNull(o);
 		}
 
-		public static Object Instantiate(Object original)
-		{
-			return Cloner.Clone(original, null);
-		}
-
 		public static Object Instantiate(Object original, Transform parent)
 		{
 			return Cloner.Clone(original, parent);
-		}
-
-		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
-		{
-			return Cloner.Clone(original, parent);
-		}
-
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-		{
-			return Instantiate(original, position, rotation, null);
-		}
-
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-		{
-			Object clone = Cloner.Clone(original, parent);
-			Transform t = clone is GameObject go ? go.transform : (clone as Component)?.transform;
-			if (t != null)
-			{
-				t.position = position;
-				t.rotation = rotation;
-			}
-			return clone;
 		}
 
 		public static T Instantiate<T>(T original) where T : Object
@@ -97,11 +70,6 @@ namespace UnityEngine
 		}
 
 		public static T Instantiate<T>(T original, Transform parent) where T : Object
-		{
-			return (T)Cloner.Clone(original, parent);
-		}
-
-		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
 		{
 			return (T)Cloner.Clone(original, parent);
 		}
@@ -150,11 +118,6 @@ namespace UnityEngine
 			foreach (Object o in World.FindActive(typeof(T)))
 				found.Add((T)o);
 			return found.ToArray();
-		}
-
-		public static Object[] FindObjectsOfType(Type type)
-		{
-			return new List<Object>(World.FindActive(type)).ToArray();
 		}
 	}
 }

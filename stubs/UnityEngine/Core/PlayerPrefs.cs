@@ -10,7 +10,6 @@ namespace UnityEngine
 		class Store
 		{
 			public Dictionary<string, int> ints { get; set; } = new Dictionary<string, int>();
-			public Dictionary<string, float> floats { get; set; } = new Dictionary<string, float>();
 			public Dictionary<string, string> strings { get; set; } = new Dictionary<string, string>();
 		}
 
@@ -43,7 +42,6 @@ namespace UnityEngine
 			lock (_lock)
 			{
 				S.ints.Remove(key);
-				S.floats.Remove(key);
 				S.strings.Remove(key);
 				into[key] = value;
 				Save();
@@ -71,21 +69,6 @@ namespace UnityEngine
 			return Get(S.ints, key, defaultValue);
 		}
 
-		public static void SetFloat(string key, float value)
-		{
-			Set(S.floats, key, value);
-		}
-
-		public static float GetFloat(string key)
-		{
-			return GetFloat(key, 0f);
-		}
-
-		public static float GetFloat(string key, float defaultValue)
-		{
-			return Get(S.floats, key, defaultValue);
-		}
-
 		public static void SetString(string key, string value)
 		{
 			Set(S.strings, key, value ?? "");
@@ -104,7 +87,7 @@ namespace UnityEngine
 		public static bool HasKey(string key)
 		{
 			lock (_lock)
-				return S.ints.ContainsKey(key) || S.floats.ContainsKey(key) || S.strings.ContainsKey(key);
+				return S.ints.ContainsKey(key) || S.strings.ContainsKey(key);
 		}
 
 		public static void DeleteKey(string key)
@@ -112,7 +95,6 @@ namespace UnityEngine
 			lock (_lock)
 			{
 				S.ints.Remove(key);
-				S.floats.Remove(key);
 				S.strings.Remove(key);
 				Save();
 			}

@@ -31,12 +31,6 @@ namespace UnityEngine
 			set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
 		}
 
-		public Vector3 anchoredPosition3D
-		{
-			get { return localPosition; }
-			set { localPosition = value; }
-		}
-
 		Vector2 Size
 		{
 			get

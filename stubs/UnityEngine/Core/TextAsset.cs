@@ -24,10 +24,5 @@ namespace UnityEngine
 		{
 			get { return Encoding.UTF8.GetString(_bytes); }
 		}
-
-		public byte[] bytes
-		{
-			get { return _bytes; }
-		}
 	}
 }

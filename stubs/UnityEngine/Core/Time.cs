@@ -20,11 +20,6 @@ namespace UnityEngine
 			get { return time; }
 		}
 
-		public static float unscaledDeltaTime
-		{
-			get { return deltaTime; }
-		}
-
 		public static float smoothDeltaTime { get; private set; } = MinDelta;
 
 		public static float realtimeSinceStartup

@@ -64,84 +64,11 @@ namespace UnityEngine
 		}
 	}
 
-	public class WaitForSecondsRealtime : CustomYieldInstruction
-	{
-		float _until = -1f;
-
-		public float waitTime { get; set; }
-
-		public WaitForSecondsRealtime(float time)
-		{
-			waitTime = time;
-		}
-
-		public override bool keepWaiting
-		{
-			get
-			{
-				if (_until < 0f)
-					_until = Time.realtimeSinceStartup + waitTime;
-				if (Time.realtimeSinceStartup < _until)
-					return true;
-				_until = -1f;
-				return false;
-			}
-		}
-	}
-
-	public sealed class WaitUntil : CustomYieldInstruction
-	{
-		readonly Func<bool> _predicate;
-
-		public WaitUntil(Func<bool> predicate)
-		{
-			_predicate = predicate;
-		}
-
-		public override bool keepWaiting
-		{
-			get { return !_predicate(); }
-		}
-	}
-
-	public sealed class WaitWhile : CustomYieldInstruction
-	{
-		readonly Func<bool> _predicate;
-
-		public WaitWhile(Func<bool> predicate)
-		{
-			_predicate = predicate;
-		}
-
-		public override bool keepWaiting
-		{
-			get { return _predicate(); }
-		}
-	}
-
 	public class AsyncOperation : YieldInstruction
 	{
-		Action<AsyncOperation> _completed;
-
 		public bool isDone { get; private set; }
 
 		public float progress { get; internal set; }
-
-		public bool allowSceneActivation { get; set; } = true;
-
-		public int priority { get; set; }
-
-		public event Action<AsyncOperation> completed
-		{
-			add
-			{
-				if (isDone)
-					value(this);
-				else
-					_completed += value;
-			}
-			remove { _completed -= value; }
-		}
 
 		internal void Complete()
 		{
@@ -149,10 +76,6 @@ namespace UnityEngine
 				return;
 			progress = 1f;
 			isDone = true;
-			Action<AsyncOperation> c = _completed;
-			_completed = null;
-			if (c != null)
-				World.Safe(() => c(this));
 		}
 	}
 }

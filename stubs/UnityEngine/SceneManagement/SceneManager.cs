@@ -14,26 +14,6 @@ namespace UnityEngine.SceneManagement
 	{
 		internal int _handle;
 
-		public string name
-		{
-			get { return Scenes.Get(_handle)?.name; }
-		}
-
-		public string path
-		{
-			get { return Scenes.Get(_handle)?.path; }
-		}
-
-		public bool isLoaded
-		{
-			get { return Scenes.Get(_handle)?.loaded == true; }
-		}
-
-		public bool IsValid()
-		{
-			return Scenes.Get(_handle) != null;
-		}
-
 		public GameObject[] GetRootGameObjects()
 		{
 			List<GameObject> list = new List<GameObject>();
@@ -48,19 +28,9 @@ namespace UnityEngine.SceneManagement
 
 	public class SceneManager
 	{
-		public static AsyncOperation LoadSceneAsync(string sceneName)
-		{
-			return LoadSceneAsync(sceneName, LoadSceneMode.Single);
-		}
-
 		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
 		{
 			return Scenes.Load(sceneName);
-		}
-
-		public static AsyncOperation UnloadSceneAsync(string sceneName)
-		{
-			return Scenes.Unload(Scenes.Find(sceneName));
 		}
 
 		public static AsyncOperation UnloadSceneAsync(Scene scene)

@@ -11,7 +11,6 @@ namespace UnityEngine
 		public static readonly float Epsilon = float.Epsilon;
 
 		public static float Abs(float f) { return Math.Abs(f); }
-		public static int Abs(int value) { return Math.Abs(value); }
 		public static float Sin(float f) { return MathF.Sin(f); }
 		public static float Cos(float f) { return MathF.Cos(f); }
 		public static float Atan2(float y, float x) { return MathF.Atan2(y, x); }

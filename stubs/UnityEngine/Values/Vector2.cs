@@ -22,15 +22,6 @@ namespace UnityEngine
 		public float sqrMagnitude { get { return x * x + y * y; } }
 		public float magnitude { get { return MathF.Sqrt(sqrMagnitude); } }
 
-		public Vector2 normalized
-		{
-			get
-			{
-				float m = magnitude;
-				return m > 1e-5f ? this / m : zero;
-			}
-		}
-
 		public void Scale(Vector2 scale)
 		{
 			x *= scale.x;
