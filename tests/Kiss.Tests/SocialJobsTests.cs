@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using Kiss.UI;
@@ -260,7 +261,7 @@ namespace Kiss.Tests
 		[Fact]
 		public void LookAtAPlayersProfileAddToContactsAndWriteToThem()
 		{
-			using (var game = Game.Answering().StartInLobby())
+			using (var game = Game.Answering(("api/clan/get", "{\"users\":[{\"userId\":43,\"firstName\":\"Anna\",\"age\":24,\"sex\":2,\"leagueCups\":[],\"actions_state\":{}}]}")).StartInLobby())
 			{
 				Engine.Input("click _clanButton/_button");
 				game.WaitFor<ClanSearchScreenView>();
@@ -285,16 +286,24 @@ namespace Kiss.Tests
 				Assert.Contains("_contactsButtonTitleText \"Delete from contacts\"", Screen());
 				Assert.Contains(game.server.log, l => l.StartsWith("HTTP POST api/contacts/add_user") && l.Contains("\"userId\":43"));
 
+				Engine.Input("click _actionsMenueButton");
+				game.WaitFor<ActionsMenueDialogView>();
+				Assert.Contains("_buttonCaption \"Give five 1 times\"", Screen());
+				Engine.Input("press ActionsMenueActionSlot.OnPressed");
+				game.WaitSent("api/actions/execute", "\"action_id\":1,\"receiver_id\":43");
+
 				Engine.Input("press ProfileScreenView.OnSendMessageButtonPressed");
 				game.WaitFor<Kiss.UI.UserDialogs.PersonalDialogScreenView>();
 			}
 		}
 
 		[Fact]
-		public void ChangeMyPhotoOpensTheSocialNetworksAlbums()
+		public void ChangeMyPhotoFromTheSocialNetworksAlbum()
 		{
 			using (var game = new Game())
 			{
+				string photo = game.Photo("Holidays/sea.png");
+				game.Setting("KISS_PHOTO_ALBUM", Path.GetDirectoryName(photo));
 				UnityEngine.PlayerPrefs.SetString(PlayerPrefsKeys.lastUsedSocnetPrefsKey, "VkontakteSocialNetwork");
 				game.StartInLobby();
 				Engine.Input("press LobbyScreenView.OnPlayerIconPressed");
@@ -305,12 +314,18 @@ namespace Kiss.Tests
 				Engine.Input("press ProfileScreenView.OnChangePhotoButtonPressed");
 				game.WaitFor<Kiss.UI.PlayerProfile.ChangePhoto.PhotoAlbumsScreenView>();
 				Settle();
-				Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<Kiss.UI.PlayerProfile.ChangePhoto.PhotoAlbumItem>(), i => i.name.EndsWith("(Clone)"));
+				Assert.Contains("_titleText \"Holidays\"", Screen());
+				Engine.Input("press PhotoAlbumItem.OnClick");
+				game.WaitFor<Kiss.UI.PlayerProfile.ChangePhoto.PhotosScreenView>();
+				Settle();
+				Engine.Input("press PhotoItem.OnClick");
+				Engine.Input("press PhotosScreenView.OnSaveButtonPressed");
+				game.WaitSent("api/me/editPhoto", new Uri(photo).AbsoluteUri);
 			}
 		}
 
 		[Fact]
-		public void ADevicePlayerChangesThePhotoFromTheGalleryWhichPicksNothing()
+		public void ADevicePlayerChangesThePhotoFromTheGallery()
 		{
 			using (var game = new Game())
 			{
@@ -321,6 +336,10 @@ namespace Kiss.Tests
 				Settle();
 				Assert.False(Game.Shows<Kiss.UI.PlayerProfile.ChangePhoto.PhotoAlbumsScreenView>());
 				Assert.False(game.Sent("api/me/update_photo"));
+
+				game.Setting("KISS_GALLERY_IMAGE", game.Photo("photo.png"));
+				Engine.Input("press ProfileScreenView.OnChangePhotoButtonPressed");
+				game.WaitSent("api/me/update_photo");
 			}
 		}
 
