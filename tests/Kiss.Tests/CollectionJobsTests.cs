@@ -170,7 +170,7 @@ namespace Kiss.Tests
 		[Fact]
 		public void LeaguePanelOpensTheLeagueTableWithMyPlaceAndPoints()
 		{
-			string group = "{\"group\":[{\"levelPlaceId\":1,\"visible\":true,\"prizes\":{\"products\":[{\"productId\":4,\"count\":2},{\"productId\":2,\"count\":3}]},\"list\":[{\"placeId\":1,\"points\":40,\"extra_points\":40,\"user\":{\"userId\":43,\"firstName\":\"Anna\"}},{\"placeId\":2,\"points\":30,\"user\":{\"userId\":42,\"firstName\":\"Local User\"}}]}]}";
+			string group = "{\"group\":[{\"levelPlaceId\":1,\"visible\":true,\"prizes\":{\"products\":[{\"productId\":1,\"count\":300},{\"productId\":4,\"count\":2},{\"productId\":2,\"count\":3}]},\"list\":[{\"placeId\":1,\"points\":40,\"extra_points\":40,\"user\":{\"userId\":43,\"firstName\":\"Anna\"}},{\"placeId\":2,\"points\":30,\"user\":{\"userId\":42,\"firstName\":\"Local User\"}}]}]}";
 			using (var game = Game.Answering(("api/league/getAll", group)).StartInLobby())
 			{
 				Engine.Input("press LeagueStatPanelWithSuperVip.OnPressed");
