@@ -116,15 +116,6 @@ namespace UnityEngine
 					results.Add(t);
 		}
 
-		public Component[] GetComponents(Type type)
-		{
-			List<Component> list = new List<Component>();
-			foreach (Component c in _components)
-				if (type.IsInstanceOfType(c) && !c._destroyed)
-					list.Add(c);
-			return list.ToArray();
-		}
-
 		public T GetComponentInChildren<T>()
 		{
 			return GetComponentInChildren<T>(false);
@@ -165,12 +156,6 @@ namespace UnityEngine
 			return list.ToArray();
 		}
 
-		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
-		{
-			results.Clear();
-			results.AddRange(GetComponentsInChildren<T>(includeInactive));
-		}
-
 		public T GetComponentInParent<T>()
 		{
 			return (T)(object)GetComponentInParent(typeof(T));
@@ -185,15 +170,6 @@ namespace UnityEngine
 					return c;
 			}
 			return null;
-		}
-
-		public T[] GetComponentsInParent<T>(bool includeInactive = false)
-		{
-			List<T> list = new List<T>();
-			for (Transform t = _transform; t != null; t = t._parent)
-				if (includeInactive || t.gameObject.activeInHierarchy)
-					list.AddRange(t.gameObject.GetComponents<T>());
-			return list.ToArray();
 		}
 
 		public void SendMessage(string methodName)

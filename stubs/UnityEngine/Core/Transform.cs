@@ -28,20 +28,9 @@ namespace UnityEngine
 			set { SetParent(value); }
 		}
 
-		public Transform root
-		{
-			get { return _parent == null ? this : _parent.root; }
-		}
-
 		public int childCount
 		{
 			get { return _children.Count; }
-		}
-
-		public Quaternion localRotation
-		{
-			get { return Quaternion.Euler(localEulerAngles); }
-			set { localEulerAngles = value.eulerAngles; }
 		}
 
 		public Vector3 eulerAngles
@@ -67,19 +56,9 @@ namespace UnityEngine
 			set { localPosition = _parent == null ? value : _parent.InverseTransformPoint(value); }
 		}
 
-		public Vector3 up
-		{
-			get { return rotation * new Vector3(0f, 1f, 0f); }
-		}
-
 		public Vector3 right
 		{
 			get { return rotation * new Vector3(1f, 0f, 0f); }
-		}
-
-		public Vector3 forward
-		{
-			get { return rotation * new Vector3(0f, 0f, 1f); }
 		}
 
 		public Vector3 TransformPoint(Vector3 p)
@@ -92,16 +71,6 @@ namespace UnityEngine
 			Vector3 s = lossyScale;
 			Vector3 d = Quaternion.Euler(-eulerAngles.x, -eulerAngles.y, -eulerAngles.z) * (p - position);
 			return new Vector3(s.x == 0f ? 0f : d.x / s.x, s.y == 0f ? 0f : d.y / s.y, s.z == 0f ? 0f : d.z / s.z);
-		}
-
-		public void Rotate(Vector3 eulers)
-		{
-			localEulerAngles += eulers;
-		}
-
-		public void Rotate(float xAngle, float yAngle, float zAngle)
-		{
-			Rotate(new Vector3(xAngle, yAngle, zAngle));
 		}
 
 		public void SetParent(Transform parent)
@@ -165,14 +134,6 @@ namespace UnityEngine
 			SetSiblingIndex(int.MaxValue);
 		}
 
-		public bool IsChildOf(Transform parent)
-		{
-			for (Transform t = this; t != null; t = t._parent)
-				if (t == parent)
-					return true;
-			return false;
-		}
-
 		public Transform Find(string n)
 		{
 			Transform t = this;
@@ -190,12 +151,6 @@ namespace UnityEngine
 				t = next;
 			}
 			return t;
-		}
-
-		public void DetachChildren()
-		{
-			foreach (Transform c in _children.ToArray())
-				c.SetParent(null);
 		}
 
 		public IEnumerator GetEnumerator()

@@ -9,20 +9,13 @@ namespace UnityEngine.UI
 	public struct ColorBlock
 	{
 		public Color normalColor { get; set; }
-		public Color highlightedColor { get; set; }
-		public Color pressedColor { get; set; }
-		public Color disabledColor { get; set; }
-
 		public static ColorBlock defaultColorBlock
 		{
 			get
 			{
 				return new ColorBlock
 				{
-					normalColor = new Color32(255, 255, 255, 255),
-					highlightedColor = new Color32(245, 245, 245, 255),
-					pressedColor = new Color32(200, 200, 200, 255),
-					disabledColor = new Color32(200, 200, 200, 128)
+					normalColor = new Color32(255, 255, 255, 255)
 				};
 			}
 		}
