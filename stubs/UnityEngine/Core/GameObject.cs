@@ -96,9 +96,14 @@ namespace UnityEngine
 			foreach (Component c in _components)
 				if (type.IsInstanceOfType(c) && !c._destroyed)
 					return c;
-			if (_synthesized && !_destroyed && !type.IsAbstract && !type.IsInterface && typeof(Component).IsAssignableFrom(type))
+			if (Synthesizes(type))
 				return World.AddComponent(this, type, true);
 			return null;
+		}
+
+		bool Synthesizes(Type type)
+		{
+			return _synthesized && !_destroyed && !type.IsAbstract && !type.IsInterface && typeof(Component).IsAssignableFrom(type);
 		}
 
 		public T[] GetComponents<T>()
@@ -135,7 +140,7 @@ namespace UnityEngine
 		{
 			foreach (Component c in World.InChildren(this, type, includeInactive))
 				return c;
-			if (!_synthesized || _destroyed || type.IsAbstract || type.IsInterface || !typeof(Component).IsAssignableFrom(type))
+			if (!Synthesizes(type))
 				return null;
 			GameObject child = Serialized.Build(type);
 			child.transform.SetParent(transform, false);
