@@ -76,17 +76,17 @@ namespace Kiss.Sales
 
 	    private void OnCompleteReceived (MagicKissSaleFinish data)
 	    {
+		    isActive = false;
 		    if (onCompleted != null) onCompleted();
 		    if (_verboseLogging) Debug.Log("[MagicKissSale] completed");
-		    isActive = false;
 	    }
 
 	    private IEnumerator CompleteTimer ()
         {
             yield return new WaitForSeconds((int)(finishTime - DateTime.Now).TotalSeconds);
+            isActive = false;
             if (onCompleted != null) onCompleted();
             if (_verboseLogging) Debug.Log("[MagicKissSale] completed by timer");
-            isActive = false;
 	        _timer = null;
         }
     }

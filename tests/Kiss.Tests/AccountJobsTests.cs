@@ -243,10 +243,7 @@ namespace Kiss.Tests
 				StartAtAuthorization(game);
 				Engine.Input("press AuthorizationScreenView.OnFBButtonPressed");
 				game.WaitFor<LobbyScreenView>();
-				Engine.Input("press LobbyScreenView.OnPlayButtonPressed");
-				Assert.True(Engine.RunUntil(() => game.Sent("api/room/search"), 10f));
-				game.server.Push("room.changed", "{\"roomId\":1}");
-				game.WaitFor<RoomScreenView>();
+				RoomJobsTests.Play(game);
 
 				Engine.Input("press RoomScreenView.OnLogoutPressed");
 				game.WaitFor<AuthorizationScreenView>();

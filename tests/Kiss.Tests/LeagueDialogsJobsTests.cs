@@ -52,13 +52,14 @@ namespace Kiss.Tests
 		{
 			string leagues = "[{\"leagueId\":1,\"name\":\"Bronze league\",\"min_points\":0,\"prizes\":{}},{\"leagueId\":2,\"name\":\"Silver league\",\"min_points\":10,\"prizes\":{}},"
 				+ "{\"leagueId\":15,\"name\":\"Ruby league\",\"prizes\":{}},{\"leagueId\":16,\"name\":\"Emerald league\",\"prizes\":{}},{\"leagueId\":17,\"name\":\"Diamond league\",\"prizes\":{}}]";
-			using (var game = Game.Answering(("api/SmartOptions/get", "{\"popups\":[],\"effectsEnabled\":true,\"effects\":{\"template\":\"\",\"room_enter_effect\":[{\"effectId\":1,\"rarity\":1}],\"room_exit_effect\":[{\"effectId\":1,\"rarity\":1}],\"move_to_center_effect\":[{\"effectId\":1,\"rarity\":1}]},\"leagueConfig\":" + leagues + "}")))
+			using (var game = Game.Answering(("api/SmartOptions/get", "{\"popups\":[],\"effectsEnabled\":true,\"effects\":{\"template\":\"\",\"room_enter_effect\":[{\"effectId\":1,\"rarity\":1}],\"room_exit_effect\":[{\"effectId\":1,\"rarity\":2}],\"move_to_center_effect\":[{\"effectId\":1,\"rarity\":3}]},\"leagueConfig\":" + leagues + "}")))
 			{
 				game.StartInLobby();
 				game.WaitFor<PromoEffectsDialogView>(5f);
 				Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains("_leagueText \"Diamond league\""), 5f));
 				string screen = Engine.Input("screen");
 				Assert.Contains("_leagueText \"Ruby league\"", screen);
+				Assert.Contains("_leagueText \"Emerald league\"", screen);
 				Assert.Contains("_effectTypeHeaderText \"Room Exit\"", screen);
 				Engine.Input("press PromoEffectView.Preview");
 				game.WaitFor<PreviewEffectDialogView>(5f);

@@ -25,7 +25,7 @@ namespace Kiss.Tests
 			Play(game);
 		}
 
-		private static void Play(Game game)
+		internal static void Play(Game game)
 		{
 			int searches = game.Count("api/room/search");
 			Engine.Input("press LobbyScreenView.OnPlayButtonPressed");

@@ -383,10 +383,7 @@ namespace Kiss.Tests
 				Engine.Input("key Escape");
 				Engine.Input("press LeaguesScreenView.OnBackPressed");
 				Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains("\"Calculating\""), 20f));
-				Engine.Input("press LobbyScreenView.OnPlayButtonPressed");
-				Assert.True(Engine.RunUntil(() => game.Sent("api/room/search"), 5f));
-				game.server.Push("room.changed", "{\"roomId\":1}");
-				game.WaitFor<RoomScreenView>();
+				RoomJobsTests.Play(game);
 				Engine.Input("press RoomScreenView.OnLeaguepassButtonPressed");
 				game.WaitFor<LeaguepassUnavailableDialogView>();
 				Assert.Contains("_description \"Please wait. Rewards are being sent out and new groups are forming.\"", Engine.Input("screen"));
@@ -429,10 +426,7 @@ namespace Kiss.Tests
 		{
 			using (var game = StartInLobby(("api/SmartOptions/get", "{\"sales\": { \"coin_sale\": { \"type\": \"\", \"finish_time\": " + (DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 3600) + ", \"percent\": 30 } }}")))
 			{
-				Engine.Input("press LobbyScreenView.OnPlayButtonPressed");
-				Assert.True(Engine.RunUntil(() => game.Sent("api/room/search"), 5f));
-				game.server.Push("room.changed", "{\"roomId\":1}");
-				game.WaitFor<RoomScreenView>();
+				RoomJobsTests.Play(game);
 				Engine.Input("press RoomScreenView.OnOffersBlockPressed");
 				game.WaitFor<OffersBlockDialogView>();
 				Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains("SaleOfferItem\n            _timer\n              _text \"59m."), 5f));
@@ -444,7 +438,7 @@ namespace Kiss.Tests
 		[Fact]
 		public void MagicalKissSaleStartedByTheServerShowsItsPackDeclinedUnpaidUntilTheServerFinishesIt()
 		{
-			using (var game = StartInLobby())
+			using (var game = StartInLobby(("api/SmartOptions/get", "{\"sales\": { \"coin_sale\": { \"type\": \"\", \"finish_time\": " + (DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 3600) + ", \"percent\": 30 } }}")))
 			{
 				game.server.Push("magic_kiss_sale.start", "{\"time_disable\":" + (DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 3600) + ",\"title\":\"Magical kiss\",\"body_text\":\"\",\"image\":\"\",\"packs\":[{\"sku\":\"coins_100\",\"count\":100,\"packId\":1,\"freeCoins\":100},{\"sku\":\"coins_100\",\"count\":300,\"packId\":2,\"freeCoins\":300}]}");
 				game.WaitFor<MagicalKissDialogView>();
@@ -455,9 +449,17 @@ namespace Kiss.Tests
 				UnityEngine.Object.FindObjectsOfType<MagicalKissPack>()[1].OnBuyButtonPressed();
 				Engine.RunFor(0.5f);
 				Assert.Equal(0, game.Count("api/payment/googlePlay"));
+				Engine.Input("key Escape");
+				Assert.True(Engine.RunUntil(() => !Game.Shows<MagicalKissDialogView>(), 5f));
+
+				RoomJobsTests.Play(game);
+				Engine.Input("press RoomScreenView.OnOffersBlockPressed");
+				game.WaitFor<OffersBlockDialogView>();
+				Assert.True(Engine.RunUntil(() => Engine.Input("screen").Split("SaleOfferItem\n").Length == 3, 5f));
 
 				game.server.Push("magic_kiss_sale.finish", "{}");
-				Assert.True(Engine.RunUntil(() => !Game.Shows<MagicalKissDialogView>(), 5f));
+				Assert.True(Engine.RunUntil(() => Engine.Input("screen").Split("SaleOfferItem\n").Length == 2, 5f));
+				Assert.True(Game.Shows<OffersBlockDialogView>());
 			}
 		}
 
