@@ -114,6 +114,7 @@ namespace Kiss.UI
 
             ScreenResource resourceAttr = screenType.GetCustomAttributes(typeof(ScreenResource), true)[0] as ScreenResource;
             string scenePath = "Scenes/hdpi/" + resourceAttr.sceneName;
+            _currentLoadingScreens.Add(screenType);
             var sceneOp = SceneManager.LoadSceneAsync(scenePath, LoadSceneMode.Additive);
             float prevSceneProgress = sceneOp.progress;
 
@@ -164,6 +165,7 @@ namespace Kiss.UI
                 newScreenV.gameObject.SetActive(false);
 
             _screens.Add(newScreenVM, newScene);
+            _currentLoadingScreens.Remove(screenType);
             state.Complete();
         }
 

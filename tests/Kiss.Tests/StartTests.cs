@@ -45,6 +45,22 @@ namespace Kiss.Tests
 		}
 
 		[Fact]
+		public void AScreenShownWhileItsPreloadStillLoadsIsLoadedOnceAndShownWithItsModel()
+		{
+			using (var game = new Game())
+			{
+				game.StartInLobby();
+				UIManager.instance.PreloadScreen<Kiss.UI.Support.FeedbackScreen>();
+				UIManager.instance.ShowScreen<Kiss.UI.Support.FeedbackScreen>();
+				game.WaitFor<Kiss.UI.Support.FeedbackScreenView>();
+				Engine.RunFor(0.5f);
+				var views = Object.FindObjectsOfType<Kiss.UI.Support.FeedbackScreenView>();
+				Assert.Single(views);
+				Assert.NotNull(views[0].viewModel);
+			}
+		}
+
+		[Fact]
 		public void StoppedServerShowsTheConnectionErrorAndRetryConnectsOnceItIsBack()
 		{
 			using (var game = new Game(startServer: false))
