@@ -54,6 +54,11 @@ namespace Kiss.Tests
 			return InLobby(Game.Answering(answers));
 		}
 
+		private static Game StartInLobbyWithACoinsSale()
+		{
+			return StartInLobby(("api/SmartOptions/get", "{\"sales\": { \"coin_sale\": { \"type\": \"\", \"finish_time\": " + (DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 3600) + ", \"percent\": 30 } }}"));
+		}
+
 		[Fact]
 		public void BuyCoinsInTheBankIsDeclinedUnpaidAndVerifiedByTheServerWhenPaid()
 		{
@@ -424,7 +429,7 @@ namespace Kiss.Tests
 		[Fact]
 		public void OffersBlockInTheRoomListsTheRunningCoinsSaleAndOpensItsPromo()
 		{
-			using (var game = StartInLobby(("api/SmartOptions/get", "{\"sales\": { \"coin_sale\": { \"type\": \"\", \"finish_time\": " + (DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 3600) + ", \"percent\": 30 } }}")))
+			using (var game = StartInLobbyWithACoinsSale())
 			{
 				RoomJobsTests.Play(game);
 				Engine.Input("press RoomScreenView.OnOffersBlockPressed");
@@ -438,7 +443,7 @@ namespace Kiss.Tests
 		[Fact]
 		public void MagicalKissSaleStartedByTheServerShowsItsPackDeclinedUnpaidUntilTheServerFinishesIt()
 		{
-			using (var game = StartInLobby(("api/SmartOptions/get", "{\"sales\": { \"coin_sale\": { \"type\": \"\", \"finish_time\": " + (DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 3600) + ", \"percent\": 30 } }}")))
+			using (var game = StartInLobbyWithACoinsSale())
 			{
 				game.server.Push("magic_kiss_sale.start", "{\"time_disable\":" + (DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 3600) + ",\"title\":\"Magical kiss\",\"body_text\":\"\",\"image\":\"\",\"packs\":[{\"sku\":\"coins_100\",\"count\":100,\"packId\":1,\"freeCoins\":100},{\"sku\":\"coins_100\",\"count\":300,\"packId\":2,\"freeCoins\":300}]}");
 				game.WaitFor<MagicalKissDialogView>();
