@@ -29,6 +29,7 @@ namespace Kiss.ActionItems {
 			}
 
 			var newAnim = new ActionItemsAnimation();
+			newAnim.id = actionId;
 			loadedItemActions.Add(newAnim);
 			return newAnim.callback;
 		}
@@ -132,15 +133,17 @@ namespace Kiss.ActionItems {
 
 				var bundleUrl = bundleUrlTemplate.Replace("{format}", Application.platform == RuntimePlatform.IPhonePlayer ? "PVRTC" : "ETC").Replace("{id}", id.ToString()).Replace("{resolution}", Kiss.Utils.Resolution.currentName);
 
-				anim = new ActionItemsAnimation();
-				loadedItemActions.Add(anim);
+				if (anim == null) {
+					anim = new ActionItemsAnimation();
+					loadedItemActions.Add(anim);
+				}
 
 				anim.id = id;
 				anim.bundle = RemoteAssetBundle.GetAssetBundle(bundleUrl, gameObject);
 				yield return anim.bundle;
 				if (!string.IsNullOrEmpty(anim.bundle.error) || anim.bundle.bundle == null) {
 					Debug.LogError("Can't load action animation: failed to load from:" + bundleUrl + ", " + anim.bundle.error);
-					yield break;
+					continue;
 				}
 
 				var asyncOp = anim.bundle.bundle.LoadAssetAsync("Animation.prefab");
