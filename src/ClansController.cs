@@ -257,9 +257,9 @@ namespace Kiss {
                     state.error = "empty result";
                 } else if (!string.IsNullOrEmpty(requestState.result.error)) {
                     state.error = requestState.result.error;
+                } else {
+                    ResetClan();
                 }
-
-                ResetClan();
             }
             state.Complete();
         }
