@@ -37,6 +37,11 @@ namespace Kiss
 
             public bool IsEqualProfiles(List<Profile> profilesA, List<Profile> profilesB)
             {
+                if (profilesA.Count != profilesB.Count)
+                {
+                    return false;
+                }
+
                 foreach (var profile in profilesA)
                 {
                     var existingProfile = profilesB.Find(x => x.socialId == profile.socialId);
@@ -54,7 +59,7 @@ namespace Kiss
             {
                 foreach (var newGiftPack in newGifts)
                 {
-                    var existingGiftPack = giftPacks.Find(x => x.gift.giftId == newGiftPack.gift.giftId);
+                    var existingGiftPack = giftPacks.Find(x => x.gift.giftId == newGiftPack.gift.giftId && x.isNoviceFree == newGiftPack.isNoviceFree);
 
                     if (existingGiftPack != null)
                     {
@@ -320,8 +325,8 @@ namespace Kiss
             var revertLocalGifts = AddLocalGifts(profile, packs, isTutorial);
             var revertLocalCollections = profile.AddCollections(collection, (uint) requiredLevels);
 
-            _playerStats.money.local -= requiredCoinsAmount;
-            uint localRequiredCoinsAmount = requiredCoinsAmount;
+            uint localRequiredCoinsAmount = (uint) (requiredLevels * (collection.gifts.Sum(x => x.cost * x.count)));
+            _playerStats.money.local -= localRequiredCoinsAmount;
 
             revertLocalCollections += new RevertAction(() => _playerStats.money.local += localRequiredCoinsAmount);
 
