@@ -414,7 +414,8 @@ namespace Kiss.IAP
 			unreleasedPayment.state = state;
 			unreleasedPayment.isLocked = true;
 			unreleasedPayment.source = source;
-			_unreleasedPayments.AddPayment(unreleasedPayment);
+			if (_unreleasedPayments != null)
+				_unreleasedPayments.AddPayment(unreleasedPayment);
 
 			yield return state.SafeContinue(BuyProductById(state, skuId));
 
