@@ -99,7 +99,7 @@ namespace Kiss.InGameNotification
 		{
 			_kissByOther = KissState.agree;
 
-			if (_kissByMe == KissState.waiting)
+			if (_kissByMe == KissState.agree)
 				FlirtSuccess();
 		}
 
