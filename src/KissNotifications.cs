@@ -66,7 +66,7 @@ namespace Kiss
 
             var firstCounter = list.First();
             var actionId = GameConfig.instance.contestAction.actions.FindIndex(x => x.id == firstCounter.id);
-            var action = GameConfig.instance.contestAction.actions[actionId];
+            var action = actionId >= 0 ? GameConfig.instance.contestAction.actions[actionId] : null;
 
             if (action == null)
             {
