@@ -64,7 +64,7 @@ namespace Mellemex.Socnet
             OK.API("photos.getAlbums", parameters, result =>
             {
                 responseError = result.Error;
-                data = JObject.Parse(result.Text);
+                try { data = JObject.Parse(result.Text); } catch (System.Exception) { data = null; }
                 waitCallback.Continue();
             }, true);
 
@@ -144,7 +144,7 @@ namespace Mellemex.Socnet
             OK.API("photos.getPhotos", parameters, result =>
             {
                 responseError = result.Error;
-                data = JObject.Parse(result.Text);
+                try { data = JObject.Parse(result.Text); } catch (System.Exception) { data = null; }
                 waitCallback.Continue();
             }, true);
 
@@ -221,9 +221,10 @@ namespace Mellemex.Socnet
             var sync = new WaitCallback();
             string[] uids = null;
             OK.API("friends.get", response => {
-                uids = new string[response.Array.Count];
-                for (int i = 0; i < response.Array.Count; i++) {
-                  uids[i] = response.Array[i].ToString();
+                var friends = response.Array ?? new System.Collections.ArrayList();
+                uids = new string[friends.Count];
+                for (int i = 0; i < friends.Count; i++) {
+                  uids[i] = friends[i].ToString();
                 }
                 sync.Continue();
             });
