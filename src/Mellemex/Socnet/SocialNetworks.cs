@@ -120,7 +120,6 @@ namespace Mellemex.Socnet
 
             if (_currentSocnet != null)
                 yield return state.SafeContinue(LogoutAsync(state));
-            else
             {
                 _currentSocnet = newNetwork;
 
