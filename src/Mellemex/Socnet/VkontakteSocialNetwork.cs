@@ -139,7 +139,7 @@ namespace Mellemex.Socnet {
 			ProgressWithResultState<List<Photo>> photosState = state.SeparateSubProgressWithResult<List<Photo>>(0.2f);
 			yield return photosState.SafeContinue(GetPhotosDetails(photoIds, photosState));
 
-			foreach (var photo in photosState.result) {
+			foreach (var photo in photosState.result ?? new List<Photo>()) {
 				var album = albums.Find((photoAlbum) => photoAlbum.coverId == photo.id);
 				if (album != null) {
 					album.UpdateCoverPhoto(photo);
@@ -205,6 +205,12 @@ namespace Mellemex.Socnet {
 			};
 			com.playGenesis.VkUnityPlugin.VkApi.VkApiInstance.Call(request);
 			yield return waitCallback;
+
+			if (request.error != null) {
+				state.error = "Receiving VK photos details failed: ".Plus(request.error.error_msg);
+				state.Complete();
+				yield break;
+			}
 
 			JObject data = JObject.Parse(request.response);
 			JToken response;
