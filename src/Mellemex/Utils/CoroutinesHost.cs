@@ -29,6 +29,7 @@ namespace Mellemex.Utils
 
         public static void DelayedInvoke(float delay, Action func)
         {
+            PreventDelayedInvoke(func);
             _delayedInvokes.Add(func, instance.StartCoroutine(DelayedInvokeCoroutine(delay, func)));
         }
 
