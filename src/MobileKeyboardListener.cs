@@ -27,7 +27,10 @@ public class MobileKeyboardListener : MonoBehaviour {
 	}
 
     public int GetKeyboardHeight() {
-        return Mathf.RoundToInt(GetKeyboardHeightAndroid() * _canvasAspect);
+        if (Application.platform == RuntimePlatform.Android) {
+            return Mathf.RoundToInt(GetKeyboardHeightAndroid() * _canvasAspect);
+        }
+        return Mathf.RoundToInt(GetKeyboardHeightIOS() * _canvasAspect);
     }
 
     private int GetKeyboardHeightIOS() {
