@@ -325,7 +325,10 @@ namespace Kiss.Network
 							if (attributes != null && attributes.Length > 0)
 								fieldName = (attributes[0] as JsonPropertyAttribute).PropertyName;
 
-							string fieldValue = f.GetValue(parameters).ToString();
+							object rawValue = f.GetValue(parameters);
+							if (rawValue == null)
+								continue;
+							string fieldValue = rawValue.ToString();
 							if (f.FieldType == typeof(bool))
 								fieldValue = fieldValue.ToLower();
 
