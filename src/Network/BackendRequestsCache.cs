@@ -19,6 +19,8 @@ namespace Kiss.Network
 		const string _cachedRequestsPath = "backendCache";
 		const string _cachedRequestsLibPath = "library";
 		Dictionary<string, ServerResponseCache> _cachedRequests = new Dictionary<string, ServerResponseCache>();
+		static readonly object _libraryLock = new object();
+		int _librarySaveIndex;
 
 		public BackendRequestsCache()
 		{
@@ -42,7 +44,15 @@ namespace Kiss.Network
 				return;
 			}
 			
-			_cachedRequests = JsonConvert.DeserializeObject<Dictionary<string, ServerResponseCache>>(packedData);
+			try
+			{
+				_cachedRequests = JsonConvert.DeserializeObject<Dictionary<string, ServerResponseCache>>(packedData);
+			}
+			catch (Exception e)
+			{
+				Statistic.SendError(ErrorsKeys.failedReadSmartTagsCache);
+				Debug.LogError("Failed to parse backend cache library: " + e.Message);
+			}
 		}
 		public static void ClearCache()
 		{
@@ -121,16 +131,31 @@ namespace Kiss.Network
 		void SaveServerRequestsLibrary()
 		{
 			var packedData = JsonConvert.SerializeObject(this._cachedRequests);
+			var requestsCount = this._cachedRequests.Count;
+			var saveIdx = Interlocked.Increment(ref this._librarySaveIndex);
 
 			var cachedDataPath = Path.Combine(Application.persistentDataPath, _cachedRequestsPath);
 			new Thread(() =>
 			{
-				Debug.Log("Saving smart tags cache library: " + this._cachedRequests.Count + " requests");
-				var cachedRequestsPath = Path.Combine(cachedDataPath, _cachedRequestsLibPath);
-				if (!Directory.Exists(cachedDataPath))
-					Directory.CreateDirectory(cachedDataPath);
-				
-				File.WriteAllText(cachedRequestsPath, packedData);
+				lock (_libraryLock)
+				{
+					if (saveIdx < Volatile.Read(ref this._librarySaveIndex))
+						return;
+					Debug.Log("Saving smart tags cache library: " + requestsCount + " requests");
+					var cachedRequestsPath = Path.Combine(cachedDataPath, _cachedRequestsLibPath);
+					try
+					{
+						if (!Directory.Exists(cachedDataPath))
+							Directory.CreateDirectory(cachedDataPath);
+						
+						File.WriteAllText(cachedRequestsPath, packedData);
+					}
+					catch (Exception e)
+					{
+						Statistic.SendError(ErrorsKeys.failedWriteSmartTagsCache);
+						Debug.LogError("Failed to save backend cache library: " + e.Message);
+					}
+				}
 			}).Start();
 		}
 
@@ -223,6 +248,8 @@ namespace Kiss.Network
 				if (smartETags[i] == cache.smartTags[i] && !forceUpdateCache)
 				{
 					Debug.Log("Append tag " + i + ": " + smartETags[i]);
+					if (!fields.ContainsKey(i))
+						continue;
 					var cacheFilePath = Path.Combine(Path.Combine(Application.persistentDataPath, _cachedRequestsPath), cache.dataFileNames[i]);
 					if (!File.Exists(cacheFilePath))
 					{
@@ -266,7 +293,9 @@ namespace Kiss.Network
 
 					// Cache new data and update library
 					cache.smartTags[i] = smartETags[i];
-					this.SaveRequestTagCache(fields[i], request.result.response, cache.dataFileNames[i]);
+					cache.version = Application.version;
+					if (fields.ContainsKey(i))
+						this.SaveRequestTagCache(fields[i], request.result.response, cache.dataFileNames[i]);
 
 					libChanged = true;
 				}
