@@ -48,7 +48,7 @@ namespace Kiss.Sales
                 isActive = (DateTime.Compare(DateTime.Now, finishTime) < 0);
                 urlMainPicture = saleData.imageTemplate.Replace("{resolution}", Kiss.Utils.Resolution.currentName);
                 packs = saleData.packs;
-                if (onStarted != null) onStarted();
+                if (isActive && onStarted != null) onStarted();
                 if (_timer != null) CoroutinesHost.StopCoroutine(_timer);
                 _timer = CoroutinesHost.StartCoroutine(CompleteTimer());
             }
