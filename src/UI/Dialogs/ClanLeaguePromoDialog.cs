@@ -31,7 +31,7 @@ namespace Kiss.UI.Dialogs
 		
 		public override IEnumerator OnShow(ProgressState state, object parameter = null)
 		{
-			base.OnShow(state, parameter);
+			yield return base.OnShow(state, parameter);
 
 			ShownPopupSaveRequest request = new ShownPopupSaveRequest
 			{
