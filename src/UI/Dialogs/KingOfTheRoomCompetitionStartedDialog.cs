@@ -1,6 +1,6 @@
 namespace Kiss.UI.Dialogs
 {
-    [DialogResource("KingOfTheRoomCompetitionStartedDlg", typeof(KingOfTheRoomHelpDialogView))]
+    [DialogResource("KingOfTheRoomCompetitionStartedDlg", typeof(KingOfTheRoomCompetitionStartedDialogView))]
     public class KingOfTheRoomCompetitionStartedDialog : ADialog<KingOfTheRoomCompetitionStartedDialogView>
     {
         public int Profit { get { return _game.gameConfig.kingOfTherRoomConfig.profitPercent; } }
