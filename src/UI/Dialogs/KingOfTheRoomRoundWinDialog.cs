@@ -5,7 +5,7 @@ using UnityEngine;
 
 namespace Kiss.UI.Dialogs
 {
-    [DialogResource("KingOfTheRoomRoundWinDlg", typeof(KingOfTheRoomRoundWinDialog))]
+    [DialogResource("KingOfTheRoomRoundWinDlg", typeof(KingOfTheRoomRoundWinDialogView))]
     public class KingOfTheRoomRoundWinDialog : ADialogWithStatistics<KingOfTheRoomRoundWinDialogView>
     {
         public int scores { get; private set; }
