@@ -17,7 +17,7 @@ namespace Kiss.UI.Dialogs
 
         public override IEnumerator OnShow(ProgressState state, object parameter = null)
         {
-            base.OnShow(state, parameter);
+            yield return base.OnShow(state, parameter);
             var request = new ShownPopupSaveRequest() {popup = PopupType.leagueStarsPromo};
             _game.backendConnection.SendServerRequestAsync<ShownPopupSaveRequest, JObject>(request, null, null);
             yield break;
