@@ -71,8 +71,8 @@ namespace Kiss.UI.Dialogs
                     yield return state.SafeContinue(SocialNetwork.instance.LoginAsync(type, loginState));
                     if (loginState.isSuccess == true)
                     {
-                        state.Complete();
-                        break;
+                        yield return state.SafeContinue(RequestLink(state, type));
+                        yield break;
                     }
                 }
                 Debug.LogError("Failed to connect social network! " + loginState.error);
