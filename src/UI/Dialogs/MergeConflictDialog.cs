@@ -45,6 +45,7 @@ namespace Kiss.UI.Dialogs
 			if (requestState.isFailed || requestState.result.result == AccountMergeState.error.ToString() ||
 				requestState.result.result == AccountMergeState.conflict.ToString())
 			{
+				CancelMerge();
 				yield break;
 			}
 
