@@ -36,6 +36,9 @@ namespace Kiss.UI.Dialogs
 
 		private void InitializeTimer()
 		{
+			if (_niceOffer == null)
+				return;
+
 			var seconds = NiceOffersController.instance.GetLeftTimer(_niceOffer.type);
 			_offerTimer.endTime = System.DateTime.Now.AddSeconds(seconds);
 		}
