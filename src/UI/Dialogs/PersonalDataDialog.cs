@@ -203,8 +203,8 @@ namespace Kiss.UI.Dialogs
 
 					if(loginState.isSuccess)
 					{
-						state.Complete();
-						break;
+						yield return state.SafeContinue(RequestLink(state, type));
+						yield break;
 					}
 				}
 
