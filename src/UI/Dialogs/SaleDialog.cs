@@ -50,10 +50,10 @@ namespace Kiss.UI.Dialogs
 
         public void TryRepeatShow()
         {
-            if(string.IsNullOrEmpty(SingletonMonoBehaviour<GameConfig>.instance.sales.coinsSale.type) 
+            if(!string.IsNullOrEmpty(SingletonMonoBehaviour<GameConfig>.instance.sales.coinsSale.type) 
                && SingletonMonoBehaviour<GameConfig>.instance.sales.coinsSale.type == "blackfriday")
             {
-                if((int)(SingletonMonoBehaviour<GameConfig>.instance.sales.coinsSale.finishTime - DateTime.Now).TotalSeconds < 7200)
+                if(SingletonMonoBehaviour<GameConfig>.instance.sales.coinsSale.isActive && (int)(SingletonMonoBehaviour<GameConfig>.instance.sales.coinsSale.finishTime - DateTime.Now).TotalSeconds < 7200)
                 {
                     SingletonMonoBehaviour<KissUI>.instance.ShowDialogWhenPossible<SaleDialog>();
                 }
