@@ -150,6 +150,7 @@ namespace Kiss.UI.Dialogs
 			task.onFailed += delegate(string err)
 			{
 				_buyButton.interactable = true;
+				_inGameNotificationController.stickersAnimationsPaused = false;
 			};
 			task.Start();
 		}
