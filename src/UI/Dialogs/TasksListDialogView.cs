@@ -150,6 +150,10 @@ namespace Kiss.UI.Dialogs
             {
                 StartCoroutine(ShowPlaceholderWithAnimation());
             }
+            else
+            {
+                _placeholder.gameObject.SetActive(false);
+            }
             if (UpdateDialogHeightCoroutine != null)
             {
                 StopCoroutine(UpdateDialogHeightCoroutine);
@@ -231,6 +235,8 @@ namespace Kiss.UI.Dialogs
         {
             if (_tasksWidgets.Count == 0)
             {
+                yield return null;
+                ReplaceCurrentTasksCoroutine = null;
                 yield break;
             }
             float time = 0f;
@@ -399,7 +405,7 @@ namespace Kiss.UI.Dialogs
                 float tasksWidth = _tasksTransform.rect.width;
                 foreach (var newWidget in newTaskWidgets)
                 {
-                    newWidget.rectTransform.anchoredPosition = new Vector2(tasksWidth, widgetsYPosition[widgetsYPosition.Count - 1]);
+                    newWidget.rectTransform.anchoredPosition = new Vector2(tasksWidth, widgetsYPosition[_tasksWidgets.IndexOf(newWidget)]);
                     newWidget.gameObject.SetActive(true);
                 }
             }
