@@ -9,6 +9,7 @@ namespace Kiss.UI {
 
         public void Show () {
             gameObject.SetActive(true);
+            StopAllCoroutines();
             _popupAnimator.SetBool("visible", true);
         }
 
