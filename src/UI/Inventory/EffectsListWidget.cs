@@ -104,6 +104,10 @@ namespace Kiss.UI.Inventory
 
         public void UpdateData(System.Collections.ObjectModel.ReadOnlyCollection<EffectInventoryItem> inventory ,EffectType effectType, string activeItemId)
         {
+            if (inventory != null)
+            {
+                _inventoryList = new List<EffectInventoryItem>(inventory);
+            }
             foreach (var view in _itemsView)
             {
                 CheckEquippedEffect(view, effectType, activeItemId);
