@@ -186,6 +186,10 @@ namespace Kiss.UI.Inventory
 			{
 				_background.SetBackground(category.index);
 				_expandedOffsetMaxValue = GetMaxOffset(category.allItemsBag.Count);
+				if (_lastExpand == ExpandType.Expand && !_expandInProgress)
+				{
+					_rectTransform.offsetMax = new Vector2(_rectTransform.offsetMax.x, _expandedOffsetMaxValue);
+				}
 				Expand();
 			}
 		}
