@@ -81,6 +81,8 @@ namespace Kiss.UI.Inventory
 
         public void InitInventory()
         {
+            _inventoryObserver.UnsubscribeInventoryModelChanges();
+            _inventoryObserver.SubscribeInventoryModelChanges();
             InitFramesWidgetData();
             InitHatsWidgetData();
             InitIconsWidgetData();
