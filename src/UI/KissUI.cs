@@ -455,6 +455,8 @@ namespace Kiss.UI
                 return;
 
 			Kiss.Config.Leagues league = _game.gameConfig.contestAction.leagues.Find(x => x.code == _game.playerStats.profile.actionState.actionEventName.Replace("_prepare", string.Empty));
+            if (league == null)
+                return;
             ShowDialogWhenPossible<MessageDialog>(new MessageDialogData
                 {
                     title = LocalizationData.instance.GetString("unity_profile_actions_participate_me_yes", "You are participating in the \"{leaguetitle}\"").Replace("{leaguetitle}", league.namePrepositional),
