@@ -61,7 +61,7 @@ namespace Kiss.UI
             if (hideUsers && isMe && place != 1)
             {
                 int currentIndex = gameObject.transform.GetSiblingIndex();
-                Transform parentTo = gameObject.transform.parent.GetChild(currentIndex - 1);
+                Transform parentTo = currentIndex > 0 ? gameObject.transform.parent.GetChild(currentIndex - 1) : null;
 
                 if (parentTo != null)
                 {
