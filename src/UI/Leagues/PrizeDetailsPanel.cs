@@ -50,6 +50,8 @@ namespace Kiss.UI.Leagues
         {
             InitialSetup(anchor);
 
+            GetPrizeIconsForReuse();
+
             InitializeGoodsIcons(prizes);
             InitializeGoods(prizes);
         }
