@@ -205,7 +205,11 @@ namespace Kiss.UI
 			if (!_shop.isMultipleGifts) {
 				return;
 			}
-			AddWidgetInScrolles (position, player.readOnly);
+			var readOnlyPlayer = player.readOnly;
+			if ((PlayerStats.readOnly.blackList == null || !PlayerStats.readOnly.blackList.IsPlayerInBlackList (readOnlyPlayer.profile.userId))
+				&& PlayerStats.readOnly.profile != null && readOnlyPlayer.profile.userId != PlayerStats.readOnly.profile.userId) {
+				AddWidgetInScrolles (position, readOnlyPlayer);
+			}
 			_shop.UpdateProfiles ();
 		}
 
