@@ -69,7 +69,7 @@ namespace Kiss.UI.PlayerProfile
                         return;   
                     }
                     Config.Leagues league = leagues.Find((x) => x.code == playerProfile.actionState.actionEventName.Replace("_prepare", string.Empty));
-                    _participatingText.text = LocalizationData.instance.GetString("unity_profile_actions_participate_me_yes", "You are participating in the \"{leaguetitle}\"").Replace("{leaguetitle}", league.namePrepositional);
+                    _participatingText.text = LocalizationData.instance.GetString("unity_profile_actions_participate_me_yes", "You are participating in the \"{leaguetitle}\"").Replace("{leaguetitle}", league != null ? league.namePrepositional : string.Empty);
                 }
                 _winsText.text = LocalizationData.instance.GetString("unity_profile_actions_wins_me", "Your wins");
             }
@@ -85,7 +85,6 @@ namespace Kiss.UI.PlayerProfile
                 }
                 else
                 {
-                    Config.Leagues league = leagues.Find((x) => x.code == playerProfile.actionState.actionEventName.Replace("_prepare", string.Empty));
                     _descriptionText.SetActive(false);
                     _leagueInfoContainer.SetActive(true);
                     _actionsContainer.SetActive(false);
@@ -93,7 +92,12 @@ namespace Kiss.UI.PlayerProfile
                     _currentLeagueIcon.sprite = SingletonMonoBehaviour<ActionLeagueController>.instance.GetRoleIcon(playerProfile.actionState);
                     _leaguePointsIcon.sprite = SingletonMonoBehaviour<ActionLeagueController>.instance.GetPointsIcon(playerProfile.actionState);
                     _haveText.text = LocalizationData.instance.GetString("player_have", "Player have") + " ";
-                    _participatingText.text = LocalizationData.instance.GetString("unity_profile_actions_participate_other_yes", "The player participates in the \"{leaguetitle}\"").Replace("{leaguetitle}", league.namePrepositional);
+                    if(leagues == null)
+                    {
+                        return;
+                    }
+                    Config.Leagues league = leagues.Find((x) => x.code == playerProfile.actionState.actionEventName.Replace("_prepare", string.Empty));
+                    _participatingText.text = LocalizationData.instance.GetString("unity_profile_actions_participate_other_yes", "The player participates in the \"{leaguetitle}\"").Replace("{leaguetitle}", league != null ? league.namePrepositional : string.Empty);
                 }
                 _winsText.text = LocalizationData.instance.GetString("unity_profile_actions_wins_player", "Player's wins");
             }
@@ -101,7 +105,7 @@ namespace Kiss.UI.PlayerProfile
             for (int i = 0; i < roleCountsElementsCount; i++)
             {
                 int roleConfigIndex = GameConfig.instance.contestAction.roles != null ? GameConfig.instance.contestAction.roles.FindIndex(x => x.id == i + 1) : -1;
-                if(GameConfig.instance.contestAction.roles == null)
+                if(GameConfig.instance.contestAction.roles == null || roleConfigIndex < 0)
                 {
                     _rolesText[i].text = string.Empty;
                 }
