@@ -154,7 +154,7 @@ namespace Kiss.UI.PlayerProfile {
                     return;
                 }
 
-                var texture = NativeGallery.LoadImageAtPath(pathCallback);
+                var texture = NativeGallery.LoadImageAtPath(pathCallback, -1, false);
 
                 var ratioTexture = (float)texture.width / texture.height;
 
@@ -234,7 +234,9 @@ namespace Kiss.UI.PlayerProfile {
         private IEnumerator LoadProfile(ProgressState state, ulong userId) {
             var requestState = state.SubProgressWithResult<Kiss.Player.Profile>(0.9f);
             yield return requestState.SafeContinue(_game.backendConnection.SendServerRequestAsync<ProfileGetRequest, Kiss.Player.Profile>(requestState, new ProfileGetRequest { userId = userId }));
-            _profile = requestState.result;
+            if (requestState.isSuccess) {
+                _profile = requestState.result;
+            }
             requestState.Complete();
         }
 
