@@ -134,7 +134,7 @@ namespace Kiss.UI.PlayerProfileSettings
 
         public void OnLeaguesSwitchValueChanged(bool value)
         {
-            if (_settings.pushSettings != null && _settings.pushSettings.Count > 0)
+            if (_settings.pushSettings != null && _settings.pushSettings.Count > 1)
             {
                 _settings.pushSettings[1].value = value;
                 TrySaveCurrentData();
@@ -259,9 +259,12 @@ namespace Kiss.UI.PlayerProfileSettings
                 _guestNotificationSwitch.onValueChanged.RemoveListener(OnGuestSwitchValueChanged);
                 _guestNotificationSwitch.onValueChanged.AddListener(OnGuestSwitchValueChanged);
 
-                _leaguesNotificationsSwitch.isOn = _settings.pushSettings[1].value;
-                _leaguesNotificationsSwitch.onValueChanged.RemoveListener(OnLeaguesSwitchValueChanged);
-                _leaguesNotificationsSwitch.onValueChanged.AddListener(OnLeaguesSwitchValueChanged);
+                if (_settings.pushSettings.Count > 1)
+                {
+                    _leaguesNotificationsSwitch.isOn = _settings.pushSettings[1].value;
+                    _leaguesNotificationsSwitch.onValueChanged.RemoveListener(OnLeaguesSwitchValueChanged);
+                    _leaguesNotificationsSwitch.onValueChanged.AddListener(OnLeaguesSwitchValueChanged);
+                }
             }
         }
 
