@@ -119,9 +119,9 @@ namespace Kiss.UI.Room
         public void OnUserKick(int senderId, int receiverId)
         {
             Profile playerKicked = null;
-            if (_players[senderId].profile != null)
+            if (_players[senderId] != null && _players[senderId].profile != null)
                 playerKicked = _players[senderId].profile;
-            if (PlayerStats.readOnly.profile != null && _players[receiverId].profile.userId == PlayerStats.readOnly.profile.userId)
+            if (playerKicked != null && PlayerStats.readOnly.profile != null && _players[receiverId].profile.userId == PlayerStats.readOnly.profile.userId)
             {
 
                 UIManager.instance.ShowDialog<YouKickedDialog>(playerKicked.readOnly);
