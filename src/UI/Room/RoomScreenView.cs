@@ -455,7 +455,7 @@ namespace Kiss.UI.Room
                 yield return new WaitForEndOfFrame();
             }
 
-			var otherGenderSlots = _playerSlots.FindAll(x => x.player.profile.gender != gender);
+			var otherGenderSlots = _playerSlots.FindAll(x => x.player != null && x.player.profile != null && x.player.profile.gender != gender);
             var otherSlot = otherGenderSlots != null ? otherGenderSlots[UnityEngine.Random.Range(0, otherGenderSlots.Count)] : null;
 			if (otherSlot != null)
 			{
