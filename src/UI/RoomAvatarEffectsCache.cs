@@ -122,6 +122,8 @@ namespace Kiss.UI
 			if (!string.IsNullOrEmpty(bundle.bundle.error) || bundle.bundle.bundle == null)
 			{
 				UnityEngine.Debug.LogError("Can't load room avatar effect animation: failed to load from:" + text + ", " + bundle.bundle.error);
+				this._bundles.Remove(bundle);
+				bundle.loadingSync.Continue();
 			}
 			else
 			{
