@@ -35,7 +35,7 @@ namespace Kiss.UI.Shop
 
         private bool IsActionItemsData(CollectionItemData data)
         {
-            if (GameConfigExt.instance.actionItemsEnabled || (GameConfigExt.instance.actionItemsConfig != null && GameConfigExt.instance.actionItemsConfig.actionItemsSets != null &&
+            if (GameConfigExt.instance.actionItemsEnabled && (GameConfigExt.instance.actionItemsConfig != null && GameConfigExt.instance.actionItemsConfig.actionItemsSets != null &&
                 GameConfigExt.instance.actionItemsConfig.actionItemsSets.Count > 0))
             {
                 var actionItemsSet =
