@@ -81,7 +81,7 @@ namespace Kiss.UI.Shop
             for (int i = 0; i < _itemsPoolParent.childCount; ++i)
             {
                 IScrollElementWidget widget = _itemsPoolParent.GetChild(i).GetComponent<IScrollElementWidget>();
-                if (widget != null)
+                if (widget != null && !_sharedWidgets.Contains(widget))
                     _sharedWidgets.Add(widget);
             }
             
