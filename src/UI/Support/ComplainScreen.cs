@@ -24,6 +24,7 @@ namespace Kiss.UI.Support
         private ulong _userId;
         
         private Coroutine _hidingCoroutine = null;
+        private Coroutine _sendCoroutine = null;
         private float _exitDelay = 2f;
         
         public override IEnumerator OnShowing(ProgressState state, object parameter)
@@ -44,6 +45,11 @@ namespace Kiss.UI.Support
                 CoroutinesHost.StopCoroutine(_hidingCoroutine);
             }
             
+            if (_sendCoroutine != null)
+            {
+                CoroutinesHost.StopCoroutine(_sendCoroutine);
+            }
+            
             return base.OnHiding(state);
         }
 
@@ -55,7 +61,7 @@ namespace Kiss.UI.Support
 
         public void SendComplaint(int reason, string comment)
         {
-            CoroutinesHost.StartCoroutine(TrySend(reason, comment));
+            _sendCoroutine = CoroutinesHost.StartCoroutine(TrySend(reason, comment));
         }
 
         //Private methods
