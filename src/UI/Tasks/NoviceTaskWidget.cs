@@ -148,6 +148,7 @@ namespace Kiss.UI.Tasks
                                           _task.subtasks[0].giftIds != null &&
                                           _task.subtasks[0].giftIds.Count > 0);
             _rewardBtn.gameObject.SetActive(_task.isFinished);
+            _rewardBtn.interactable = true;
             _checkMark.gameObject.SetActive(_task.isFinished);
             _progressText.gameObject.SetActive(!_task.isFinished);
 
