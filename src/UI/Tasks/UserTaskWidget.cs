@@ -129,6 +129,7 @@ namespace Kiss.UI.Tasks
             _medalImage.sprite = _task.isFinished ? _coloredMedalTexture : _grayMedalTexture;
             _skipButton.SetActive(_task.isCanCancel);
             _takeRewardContainer.SetActive(_task.isFinished);
+            _takeButton.interactable = true;
             _leagueButtonsContainer.SetActive(_task.isLeagueTask && !_task.isFinished);
 
             foreach (var widget in subtaskWidgetsList)
