@@ -109,6 +109,14 @@ namespace Kiss.UI
                 {
                     PlayerStats.readOnly.profile.onKissesCountChanged -= CheckContestWidgetVisible;
                 }
+                if (PlayerStats.readOnly.clanLeague != null)
+                {
+                    PlayerStats.readOnly.clanLeague.statusChanged -= CheckClubLeagueWidget;
+                }
+                if (PlayerStats.readOnly.contestStats != null)
+                {
+                    PlayerStats.readOnly.contestStats.onRewardChanged -= CheckContestWidgetVisible;
+                }
             }
             LocalizationData.instance.onLocalizationLoaded -= CheckLeagueWidget;
             SalesController.instance.x2League.onStarted -= UpdateLeagueX2;
