@@ -488,7 +488,8 @@ namespace Kiss.UI
 
         IEnumerator ShowDialog(IDialogViewModel newDialog, ProgressState state, object parameter = null)
         {
-            _visibleDialogs.Add(newDialog);
+            if (!_visibleDialogs.Contains(newDialog))
+                _visibleDialogs.Add(newDialog);
             _loadingDialogs.Add(newDialog);
 
             yield return state.SafeContinue(newDialog.OnShow(state, parameter));
@@ -515,8 +516,9 @@ namespace Kiss.UI
                 if (!_visibleDialogs.Any(x => x.queued == true) && _queuedDialogs.Count > 0 && !_showingDialog)
                 {
                     ProgressState state = new ProgressState();
-                    yield return state.SafeContinue(ShowDialog(_queuedDialogs[0].dialog, state, _queuedDialogs[0].parameter));
-                    _queuedDialogs.RemoveAt(0);
+                    var queued = _queuedDialogs[0];
+                    yield return state.SafeContinue(ShowDialog(queued.dialog, state, queued.parameter));
+                    _queuedDialogs.Remove(queued);
                 }
                 yield return new WaitForSeconds(1.0f);
             }
