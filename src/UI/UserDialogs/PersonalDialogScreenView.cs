@@ -68,7 +68,10 @@ namespace Kiss.UI.UserDialogs
 
         public void AddUploadedMessages(List<Message> messages)
         {
+            string bottomDate = crossdate;
+            crossdate = string.Empty;
             var data = ConvertMessagesWithDate(messages);
+            crossdate = bottomDate;
             _verticalScroller.AddDataToTop(data);
         }
 
