@@ -43,6 +43,7 @@ namespace Kiss.UI
 
         private void FitScrollSizeByContent()
         {
+            LayoutRebuilder.ForceRebuildLayoutImmediate(_scrollRect.content);
             _pageHeight = _scrollRect.content.rect.size.y;
             _scrollRect.viewport.sizeDelta = new Vector2(_scrollRect.viewport.sizeDelta.x, _pageHeight);
         }
