@@ -165,8 +165,15 @@ namespace Kiss.UI
         public void AddDataToTop(List<IScrollElementData> newData)
         {
             _data.InsertRange(0, newData);
-            _topVisibleIdx += newData.Count;
-            _bottomVisibleIdx += newData.Count();
+            if (_currentVisible.Count == 0)
+            {
+                _topVisibleIdx = _bottomVisibleIdx = _aligment == Aligment.Bottom ? Mathf.Max(0, _data.Count - 1) : 0;
+            }
+            else
+            {
+                _topVisibleIdx += newData.Count;
+                _bottomVisibleIdx += newData.Count();
+            }
             UpdateClipping();
         }
 
@@ -179,8 +186,15 @@ namespace Kiss.UI
         public void AddDataToTop(IScrollElementData newData)
         {
             _data.Insert(0, newData);
-            _topVisibleIdx += 1;
-            _bottomVisibleIdx += 1;
+            if (_currentVisible.Count == 0)
+            {
+                _topVisibleIdx = _bottomVisibleIdx = _aligment == Aligment.Bottom ? _data.Count - 1 : 0;
+            }
+            else
+            {
+                _topVisibleIdx += 1;
+                _bottomVisibleIdx += 1;
+            }
             UpdateClipping();
         }
 
@@ -356,6 +370,15 @@ namespace Kiss.UI
                 int offset = fromId - _topVisibleIdx;
                 if (_aligment == Aligment.Top)
                 {
+                    for (int i = offset + 1; i < _currentVisible.Count; i++)
+                    {
+                        RectTransform prev = _currentVisible[i - 1].rectTransfrom;
+                        _currentVisible[i].rectTransfrom.anchoredPosition = new Vector2(
+                            _currentVisible[i].rectTransfrom.anchoredPosition.x,
+                            prev.anchoredPosition.y - _currentVisible[i - 1].GetHeight() - _spacing);
+                    }
+
+                    UpdateClipping();
                     return;
                 }
 
