@@ -255,7 +255,7 @@ namespace Kiss.UI.WheelOfFortune
                 {
                     _stoppingCurrentTime = _stoppingTime;
                     _spinState = SpinState.Waiting;
-                    if (_pieceRewardsContainer.childCount > _targetSector)
+                    if (_targetSector >= 0 && _pieceRewardsContainer.childCount > _targetSector)
                     {
                         var piece = _pieceRewardsContainer.GetChild(_targetSector);
                         if (piece != null)
@@ -488,7 +488,7 @@ namespace Kiss.UI.WheelOfFortune
                 Text itemCountText = product.GetComponentInChildren<Text>();
                 if (itemCountText != null)
                 {
-                    itemCountText.color = _sectors[(_sectors.Count * 2 - sectorId - 1) % _sectors.Count].textColor;
+                    itemCountText.color = _sectors[_sectors.Count - 1 - sectorId % _sectors.Count].textColor;
                     itemCountText.text = cfg.count.ToString();
                 }
                 RectTransform itemPiece = product.transform as RectTransform;
