@@ -102,18 +102,23 @@ namespace Kiss.UI.WheelOfFortune
                 revert.ApplyRevert();
 
                 state.error = "Failed request: "+requestState.error;
+                _view.OnSpinResultReceived(false, -1);
                 yield break;
             }
 
             if (requestState.result.result == false)
             {
+                revert.ApplyRevert();
+
                 state.error = "spinning failed: result = false";
+                _view.OnSpinResultReceived(false, -1);
                 yield break;
             }
 
             if (requestState.result.wheelGiftId < 0 || requestState.result.wheelGiftId > GameConfig.instance.wheelConfig.Count)
             {
                 state.error = "spinning failed: wrong result id " + requestState.result.wheelGiftId + ", must be in range between 0 and " + GameConfig.instance.wheelConfig.Count;
+                _view.OnSpinResultReceived(false, -1);
                 yield break;
             }
 
@@ -169,6 +174,11 @@ namespace Kiss.UI.WheelOfFortune
             yield return state.SafeContinue(
                 _game.backendConnection.SendServerRequestAsync<BuyProductRequest, JObject>(requestState, parameters)
             );
+
+            if (string.IsNullOrEmpty(requestState.error) == false)
+            {
+                state.error = requestState.error;
+            }
         }
     }
 }
