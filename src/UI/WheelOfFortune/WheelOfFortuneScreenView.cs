@@ -75,6 +75,8 @@ namespace Kiss.UI.WheelOfFortune
 		public void OnSpinResultReceived(bool success, int result)
 		{
 			_wheel.EndSpinning(result);
+			_spinSectorPrize = null;
+			_spinSector = null;
 			if (result < SingletonMonoBehaviour<GameConfig>.instance.wheelConfig.Count && result >= 0)
 			{
 				_spinSectorPrize = SingletonMonoBehaviour<GameConfig>.instance.wheelConfig[result];
@@ -201,6 +203,7 @@ namespace Kiss.UI.WheelOfFortune
 		{
 			if ((_spinSectorPrize == null) || (_spinSector == null))
 			{
+				CheckButtonLabel();
 				return;
 			}
 
