@@ -17,6 +17,8 @@ namespace Kiss.UI
 
 		private Coroutine _blinkCoroutine;
 
+		private Color _normalColor;
+
 		public void Blink()
 		{
 			if (targetGraphic == null || !gameObject.activeInHierarchy)
@@ -27,7 +29,11 @@ namespace Kiss.UI
 			{
 				StopCoroutine(_blinkCoroutine);
 			}
-			_blinkCoroutine = StartCoroutine(BlinkRoutine(targetGraphic.color));
+			else
+			{
+				_normalColor = targetGraphic.color;
+			}
+			_blinkCoroutine = StartCoroutine(BlinkRoutine(_normalColor));
 		}
 
 		private IEnumerator BlinkRoutine(Color normalColor)
