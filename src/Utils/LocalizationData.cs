@@ -74,6 +74,8 @@ namespace Kiss.Utils
 				//' => '
 				var valueStartIndex = l.IndexOf("' => '");
 				var valueEndIndex = l.LastIndexOf('\'');
+				if (keyStartIndex < 0 || valueStartIndex <= keyStartIndex || valueEndIndex < valueStartIndex + 6)
+					continue;
 				var key = l.Substring(keyStartIndex + 1, valueStartIndex - keyStartIndex - 1);
 
 				var value = l.Substring(valueStartIndex + 6, valueEndIndex - (valueStartIndex + 6));
