@@ -72,6 +72,14 @@ namespace Kiss.Utils.Network
 					_loads.Remove(url);
 				}
 			}
+			else if (references <= 0)
+			{
+				Object unityResult = request.result as Object;
+				if (unityResult != null)
+				{
+					Object.Destroy(unityResult);
+				}
+			}
 			else
 			{
 				asset = request.result;
