@@ -237,7 +237,7 @@ namespace Kiss
 			if(verboseLogging)
                 Debug.LogWarning("You push token is : " + PlayerPrefs.GetString(PlayerPrefsKeys.pushToken));
 			
-			var escaped = WWW.EscapeURL(PlayerPrefs.GetString(PlayerPrefsKeys.pushToken));
+			var escaped = PlayerPrefs.GetString(PlayerPrefsKeys.pushToken);
 
 			var data = new TokenSendRequest 
 			{

@@ -621,7 +621,7 @@ namespace Kiss.Network
 			parameters.clientEngine = "unity";
 			parameters.platformId = _socnetId;
 			parameters.tags = avalaibleExperiments.ToString();
-			parameters.timezone = WWW.EscapeURL(TimeZone.CurrentTimeZone.DaylightName);
+			parameters.timezone = TimeZone.CurrentTimeZone.DaylightName;
 
 			var sessionStartState = new ProgressWithResultState<SessionStartResponse>(state, false, 0.9f);
 			yield return state.SafeContinue(SendServerRequestAsync (sessionStartState, parameters));

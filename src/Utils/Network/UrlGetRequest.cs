@@ -30,7 +30,7 @@ namespace Kiss.Utils.Network
 			{
 				urlBuilder.Append("?");
 				foreach (var p in parameters)
-					urlBuilder.AppendFormat("&{0}={1}", p.Key, p.Value);
+					urlBuilder.AppendFormat("&{0}={1}", Uri.EscapeDataString(p.Key), Uri.EscapeDataString(p.Value ?? string.Empty));
 			}
 			if (enableVerboseLogging)
 				Debug.Log(">>> GET: " + urlBuilder);
