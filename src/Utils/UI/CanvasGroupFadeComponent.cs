@@ -14,7 +14,18 @@ namespace Kiss.Utils.UI
 
         protected override bool graphicEnabled
         {
-            set { canvasGroup.gameObject.SetActive(value); }
+            set
+            {
+                if (canvasGroup.gameObject == gameObject)
+                {
+                    canvasGroup.interactable = value;
+                    canvasGroup.blocksRaycasts = value;
+                }
+                else
+                {
+                    canvasGroup.gameObject.SetActive(value);
+                }
+            }
         }
 
         protected override void InitGraphic()
