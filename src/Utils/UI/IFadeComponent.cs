@@ -74,6 +74,7 @@ namespace Kiss.Utils.UI {
         public void ShowImmidiately()
         {
             StopAllCoroutines();
+            InitIfNot();
             graphicAlpha = _cachedAlpha;
             graphicEnabled = true;
             _fadeInProgress = false;
