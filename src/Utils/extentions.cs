@@ -196,6 +196,12 @@ namespace Kiss.Utils
             var truncated = value;
             bool hadNotNulValue = false;
             
+            int separator = truncated.LastIndexOfAny(new[] { '.', ',' });
+            if (separator < 0 || separator + 3 < truncated.Length && char.IsDigit(truncated[separator + 3]))
+            {
+                return truncated;
+            }
+            
             for (int i = truncated.Length - 1; i >= 0; i--)
             {
                 if (!hadNotNulValue && ((char.IsDigit(truncated[i]) && truncated[i] != '0') 
