@@ -211,7 +211,9 @@ namespace Kiss.Stats
             }
             else if (PlayerPrefs.HasKey(PlayerPrefsKeys.registeredTime))
             {
-                registeredTime = DateTime.Parse(PlayerPrefs.GetString(PlayerPrefsKeys.registeredTime));
+                DateTime storedTime;
+                if (DateTime.TryParse(PlayerPrefs.GetString(PlayerPrefsKeys.registeredTime), out storedTime))
+                    registeredTime = storedTime;
             }
         }
 

@@ -556,9 +556,9 @@ namespace Kiss.UI
                 return;
             }
 
-            if (PlayerPrefs.HasKey(PlayerPrefsKeys.leaguePassShownDate))
+            DateTime lastShownDate;
+            if (PlayerPrefs.HasKey(PlayerPrefsKeys.leaguePassShownDate) && DateTime.TryParse(PlayerPrefs.GetString(PlayerPrefsKeys.leaguePassShownDate), out lastShownDate))
             {
-                DateTime lastShownDate = DateTime.Parse(PlayerPrefs.GetString(PlayerPrefsKeys.leaguePassShownDate));
                 var timeElapsedFromLast = (currentTime - lastShownDate).TotalHours;
                 if (timeElapsedFromLast < (Debug.isDebugBuild ? 1 : showLeaguePassDelayHours))
                 {

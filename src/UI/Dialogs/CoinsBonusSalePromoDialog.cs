@@ -17,9 +17,9 @@ namespace Kiss.UI.Dialogs
             get
             {
                 if (Debug.isDebugBuild) return true;
-                if(PlayerPrefs.HasKey(PlayerPrefsKeys.coinsBonusSalePromoShownDate))
+                DateTime date;
+                if(PlayerPrefs.HasKey(PlayerPrefsKeys.coinsBonusSalePromoShownDate) && DateTime.TryParse(PlayerPrefs.GetString(PlayerPrefsKeys.coinsBonusSalePromoShownDate), out date))
                 {
-                    var date = DateTime.Parse(PlayerPrefs.GetString(PlayerPrefsKeys.coinsBonusSalePromoShownDate));
                     return (DateTime.Now - date).TotalHours >= 12;
                 }
                 return true;

@@ -14,9 +14,9 @@ namespace Kiss.UI.Dialogs
         {
             get
             {
-                if (PlayerPrefs.HasKey(PlayerPrefsKeys.magicalKissShownDate))
+                System.DateTime previousDate;
+                if (PlayerPrefs.HasKey(PlayerPrefsKeys.magicalKissShownDate) && System.DateTime.TryParse(PlayerPrefs.GetString(PlayerPrefsKeys.magicalKissShownDate), out previousDate))
                 {
-                    var previousDate = System.DateTime.Parse(PlayerPrefs.GetString(PlayerPrefsKeys.magicalKissShownDate));
                     return (System.DateTime.Now - previousDate).TotalHours >= 4;
                 }
                 return true;

@@ -94,9 +94,9 @@ namespace Kiss.UI.Dialogs
         {
             var rawLeagueExpirationTime = PlayerPrefs.GetString(PlayerPrefsKeys.leagueExpirationTime);
             var aDayAhead = new TimeSpan(1, 0, 0, 0).Ticks;
-            var lastExpirationTime = string.IsNullOrEmpty(rawLeagueExpirationTime)
-                ? DateTime.MinValue
-                : DateTime.Parse(PlayerPrefs.GetString(PlayerPrefsKeys.leagueExpirationTime));
+            DateTime lastExpirationTime;
+            if(string.IsNullOrEmpty(rawLeagueExpirationTime) || !DateTime.TryParse(rawLeagueExpirationTime, out lastExpirationTime))
+                lastExpirationTime = DateTime.MinValue;
             var newExpirationTime = DateTime.UtcNow.AddSeconds(ReadOnlySingletonMonoBehaviour<PlayerStats, PlayerStatsReadOnly>.readOnly.league.expire);
 
             if(Math.Abs(lastExpirationTime.Ticks - newExpirationTime.Ticks) < aDayAhead * 0.5f) return false;

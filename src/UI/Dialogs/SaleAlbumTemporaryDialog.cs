@@ -26,9 +26,9 @@ namespace Kiss.UI.Dialogs
         {
             get
             {
-                if(PlayerPrefs.HasKey(PlayerPrefsKeys.aprilSaleShownDate))
+                DateTime date;
+                if(PlayerPrefs.HasKey(PlayerPrefsKeys.aprilSaleShownDate) && DateTime.TryParse(PlayerPrefs.GetString(PlayerPrefsKeys.aprilSaleShownDate), out date))
                 {
-                    var date = DateTime.Parse(PlayerPrefs.GetString(PlayerPrefsKeys.aprilSaleShownDate));
                     return(DateTime.Now - date).TotalHours >= 6;
                 }
                 return true;

@@ -24,9 +24,9 @@ namespace Kiss.UI.Dialogs
             {
                 var delay = new TimeSpan(_delayInHours, 0, 0);
 
-                if(PlayerPrefs.HasKey(PlayerPrefsKeys.coinsSalePromoShownDate))
+                DateTime date;
+                if(PlayerPrefs.HasKey(PlayerPrefsKeys.coinsSalePromoShownDate) && DateTime.TryParse(PlayerPrefs.GetString(PlayerPrefsKeys.coinsSalePromoShownDate), out date))
                 {
-                    DateTime date = DateTime.Parse(PlayerPrefs.GetString(PlayerPrefsKeys.coinsSalePromoShownDate));
                     return DateTime.Now - date > delay;
                 }
 
