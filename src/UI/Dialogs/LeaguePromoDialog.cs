@@ -15,7 +15,7 @@ namespace Kiss.UI.Dialogs
 
 		public override IEnumerator OnShow(ProgressState state, object parameter = null)
 		{
-			base.OnShow(state, parameter);
+			yield return base.OnShow(state, parameter);
 
 			ShownPopupSaveRequest r = new ShownPopupSaveRequest { popup = PopupType.league };
 			_game.backendConnection.SendServerRequestAsync<ShownPopupSaveRequest, JObject>(r);
