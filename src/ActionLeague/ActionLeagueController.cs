@@ -482,7 +482,7 @@ namespace Kiss.ActionLeague {
                 yield return anim.bundle;
                 if (!String.IsNullOrEmpty(anim.bundle.error) || anim.bundle.bundle == null) {
                     Debug.LogError("Can't load action animation: failed to load from:" + bundleUrl + ", " + anim.bundle.error);
-                    yield break;
+                    continue;
                 }
                 var asyncOp = anim.bundle.bundle.LoadAssetAsync("Animation.prefab");
                 yield return asyncOp;
