@@ -82,19 +82,19 @@ namespace Kiss.UI.ActionLeague
 
 		private void SetupPlayers()
 		{
-			List<PlayerActionLeagueSlotView> list = new List<PlayerActionLeagueSlotView>();
-			List<GameObject> list2 = new List<GameObject>();
+			List<PlayerActionLeagueSlotView> slots = new List<PlayerActionLeagueSlotView>();
+			List<GameObject> separators = new List<GameObject>();
 			foreach (Transform item in _playersContainer)
 			{
 				item.gameObject.SetActive(value: false);
 				PlayerActionLeagueSlotView component = item.GetComponent<PlayerActionLeagueSlotView>();
 				if (component == null && item.gameObject != _noLeadersYetPlaceholder)
 				{
-					list2.Add(item.gameObject);
+					separators.Add(item.gameObject);
 				}
 				else if (component != null)
 				{
-					list.Add(component);
+					slots.Add(component);
 				}
 			}
 			_noLeadersYetPlaceholder.SetActive(_subgroup.users == null || _subgroup.users.Count == 0);
@@ -102,17 +102,17 @@ namespace Kiss.UI.ActionLeague
 			{
 				return;
 			}
-			bool flag = true;
+			bool isFirst = true;
 			foreach (ContestUserReadOnly user in _subgroup.users)
 			{
-				if (flag)
+				if (isFirst)
 				{
-					flag = false;
+					isFirst = false;
 				}
-				else if (list2.Count > 0)
+				else if (separators.Count > 0)
 				{
-					GameObject gameObject = list2[0];
-					list2.RemoveAt(0);
+					GameObject gameObject = separators[0];
+					separators.RemoveAt(0);
 					gameObject.gameObject.SetActive(value: true);
 					gameObject.transform.SetAsLastSibling();
 				}
@@ -120,7 +120,7 @@ namespace Kiss.UI.ActionLeague
 				{
 					UnityEngine.Object.Instantiate(_playersSeparator, _playersContainer);
 				}
-				GetContestPlayerSlot(list).Initialize(user, _subgroup.place, (int)user.user.contestPoints, SingletonMonoBehaviour<ActionLeagueController>.instance.GetPointsIcon(), ReadOnlySingletonMonoBehaviour<PlayerStats, PlayerStatsReadOnly>.readOnly.profile != null && ReadOnlySingletonMonoBehaviour<PlayerStats, PlayerStatsReadOnly>.readOnly.profile.userId == user.user.userId, _subgroup.rewards != null);
+				GetContestPlayerSlot(slots).Initialize(user, _subgroup.place, (int)user.user.contestPoints, SingletonMonoBehaviour<ActionLeagueController>.instance.GetPointsIcon(), ReadOnlySingletonMonoBehaviour<PlayerStats, PlayerStatsReadOnly>.readOnly.profile != null && ReadOnlySingletonMonoBehaviour<PlayerStats, PlayerStatsReadOnly>.readOnly.profile.userId == user.user.userId, _subgroup.rewards != null);
 			}
 		}
 
@@ -135,8 +135,8 @@ namespace Kiss.UI.ActionLeague
 			if (rewards != null && !rewards.isEmpty && rewards.products != null)
 			{
 				_rewardCaption.text = LocalizationData.instance.GetString("reward", "Reward");
-				bool flag = rewards.products.Count == 1 && rewards.products[0].productId == ProductType.Coins && (rewards.goods == null || rewards.goods.Count == 0) && rewards.frame == null && (rewards.hats == null || rewards.hats.Count == 0) && (rewards.icons == null || rewards.icons.Count == 0);
-				_prizesObj.SetActive(!flag);
+				bool onlyCoins = rewards.products.Count == 1 && rewards.products[0].productId == ProductType.Coins && (rewards.goods == null || rewards.goods.Count == 0) && rewards.frame == null && (rewards.hats == null || rewards.hats.Count == 0) && (rewards.icons == null || rewards.icons.Count == 0);
+				_prizesObj.SetActive(!onlyCoins);
 				RewardProduct rewardProduct = rewards.products.Find((RewardProduct x) => x.productId == ProductType.Coins);
 				if (rewardProduct != null)
 				{

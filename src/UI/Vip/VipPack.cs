@@ -46,15 +46,15 @@ namespace Kiss.UI.Vip
     {
       this.visible = true;
       this._data = data;
-      int num1 = Mathf.RoundToInt((float) ((ulong) data.pack.vipTime / 60UL / 60UL / 24UL));
-      int num2 = num1 / 7;
+      int days = Mathf.RoundToInt((float) ((ulong) data.pack.vipTime / 60UL / 60UL / 24UL));
+      int weeks = days / 7;
       if (this.titleInOneLine)
-        this._title.text = LocalizationData.instance.GetString("vip_n_days", "VIP \n{amount} days").Replace("{amount}", num1.ToString()).Replace("\n", string.Empty);
+        this._title.text = LocalizationData.instance.GetString("vip_n_days", "VIP \n{amount} days").Replace("{amount}", days.ToString()).Replace("\n", string.Empty);
       else
-        this._title.text = LocalizationData.instance.GetString("vip_n_days", "VIP \n{amount} days").Replace("{amount}", num1.ToString());
+        this._title.text = LocalizationData.instance.GetString("vip_n_days", "VIP \n{amount} days").Replace("{amount}", days.ToString());
       string localizedPriceString = data.storeMetadata.localizedPriceString;
-      string input = localizedPriceString.Replace(new Regex("\\d+\\s?\\d*\\.?\\,?\\d*").Match(localizedPriceString).Value, Math.Round((double) data.storeMetadata.localizedPrice / (double) num2, 2).ToString());
-      this._costInWeek.text = LocalizationData.instance.GetString("money_in_time", "{amount} in week").Replace("{currency}", string.Empty).Replace("{amount}", input);
+      string costInWeek = localizedPriceString.Replace(new Regex("\\d+\\s?\\d*\\.?\\,?\\d*").Match(localizedPriceString).Value, Math.Round((double) data.storeMetadata.localizedPrice / (double) weeks, 2).ToString());
+      this._costInWeek.text = LocalizationData.instance.GetString("money_in_time", "{amount} in week").Replace("{currency}", string.Empty).Replace("{amount}", costInWeek);
       this._cost.text = localizedPriceString;
       this._buyButton.interactable = true;
       if (!(this._stiker != null) || !(this._stikerText != null))
