@@ -167,14 +167,44 @@ namespace Kiss.Tests
 			using (var game = new Game())
 			{
 				OpenLinkDialogAsGuest(game);
-
-				Engine.Input("press LinkSocnetDialogView.OnVKBtnPressed");
-				Assert.True(Engine.RunUntil(() => game.server.log.Count(l => l.StartsWith("HTTP GET api/session?")) == 2, 30f));
-				game.WaitFor<LobbyScreenView>();
-				Assert.Contains(game.server.log, l => l.StartsWith("HTTP GET api/session/merge_account?") && l.Contains("&mPlatformId=vk"));
-				Assert.Contains("&platformId=vk&", game.server.log.Last(l => l.StartsWith("HTTP GET api/session?")));
+				LinkVKontakteAndPlayOn(game, "LinkSocnetDialogView");
 				Assert.Equal("VkontakteSocialNetwork", PlayerPrefs.GetString(PlayerPrefsKeys.lastUsedSocnetPrefsKey));
 			}
+		}
+
+		[Fact]
+		public void GuestWhoseFirstVKontakteLoginFailsLinksItOnTheRetry()
+		{
+			using (var game = new Game())
+			{
+				OpenLinkDialogAsGuest(game);
+				LinkVKontakteAndPlayOn(game, "LinkSocnetDialogView", firstLoginFails: true);
+			}
+		}
+
+		[Fact]
+		public void GuestAtTheEndOfTheTutorialLinksVKontakteOnTheRetryOfAFailedLogin()
+		{
+			using (var game = Game.Answering(("api/tutorial/get", TutorialAtItsLastStep())))
+			{
+				OpenPersonalDataAtTheEndOfTheTutorial(game);
+				LinkVKontakteAndPlayOn(game, "PersonalDataDialogView", firstLoginFails: true);
+			}
+		}
+
+		private static void LinkVKontakteAndPlayOn(Game game, string dialog, bool firstLoginFails = false)
+		{
+			bool retrying = false;
+			Application.logMessageReceived += (message, stack, type) => retrying |= message.StartsWith("Failed to login social network, retrying");
+			if (firstLoginFails)
+				Engine.Input("EnableSocnetLoginFailTest");
+			Engine.Input("press " + dialog + ".OnVKBtnPressed");
+			Assert.True(Engine.RunUntil(() => retrying == firstLoginFails, 10f));
+			Engine.Input("DisableSocnetLoginFailTest");
+			game.WaitSent("api/session/merge_account", "&mPlatformId=vk");
+			Assert.True(Engine.RunUntil(() => game.Count("api/session") == 2, 30f));
+			game.WaitFor<LobbyScreenView>();
+			Assert.Contains("&platformId=vk&", game.server.log.Last(l => l.StartsWith("HTTP GET api/session?")));
 		}
 
 		[Fact]
@@ -271,13 +301,7 @@ namespace Kiss.Tests
 		{
 			using (var game = Game.Answering(("api/tutorial/get", TutorialAtItsLastStep())))
 			{
-				game.StartInLobby();
-				Engine.Input("press LobbyScreenView.OnPlayButtonPressed");
-				game.WaitFor<RoomScreenView>();
-				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<RoomTutorialPanel>().reward.text == "100", 10f));
-				Engine.Input("click _tutorial/exitButton");
-				game.WaitFor<PersonalDataDialogView>();
-
+				OpenPersonalDataAtTheEndOfTheTutorial(game);
 				Engine.Input("type _nameInputField ");
 				Assert.Contains("_nameInputField [input \"Local User\"]", Engine.Input("screen"));
 				Engine.Input("type _nameInputField " + new string('a', 21));
@@ -316,6 +340,16 @@ namespace Kiss.Tests
 				Assert.Contains("\"You can not set an age less than 4 or more than 17 years\"", Engine.Input("screen"));
 				Assert.False(game.Sent("api/me/save"));
 			}
+		}
+
+		private static void OpenPersonalDataAtTheEndOfTheTutorial(Game game)
+		{
+			game.StartInLobby();
+			Engine.Input("press LobbyScreenView.OnPlayButtonPressed");
+			game.WaitFor<RoomScreenView>();
+			Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<RoomTutorialPanel>().reward.text == "100", 10f));
+			Engine.Input("click _tutorial/exitButton");
+			game.WaitFor<PersonalDataDialogView>();
 		}
 
 		private static string TutorialAtItsLastStep()
