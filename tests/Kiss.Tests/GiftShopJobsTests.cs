@@ -73,7 +73,7 @@ namespace Kiss.Tests
 		[Fact]
 		public void SendGiftsFromAPlayersProfile()
 		{
-			using (var game = new Game())
+			using (var game = Game.Answering(("api/SmartOptions/get", "{\"giftCollections\":[[{\"group_id\":1,\"name\":\"Frames\",\"collections\":[{\"collection_id\":21,\"name\":\"Sparks\",\"reward\":{\"id\":\"21\",\"type\":\"frames\",\"rarity\":1},\"gifts\":[{\"gift_id\":7,\"count\":3}]}]}],[]],\"unique_animation_items_enabled\":true}")))
 			{
 				EnterRoomAndSelectAPlayer(game);
 				Engine.Input("click _profileButton");
@@ -88,6 +88,29 @@ namespace Kiss.Tests
 				Assert.Contains(game.server.log, l => l.Contains("api/gift/send") && l.Contains("\"receiverId\":7") && l.Contains("\"giftId\":7"));
 				Assert.Equal(1490UL, Stats.PlayerStats.readOnly.money);
 				Assert.True(Engine.RunUntil(() => Screen().Contains("_giftsCountText \"1\""), 5));
+				Engine.Input("click _collectionsTab");
+				Engine.RunFor(0.5f);
+				Assert.Contains("_nameCaption \"Sparks\"", Screen());
+			}
+		}
+
+		[Fact]
+		public void SendAGiftToEveryoneInTheRoomRightAfterAGiftToOnePlayer()
+		{
+			using (var game = Game.Answering(("api/room/get", "{\"players\":[{\"userId\":7,\"firstName\":\"Anna\",\"sex\":2,\"age\":24,\"collections\":[]},{\"userId\":42,\"firstName\":\"Local User\",\"sex\":1,\"age\":25,\"collections\":[]},"
+				+ "{\"userId\":8,\"firstName\":\"Boris\",\"sex\":1,\"age\":30,\"collections\":[]}" + string.Concat(Enumerable.Repeat(",null", 9)) + "]}")))
+			{
+				EnterRoomAndSelectAPlayer(game);
+				Engine.Input("GiftsPool1");
+				Engine.Input("click _giftButton");
+				game.WaitFor<Kiss.UI.Shop.GiftsAndCollectionsShopView>();
+				Engine.RunFor(0.5f);
+				Engine.Input("press GiftItemView.OnPressed");
+				Engine.Input("press GiftItemView.OnPressed");
+				Engine.Input("press RoomScreenView.OnMultipleGiftsPressed");
+				Engine.Input("press GiftItemView.OnPressed");
+				Assert.Equal(1460UL, Stats.PlayerStats.readOnly.money);
+				Assert.True(Engine.RunUntil(() => game.Sent("api/gift/send", "{\"receiverId\":8,"), 10));
 			}
 		}
 	}
