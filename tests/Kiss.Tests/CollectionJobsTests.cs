@@ -90,13 +90,21 @@ namespace Kiss.Tests
 		[Fact]
 		public void StickersBoosterFromTheLobbySlideUncoversTheBoughtSticker()
 		{
-			using (var game = new Game())
+			using (var game = Game.Answering(("status", "{\"money\":40}")).StartInLobby())
 			{
-				game.StartInLobby();
 				Engine.Input("click _salePrefab(Clone)/_button");
 				game.WaitFor<StickersBoostersDialogView>();
 				Assert.Contains("\"Buy for 50\"", Engine.Input("screen"));
+				Engine.Input("press StickersBoostersDialogView.OnBuyPressed");
+				game.WaitFor<MessageDialogView>();
+				Assert.Contains("\"You are short of 10 Coins", Engine.Input("screen"));
+				Engine.Input("click MessageDlg(Clone)/_button");
+				Assert.True(Engine.RunUntil(() => !Game.Shows<MessageDialogView>(), 5f));
+				game.server.Push("sticker_received", "{\"user_id\":42,\"sticker_id\":11}");
+				Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains("_description \"You got a sticker"), 5f));
 
+				game.server.Push("prizes.received", "{\"products\":[{\"type\":1,\"count\":100}]}");
+				Assert.True(Engine.RunUntil(() => PlayerStats.readOnly.money == 140, 5f));
 				Engine.Input("press StickersBoostersDialogView.OnBuyPressed");
 				Assert.True(Engine.RunUntil(() => game.Sent("api/sticker/buy_booster"), 5f));
 				Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains("_rarenessText \"Common\""), 5f));
@@ -262,7 +270,7 @@ namespace Kiss.Tests
 		[Fact]
 		public void ClubLeagueShowsTheClubsTableAndItsRewardIsCollected()
 		{
-			string leagues = "{\"clan_league\":{\"leagues\":[{\"league_id\":1,\"name\":\"Wood clubs\",\"limit\":150,\"prizes\":[]}]}}";
+			string leagues = "{\"clan_league\":{\"leagues\":[{\"league_id\":1,\"name\":\"Wood clubs\",\"limit\":150,\"prizes\":[]}]},\"clan_league_state\":{\"league_id\":1,\"time_left\":86400,\"status\":0}}";
 			using (var game = Game.Answering(("api/SmartOptions/get", leagues)).StartInLobby())
 			{
 				Engine.Input("press ClubLeagueStatPanel.OnPressed");
@@ -270,6 +278,10 @@ namespace Kiss.Tests
 				Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains("_nameCaption \"Early Birds\""), 5f));
 				Assert.Contains("_currentLeagueCaption \"Wood clubs\"", Engine.Input("screen"));
 				Assert.Contains("_nameCaption \"Night Owls\"\n          _userAmountCaption \"1/20\"\n          _pointsCaption \"120\"", Engine.Input("screen"));
+				Engine.Input("press ClanLeagueScreenView.OnBackPressed");
+				game.WaitFor<LobbyScreenView>();
+				Engine.Input("press ClubLeagueLobbyWidget.OnPress");
+				game.WaitFor<ClanLeagueScreenView>(5f);
 				Engine.Input("press ClanLeagueScreenView.OnBackPressed");
 				game.WaitFor<LobbyScreenView>();
 
