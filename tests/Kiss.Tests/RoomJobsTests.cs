@@ -285,11 +285,13 @@ namespace Kiss.Tests
 		[Fact]
 		public void SendAnActionToAPlayer()
 		{
-			using (var game = Game.Answering(
-				("api/me/get", "{\"actions_state\":{},\"active_goods\":[{\"id\":\"f1\",\"type\":\"frames\"}]}"),
-				("api/SmartOptions/get", "{\"unique_animation_items_enabled\":true,\"unique_animation_items\":[{\"type\":\"frames\",\"items\":[{\"id\":\"f1\",\"type\":\"frames\",\"action_id\":1,\"action_cost\":10}]}]}")))
+			using (var game = Game.Answering(("api/me/get", "{\"actions_state\":{},\"active_goods\":[{\"id\":\"f1\",\"type\":\"frames\"}]}")))
 			{
+				game.Answer("api/SmartOptions/get", "{\"unique_animation_items_enabled\":true,\"unique_animation_items\":[{\"type\":\"frames\",\"actions_animations\":\"" + game.url + "/actions/{id}\",\"items\":["
+					+ "{\"id\":\"f1\",\"type\":\"frames\",\"action_id\":1,\"action_cost\":10},{\"id\":\"f2\",\"type\":\"frames\",\"action_id\":2,\"action_cost\":10}]}]}");
 				EnterRoom(game);
+				Assert.True(game.Sent("actions/1"));
+				Assert.True(game.Sent("actions/2"), "the frames after a failed one were not loaded");
 				Engine.Input("press PlayerSlot.OnPressed");
 				Engine.Input("click _actionButton");
 				Assert.True(Engine.RunUntil(() => game.Sent("api/actions/execute", "{\"action_id\":1,\"receiver_id\":7,"), 5));
@@ -297,6 +299,20 @@ namespace Kiss.Tests
 				game.server.Push("actions.got_action", "{\"actionId\":1,\"receiverId\":7,\"roomId\":1,\"sender\":{\"userId\":42,\"firstName\":\"Local User\"},\"message\":\"Local User gave Anna five\"}");
 				Engine.RunFor(0.5f);
 				Assert.Contains("_text \"Local User gave Anna five\"", Engine.Input("screen"));
+			}
+		}
+
+		[Fact]
+		public void APlayerEnteringWithAnEffectThatFailsToLoadStillTakesTheSeat()
+		{
+			using (var game = Game.Answering(("api/SmartOptions/get", "{\"effectsEnabled\":true,\"effects\":{\"template\":\"\",\"room_enter_effect\":[{\"effectId\":1,\"rarity\":1}]}}")))
+			{
+				game.Answer("api/SmartOptions/get", "{\"roomAvatarEffectTemplate\":\"" + game.url + "/effects/{type}_{id}\"}");
+				EnterRoom(game);
+				game.server.Push("room.userEnter", "{\"roomId\":1,\"position\":3,\"user\":{\"userId\":8,\"firstName\":\"Olga\",\"active_effects\":[{\"effectId\":1,\"effectType\":0}]}}");
+				Assert.True(Engine.RunUntil(() => game.Sent("effects/RoomEnter_1"), 5));
+				UnityEngine.Animator slot = UnityEngine.Object.FindObjectOfType<RoomScreenView>().playerSlots[3].GetComponent<UnityEngine.Animator>();
+				Assert.True(Engine.RunUntil(() => slot.GetBool("presence"), 5));
 			}
 		}
 
