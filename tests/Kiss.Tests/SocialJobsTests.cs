@@ -240,8 +240,18 @@ namespace Kiss.Tests
 		[Fact]
 		public void AClanMemberWhoIsNotTheOwnerMayLeaveButNeitherEditNorRemove()
 		{
-			using (var game = StartInMyClan(("api/clan/get", _myClan.Replace("\"owner_id\":42", "\"owner_id\":43"))))
+			using (var game = StartInMyClan(("api/clan/get", _myClan.Replace("\"owner_id\":42", "\"owner_id\":43")), ("api/clan/leave", "{\"error\":\"cannot_leave\"}")))
 			{
+				Engine.Input("click _leaveButton");
+				game.WaitFor<ClanLeaveDialogView>();
+				Engine.Input("click ClanLeaveDialog(Clone)/_button");
+				game.WaitSent("api/clan/leave");
+				Assert.True(Engine.RunUntil(() => !Game.Shows<ClanLeaveDialogView>(), 5f));
+				Settle();
+				Assert.Equal(7, Kiss.Stats.PlayerStats.readOnly.profile.clanId);
+				Assert.True(Game.Shows<ClanScreenView>());
+				game.Answer("api/clan/leave", "{\"error\":null}");
+
 				string screen = Screen();
 				Assert.Contains("_leaveButton [button]", screen);
 				Assert.DoesNotContain("_optionsButton", screen);
