@@ -96,6 +96,17 @@ namespace Kiss.Tests
 			}
 		}
 
+		[Theory]
+		[InlineData("150 ₽", "150 ₽")]
+		[InlineData("0", "0")]
+		[InlineData("$1,500", "$1,500")]
+		[InlineData("1 500,00 ₽", "1 500 ₽")]
+		[InlineData("$10.50", "$10.5")]
+		public void BankPriceLosesOnlyTheZerosAfterItsDecimalSeparator(string storePrice, string shown)
+		{
+			Assert.Equal(shown, Kiss.Utils.Extensions.TruncatePrice(storePrice));
+		}
+
 		[Fact]
 		public void EnvelopeStatusSetsMoneyRoomAndVipUntilTheVipEnds()
 		{
