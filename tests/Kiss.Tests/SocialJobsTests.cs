@@ -385,6 +385,10 @@ namespace Kiss.Tests
 				Settle();
 				Assert.Equal(1, UnityEngine.PlayerPrefs.GetInt(PlayerPrefsKeys.isSoundOff));
 				Assert.Contains("_nameInputField [input \"Lena\"]", Screen());
+
+				Engine.Input("type _nameInputField Ann & Bo");
+				Assert.True(Engine.RunUntil(() => Saves(game).Length == 7, 5f));
+				Assert.Contains("firstName=Ann%20%26%20Bo&birthday=", Saves(game)[6]);
 			}
 		}
 
@@ -563,6 +567,21 @@ namespace Kiss.Tests
 				Assert.True(Engine.RunUntil(() => Shows("Still there?"), 5f));
 				Assert.Equal("3", Unread());
 				Assert.False(Shows("Hi there"));
+			}
+		}
+
+		[Fact]
+		public void AMessageFromANewPersonShowsTheirDialogInAnEmptyDialogsList()
+		{
+			using (var game = Game.Answering(("api/messenger/get_chats", "{\"result\":[]}")).StartInLobby())
+			{
+				Engine.Input("press LobbyScreenView.OnDialogsListButtonPressed");
+				game.WaitFor<Kiss.UI.UserDialogs.DialogsScreenView>();
+				game.WaitSent("api/messenger/get_chats");
+				Settle();
+				game.server.Push("messenger.receive_message", "{\"message\":{\"message\":{\"time\":1796947300,\"text\":\"Hey\",\"direction\":true},\"sender\":{\"userId\":44,\"firstName\":\"Boris\",\"sex\":1},\"unreaded_count\":1}}");
+				Engine.RunUntil(() => Shows("Boris"), 5f);
+				Assert.Contains("_userName \"Boris\"", Screen());
 			}
 		}
 
