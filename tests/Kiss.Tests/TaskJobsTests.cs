@@ -83,6 +83,29 @@ namespace Kiss.Tests
 			}
 		}
 
+		[Theory]
+		[InlineData("{}", "UserTaskWidget", "_userTaskWidgetPrefab(Clone)/_takeButton")]
+		[InlineData(_dailyQuests, "NoviceTaskWidget", "NoviceTaskWidget(Clone)/_rewardBtn")]
+		public void TaskRewardTakenInTheListLeavesTheRewardOfTheNextFinishedTaskTakeable(string options, string widget, string button)
+		{
+			string Finished(int id) => "{\"taskId\":" + id + ",\"title\":\"Task " + id + "\",\"isFinished\":true,\"isCanCancel\":true,"
+				+ "\"subtasks\":[{\"paramId\":\"kiss\",\"count\":3,\"total\":3}],\"prizes\":[{\"type\":\"Coins\",\"count\":50}]}";
+			using (var game = Game.Answering(("api/SmartOptions/get", options), ("api/SmartOptions/get", "{\"userTasks\":[" + Finished(1) + "]}"),
+				("api/tasks/finish", "{\"newTasks\":[" + Finished(2) + "]}")))
+			{
+				game.StartInLobby();
+				Engine.Input("press LobbyScreenView.OnTaskButtonPressed");
+				Engine.Input("click NoviceTasks");
+				Shown("\"Task 1\"");
+				Engine.Input("press " + widget + ".OnTakeRewardButtonPressed");
+				game.WaitSent("api/tasks/finish", "taskId=1");
+				Shown("\"Task 2\"");
+				Assert.StartsWith("clicked", Engine.Input("click " + button));
+				Engine.Input("press " + widget + ".OnTakeRewardButtonPressed");
+				game.WaitSent("api/tasks/finish", "taskId=2");
+			}
+		}
+
 		[Fact]
 		public void RefusedKissBringsTheRatingDialogAndALowRatingSendsAReview()
 		{
