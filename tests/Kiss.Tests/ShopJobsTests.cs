@@ -4,6 +4,7 @@ using System.Linq;
 using Kiss.Host;
 using Kiss.IAP;
 using Kiss.Network;
+using Kiss.Stats;
 using Kiss.UI;
 using Kiss.UI.CoinsStore;
 using Kiss.UI.Dialogs;
@@ -158,6 +159,28 @@ namespace Kiss.Tests
 				Engine.Input("press WheelBuyItem.OnPressed");
 				Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains("_spinsPanel\n    _valueText \"1\""), 5f));
 				Assert.Contains(game.server.log, l => l.StartsWith("HTTP POST api/payment/buyProductForCoins {\"type\":4,\"count\":1"));
+				Engine.Input("press WheelBuyItem.OnPressed");
+				Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains("_spinButton [button]\n    Text \"Spin wheel\"\n  _freeSpinIcon\n  _spinsPanel\n    _valueText \"2\""), 5f));
+
+				// No prize after a prize flies nothing; a spin the server refuses or fails stops the wheel and gives the spin back.
+				var wheel = UnityEngine.Object.FindObjectOfType<WheelOfFortune>();
+				foreach (var answer in new[] { ("api/wheel/wheelOfFortune", "{\"wheelGiftId\":0}"), ("api/wheel/wheelOfFortune", "{\"result\":false}"), ("api/wheel/wheelOfFortune.error", "{\"error\":\"busy\"}") })
+				{
+					game.Answer(answer.Item1, answer.Item2);
+					Engine.Input("press WheelOfFortuneScreenView.OnSpinPressed");
+					Assert.True(wheel.isSpinning);
+					Assert.True(Engine.RunUntil(() => !wheel.isSpinning, 10f), "the wheel still spins after " + answer.Item2);
+					Engine.RunFor(1f);
+					Assert.DoesNotContain("_imageItemPrefab(Clone)", Engine.Input("screen"));
+					Assert.Contains("_spinButton [button]\n    Text \"Spin wheel\"\n  _freeSpinIcon\n  _spinsPanel\n    _valueText \"1\"", Engine.Input("screen"));
+				}
+
+				game.Answer("api/payment/buyProductForCoins.error", "{\"error\":\"busy\"}");
+				ulong coins = PlayerStats.readOnly.money;
+				Engine.Input("press WheelBuyItem.OnPressed");
+				Assert.True(Engine.RunUntil(() => game.Count("api/payment/buyProductForCoins") == 3, 5f));
+				Engine.RunFor(1f);
+				Assert.Equal(coins, PlayerStats.readOnly.money);
 			}
 		}
 
