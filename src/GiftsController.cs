@@ -311,8 +311,8 @@ namespace Kiss
                 .Select(x => new Kiss.Basic.GiftPack {giftId = x.gift.giftId, count = x.count, isNoviceFreeGift = x.isNoviceFree})
                 .ToList();
 
-            requiredCoinsAmount +=
-                (uint) (requiredLevels * (collection.gifts.Sum(x => x.cost * x.count)));
+            uint levelsCoinsAmount = (uint) (requiredLevels * (collection.gifts.Sum(x => x.cost * x.count)));
+            requiredCoinsAmount += levelsCoinsAmount;
 
             if (PlayerStats.readOnly.money < requiredCoinsAmount && !isTutorial)
             {
@@ -325,10 +325,9 @@ namespace Kiss
             var revertLocalGifts = AddLocalGifts(profile, packs, isTutorial);
             var revertLocalCollections = profile.AddCollections(collection, (uint) requiredLevels);
 
-            uint localRequiredCoinsAmount = (uint) (requiredLevels * (collection.gifts.Sum(x => x.cost * x.count)));
-            _playerStats.money.local -= localRequiredCoinsAmount;
+            _playerStats.money.local -= levelsCoinsAmount;
 
-            revertLocalCollections += new RevertAction(() => _playerStats.money.local += localRequiredCoinsAmount);
+            revertLocalCollections += new RevertAction(() => _playerStats.money.local += levelsCoinsAmount);
 
             if (!isTutorial)
             {
