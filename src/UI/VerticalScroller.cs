@@ -185,17 +185,7 @@ namespace Kiss.UI
 
         public void AddDataToTop(IScrollElementData newData)
         {
-            _data.Insert(0, newData);
-            if (_currentVisible.Count == 0)
-            {
-                _topVisibleIdx = _bottomVisibleIdx = _aligment == Aligment.Bottom ? _data.Count - 1 : 0;
-            }
-            else
-            {
-                _topVisibleIdx += 1;
-                _bottomVisibleIdx += 1;
-            }
-            UpdateClipping();
+            AddDataToTop(new List<IScrollElementData> { newData });
         }
 
         public void AddDataToBottom(IScrollElementData newData)
