@@ -22,23 +22,18 @@ namespace Kiss.UI.Lobby
 				var clubLeague = Mellemex.Utils.ReadOnlySingletonMonoBehaviour<Kiss.Stats.PlayerStats, Kiss.Stats.PlayerStatsReadOnly>.readOnly.clanLeague;
 				var status = clubLeague != null ? clubLeague.status : ClanLeagueStatus.haventLeague;
 				if (status == ClanLeagueStatus.haventClan) {
-					((Action)(() => {
                         Statistic.Send(Kiss.Statistics.LogKeys.clubLeagueWidgetPressed, string.Empty, "fromMetaWidget");
 
 						FunctionalTask task = new FunctionalTask(SingletonMonoBehaviour<UIManager>.instance.ShowScreenAsync<Kiss.UI.Clans.ClanSearchScreen>);
 						SingletonMonoBehaviour<LoadingScreen>.instance.Show(
 							task, !UIManager.instance.IsScreenCached<Kiss.UI.Clans.ClanSearchScreen>(), false);
-					}))();
-					return;
-				}
-
-				((Action)(() => {
+				} else {
                     Statistic.Send(Kiss.Statistics.LogKeys.clubLeagueWidgetPressed, string.Empty, "fromMetaWidget");
 
 					var task = new FunctionalTaskWithParameter<object>(SingletonMonoBehaviour<UIManager>.instance.ShowScreenAsync<Kiss.UI.Leagues.ClanLeagueScreen>, "fromMetaWidget");
 					SingletonMonoBehaviour<LoadingScreen>.instance.Show(
 						task, !UIManager.instance.IsScreenCached<Kiss.UI.Leagues.ClanLeagueScreen>(), false);
-				}))();
+				}
 			};
 		}
 
