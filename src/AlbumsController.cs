@@ -113,6 +113,12 @@ namespace Kiss {
 
                 if (collection.prizes.goods != null) {
                     foreach (Good good in collection.prizes.goods) {
+                        Inventory inventory = _game.playerStats.inventory;
+                        InventoryBag bag = good.artifactType == Artifact.Type.Frames ? inventory.framesBag : good.artifactType == Artifact.Type.Hats ? inventory.hatsBag : inventory.iconsBag;
+                        string goodId = good.itemId.ToString();
+                        if (bag.goods.TrueForAll(x => x.id != goodId)) {
+                            revert += () => bag.RemoveGoodById(goodId);
+                        }
                         _game.playerStats.inventory.AddExpiredGood(
                             new ExpiredGood {
                                 type = good.artifactType,

@@ -106,11 +106,13 @@ namespace Kiss.ActionLeague {
             _backendConnection.RemoveListener<ActionLeaguePointReceived>(OnActionLeaguePointReceived);
             _backendConnection.RemoveListener<ActionLeagueContestPointsReceived>(OnActionLeagueContestPointsReceived);
             _backendConnection.RemoveListener<ActionCompleatedReceived>(OnActionCompleatedReceived);
+            _backendConnection.RemoveListener<ActionReceived>(OnActionReceived);
 
             _backendConnection.AddListener<ActionLeagueRoleReceived>(OnActionLeagueRoleReceived);
             _backendConnection.AddListener<ActionLeaguePointReceived>(OnActionLeaguePointReceived);
             _backendConnection.AddListener<ActionLeagueContestPointsReceived>(OnActionLeagueContestPointsReceived);
             _backendConnection.AddListener<ActionCompleatedReceived>(OnActionCompleatedReceived);
+            _backendConnection.AddListener<ActionReceived>(OnActionReceived);
             SetupTimer();
 
             if (_gameConfig != null && _gameConfig.contestAction != null && _gameConfig.contestAction.actions != null) {
@@ -123,7 +125,7 @@ namespace Kiss.ActionLeague {
         #region Action League Role
         public SpriteRef GetActionIcon(ActionLeagueData actionState) {
             int id = actionState.overalActionCounters.OrderByDescending(element => element.count).FirstOrDefault().id;
-            return _allActions[id];
+            return GetActionIcon(id);
         }
         public SpriteRef GetActionIcon(int id) {
             if (id >= 1 && id < _allActions.Count() + 1) {
@@ -133,7 +135,7 @@ namespace Kiss.ActionLeague {
         }
         public SpriteRef GetMyActionIcon() {
             int id = _playerStats.profile.actionState.overalActionCounters.OrderByDescending(element => element.count).FirstOrDefault().id;
-            return _allActions[id];
+            return GetActionIcon(id);
         }
         public SpriteRef GetPointsIcon() {
             return GetPointsIcon(_playerStats.profile.actionState);
@@ -320,6 +322,10 @@ namespace Kiss.ActionLeague {
         void OnActionLeagueRoleReceived(ActionLeagueRoleReceived receivedData) {
             if (_verboseLogging) {
                 Debug.Log("[ActionLeagueController] LeagueRoleReceived, role: " + receivedData.role);
+            }
+
+            if (receivedData.userId != _playerStats.profile.userId && receivedData.userId != 0) {
+                return;
             }
 
             if (receivedData.userId == _playerStats.profile.userId) {

@@ -226,7 +226,7 @@ namespace Kiss.UI
                 parameter = parameter
             };
 
-            if (_requiredToShowDialogsImmediately.All(x => x.dialogType != dialogShowInfo.dialogType))
+            if (_requiredToShowDialogsImmediately.All(x => x.dialogType != dialogShowInfo.dialogType || !Equals(x.parameter, dialogShowInfo.parameter)))
             {
                 _requiredToShowDialogsImmediately.Add(dialogShowInfo);
             }

@@ -210,7 +210,8 @@ namespace Kiss.Tests
 			using (var game = new Game())
 			{
 				game.StartInLobby();
-				game.server.Push("league.reward", "{\"league_data\":{\"leagueId\":1,\"status\":2,\"rewards\":[{\"prevLeagueId\":1,\"lastPlace\":2,\"prizes\":{\"products\":[{\"productId\":1,\"count\":300}]}}]}}");
+				game.server.Push("league.reward", "{\"league_data\":{\"leagueId\":1,\"status\":2,\"rewards\":[{\"prevLeagueId\":1,\"lastPlace\":2,\"prizes\":{\"products\":[{\"productId\":1,\"count\":300}]}},"
+					+ "{\"prevLeagueId\":1,\"lastPlace\":3,\"prizes\":{\"products\":[{\"productId\":1,\"count\":200}]}}]}}");
 				Engine.RunFor(0.5f);
 				Engine.Input("press LeagueStatPanelWithSuperVip.OnPressed");
 				game.WaitFor<LeagueRewardDialogView>();
@@ -221,6 +222,10 @@ namespace Kiss.Tests
 				Assert.True(Engine.RunUntil(() => !Game.Shows<StarsHelpDialogView>(), 5f));
 				Engine.Input("press LeagueRewardDialogView.OnGetRewardPressed");
 				Assert.True(Engine.RunUntil(() => game.Sent("api/league/givePrizes", "\"leagueId\":1"), 5f));
+				Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains("\"You get reward for 3 place in Bronze league\""), 10f), "the second reward was not shown");
+				Engine.RunFor(2.5f);
+				Engine.Input("press LeagueRewardDialogView.OnGetRewardPressed");
+				Assert.True(Engine.RunUntil(() => game.Count("api/league/givePrizes") == 2, 5f));
 				Assert.True(Engine.RunUntil(() => !Game.Shows<LeagueRewardDialogView>(), 10f));
 			}
 		}
@@ -351,6 +356,10 @@ namespace Kiss.Tests
 				Engine.Input("press ProfilePanel.OnProfilePressed");
 				game.WaitFor<Kiss.UI.PlayerProfile.ProfileScreenView>();
 				Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains("_pointsCountText \"7\""), 5f));
+
+				Assert.True(Engine.RunUntil(() => !Engine.Input("screen").Contains("_roleText"), 10f));
+				game.server.Push("actions.got_role", "{\"role\":1,\"user_id\":43}");
+				Assert.False(Engine.RunUntil(() => Engine.Input("screen").Contains("_roleText"), 2f), "another player's role was announced as mine");
 			}
 		}
 
@@ -382,7 +391,8 @@ namespace Kiss.Tests
 		[Fact]
 		public void FailedExchangeGivesTheStickersBack()
 		{
-			using (var game = Game.Answering(("api/sticker/exchange.error", "{\"error\":\"busy\"}")))
+			using (var game = Game.Answering(("api/sticker/exchange.error", "{\"error\":\"busy\"}"), ("api/SmartOptions/get", "{\"albums\":{\"name\":\"Summer album\",\"remain_time\":86400,"
+				+ "\"collections\":[{\"collection_id\":1,\"name\":\"Hearts\",\"stickers\":[{\"id\":11},{\"id\":12}],\"prizes\":{\"goods\":[{\"type\":\"frame\",\"item_id\":\"f9\",\"frame_level\":1}]}}]}}")))
 			{
 				game.StartInLobby();
 				Engine.Input("press LobbyScreenView.OnAlbumsButtonPressed");
@@ -396,6 +406,7 @@ namespace Kiss.Tests
 				Assert.True(Engine.RunUntil(() => game.Sent("api/sticker/exchange"), 5f));
 				Engine.RunFor(0.5f);
 				Assert.Equal(new[] { 2, 1 }, new[] { Stickers(11), Stickers(12) });
+				Assert.DoesNotContain(PlayerStats.readOnly.inventory.framesBag.goods, good => good.id == "f9");
 				Assert.Contains("_exchangeBtn [button]", Line(Engine.Input("screen")));
 			}
 		}

@@ -53,6 +53,17 @@ namespace Kiss.Tests
 		}
 
 		[Fact]
+		public void AnActionToMeOutsideTheRoomShowsItsSender()
+		{
+			using (Game game = StartWithGiftSender())
+			{
+				game.server.Push("actions.got_action", "{\"actionId\":1,\"receiverId\":" + PlayerStats.readOnly.profile.userId + ",\"sender\":{\"userId\":77,\"firstName\":\"Anna\"},\"message\":\"Anna gave you five\"}");
+				Assert.True(Engine.RunUntil(() => Engine.Input("screen").Contains("_infoText \"mentioned you in a dialogue\""), 10f), "the action brought no notification");
+				Assert.Contains("_name \"Anna\"", Engine.Input("screen"));
+			}
+		}
+
+		[Fact]
 		public void ClosingTheShownGiftLetsTheNextIn()
 		{
 			using (Game game = StartWithGiftSender())

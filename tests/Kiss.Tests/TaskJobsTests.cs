@@ -60,6 +60,20 @@ namespace Kiss.Tests
 		}
 
 		[Fact]
+		public void DailyTaskForTheClubOpensTheClubSearchForAPlayerWithoutAClub()
+		{
+			using (var game = Game.Answering(("api/SmartOptions/get", _dailyQuests.Replace("shop.gift.self.popular", "clan"))))
+			{
+				game.StartInLobby();
+				Engine.Input("press LobbyScreenView.OnTaskButtonPressed");
+				Shown("_progressText \"1/2\"");
+				Engine.Input("click DailyTaskWidget1/_infoBtn");
+				Engine.Input("press DailyTaskInfoPanel.OnGoToShopButtonPressed");
+				game.WaitFor<Kiss.UI.Clans.ClanSearchScreenView>();
+			}
+		}
+
+		[Fact]
 		public void UserTaskIsFinishedRewardedAndTheNextSkippedWithItsGiftsShown()
 		{
 			using (var game = new Game())

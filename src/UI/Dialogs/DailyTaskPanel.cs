@@ -232,12 +232,12 @@ namespace Kiss.UI.Dialogs
                         {
                             UIManager.instance.ShowScreen<ClanScreen>();
                         }
-                        else
+                    }
+                    else
+                    {
+                        if (!(UIManager.instance.currentScreen is ClanSearchScreen))
                         {
-                            if (!(UIManager.instance.currentScreen is ClanSearchScreen))
-                            {
-                                UIManager.instance.ShowScreen<ClanSearchScreen>();
-                            }
+                            UIManager.instance.ShowScreen<ClanSearchScreen>();
                         }
                     }
                     break;
