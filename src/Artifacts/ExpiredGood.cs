@@ -44,6 +44,7 @@ namespace Kiss.Artifacts
         {
             id = readOnlyGood.id;
             type = readOnlyGood.type;
+            rarity = readOnlyGood.rarity;
             level = readOnlyGood.level;
             finishTime = readOnlyGood.finishTime;
         }

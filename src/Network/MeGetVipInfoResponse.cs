@@ -8,7 +8,7 @@ namespace Kiss.Network
     {
         public override string requestName
         {
-            get { return "me/getVipInfo"; }
+            get { return "api/me/getVipInfo"; }
         }
     }
 

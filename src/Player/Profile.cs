@@ -219,6 +219,8 @@ namespace Kiss.Player
         public Profile(Profile other)
             : base(other)
         {
+            tourPoints = new ServerSyncValue<ulong>(other.tourPoints);
+            contestPoints = new ServerSyncValue<ulong>(other.contestPoints);
             socialId = other.socialId;
             isDeveloper = other.isDeveloper;
             isProfileConfirmed = other.isProfileConfirmed;
@@ -256,6 +258,8 @@ namespace Kiss.Player
         public Profile(ProfileReadOnly other)
             : base(other)
         {
+            tourPoints = new ServerSyncValue<ulong>(other.tourPoints);
+            contestPoints = new ServerSyncValue<ulong>(other.contestPoints);
             socialId = other.socialId;
             isDeveloper = other.isDeveloper;
             isProfileConfirmed = other.isProfileConfirmed;

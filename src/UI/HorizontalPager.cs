@@ -174,6 +174,7 @@ namespace Kiss.UI {
         }
 
         private void Start() {
+            InitButtons();
             if (defaultPosition != DefaultPosition.Unused) {
                 int pageIdx = 0;
                 if (defaultPosition == DefaultPosition.Last) {
@@ -189,7 +190,6 @@ namespace Kiss.UI {
                     onPageChanged(pageIdx);
                 }
 
-                InitButtons();
                 UpdateButtons(pageIdx);
                 _scrollRect.content.anchoredPosition = new Vector3(-pageIdx * _pageWidth, _scrollRect.content.anchoredPosition.y);
             }

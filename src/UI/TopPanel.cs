@@ -56,6 +56,11 @@ namespace Kiss.UI
             BackendConnection.AddEventsListener<ChangeWidget>(ChangeWidget);
         }
 
+        private void OnDestroy()
+        {
+            FindObjectOfType<BackendConnection>()?.RemoveListener<ChangeWidget>(ChangeWidget);
+        }
+
         private void ChangeWidget(ChangeWidget changeWidgetEvent)
         {
             if(changeWidgetEvent.widgetType == "supervip")

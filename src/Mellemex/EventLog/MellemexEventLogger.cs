@@ -14,7 +14,7 @@ namespace Mellemex.EventLog
 
 		private static string Join(Dictionary<string, IntOrString> values)
 		{
-			return values == null ? string.Empty : string.Join(", ", values.Select(x => x.Key + "=" + x.Value));
+			return values == null ? string.Empty : string.Join(", ", values.Select(x => x.Key + "=" + x.Value.Value));
 		}
 	}
 }

@@ -110,6 +110,15 @@ namespace Kiss.UI.Shop
             UpdatePlayerIcon();
         }
 
+        private void OnDestroy()
+        {
+            if (_profile != null)
+            {
+                _profile.onCollectionChanged -= UpdateMainData;
+                _profile.onCollectionCompleted -= UpdateMainData;
+            }
+        }
+
         protected void UpdateGiftImage(CollectionGift gift)
         {
             _image.Load(GameConfigExt.instance.gifts.GetGiftImageUrl(gift.giftId.ToString()), 0.01f, null, null);

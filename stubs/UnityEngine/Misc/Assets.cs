@@ -19,6 +19,7 @@ namespace UnityEngine
 	public class Texture2D : Texture
 	{
 		byte[] _data;
+		Color[] _pixels;
 
 		public Texture2D()
 		{
@@ -36,6 +37,28 @@ namespace UnityEngine
 				return false;
 			_data = data;
 			return true;
+		}
+
+		public Color[] GetPixels()
+		{
+			return _pixels ?? new Color[_width * _height];
+		}
+
+		public void SetPixels(Color[] pixels)
+		{
+			_pixels = pixels;
+		}
+
+		public bool Resize(int width, int height)
+		{
+			_width = width;
+			_height = height;
+			_pixels = null;
+			return true;
+		}
+
+		public void Apply()
+		{
 		}
 
 		public byte[] EncodeToJPG()
