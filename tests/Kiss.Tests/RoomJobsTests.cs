@@ -355,7 +355,7 @@ namespace Kiss.Tests
 				Engine.Input("click _tutorial/_nextButton");
 				Assert.True(Panel("reward \"100\""));
 
-				Assert.All(Enumerable.Range(1, 7), step => Assert.True(game.Sent("api/tutorial/set_state", "{\"state\":" + step + ",")));
+				Assert.All(Enumerable.Range(1, 7), step => Assert.True(Engine.RunUntil(() => game.Sent("api/tutorial/set_state", "{\"state\":" + step + ","), 5f)));
 				Assert.True(game.Sent("api/statistics/send", "step_7_next_button_clicked"));
 				Engine.Input("press RoomScreenView.OnTutorialAuthPressed");
 				game.WaitFor<LinkSocnetDialogView>();
