@@ -115,7 +115,7 @@ namespace Kiss {
                     foreach (Good good in collection.prizes.goods) {
                         Inventory inventory = _game.playerStats.inventory;
                         InventoryBag bag = good.artifactType == Artifact.Type.Frames ? inventory.framesBag : good.artifactType == Artifact.Type.Hats ? inventory.hatsBag : inventory.iconsBag;
-                        string goodId = good.itemId.ToString();
+                        string goodId = good.itemId;
                         if (bag.goods.TrueForAll(x => x.id != goodId)) {
                             revert += () => bag.RemoveGoodById(goodId);
                         }
